@@ -1,0 +1,119 @@
+using Microsoft.Win32;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+
+namespace GetCadencePath
+{
+    /// <summary>
+    /// Collects design-suite install folders from uninstall registry entries and running processes,
+    /// then prints them once each as a JSON array.
+    /// </summary>
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            JArray _output = new JArray();
+            // uninstallから探す
+            try
+            {
+                // Hives that lack the uninstall key return null from OpenSubKey and are skipped.
+                var registries = new List<RegistryKey>()
+                {
+                    Registry.ClassesRoot,
+                    Registry.CurrentConfig,
+                    Registry.CurrentUser,
+                    Registry.LocalMachine,
+                    Registry.PerformanceData,
+                    Registry.Users
+                };
+                // The second path holds the entries of 32-bit programs on 64-bit Windows.
+                var path = new List<string>()
+                {
+                    @"Software\Microsoft\Windows\CurrentVersion\Uninstall",
+                    @"Software\Wow6432node\Microsoft\Windows\CurrentVersion\Uninstall"
+                };
+                foreach (var registry in registries)
+                {
+                    foreach (var _path in path)
+                    {
+                        var currentRegistry = registry.OpenSubKey(_path);
+                        if (currentRegistry != null)
+                        {
+                            var subNames = currentRegistry.GetSubKeyNames();
+                            if (subNames != null)
+                            {
+                                foreach (var subname in subNames)
+                                {
+                                    var subCurrentRegistry = currentRegistry.OpenSubKey(subname);
+                                    if (subCurrentRegistry != null)
+                                    {
+                                        var value = subCurrentRegistry.GetValue("DisplayName", "").ToString();
+                                        // The path is lowercased with forward slashes so that
+                                        // registry and process results compare equal when removing
+                                        // duplicates.
+                                        var InstallLocation = subCurrentRegistry.GetValue("InstallLocation", "").ToString().ToLower();
+                                        InstallLocation = InstallLocation.Replace(@"\", "/");
+                                        // An entry counts only if allegro.exe sits in one of the
+                                        // two known layouts, so unrelated uninstall entries are
+                                        // ignored.
+                                        if (System.IO.File.Exists(InstallLocation + @"\tools\pcb\bin\allegro.exe") ||
+                                            System.IO.File.Exists(InstallLocation + @"\tools\bin\allegro.exe"))
+                                        {
+                                            // Stored paths are already normalized, so the same
+                                            // folder found in both hives or both views is added
+                                            // once.
+                                            if (_output.FirstOrDefault(x => x.Value<string>("installPath").ToLower() == InstallLocation) == null)
+                                            {
+                                                var joObject = new JObject();
+                                                joObject["installPath"] = InstallLocation;
+                                                joObject["version"] = subCurrentRegistry.GetValue("DisplayVersion", "").ToString();
+                                                _output.Add(joObject);
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+            // プロセスから探す
+            var allegros = Process.GetProcessesByName("allegro");
+            var captures = Process.GetProcessesByName("Capture");
+            // Allegro processes come first, so for a folder found only through processes the first
+            // matching process supplies the version.
+            var processes = new Process[allegros.Length + captures.Length];
+            Array.Copy(allegros, 0, processes, 0, allegros.Length);
+            Array.Copy(captures, 0, processes, allegros.Length, captures.Length);
+            foreach (var process in processes)
+            {
+                var info = FileVersionInfo.GetVersionInfo(process.MainModule.FileName);
+                // Stripping the executable's known relative path leaves the install root, e.g.
+                // c:\cad\tools\bin\allegro.exe gives c:/cad.
+                var InstallLocation = process.MainModule.FileName.ToLower().Replace(@"\tools\pcb\bin\allegro.exe", "").Replace(@"\tools\bin\allegro.exe", "");
+                InstallLocation = InstallLocation.Replace(@"\tools\capture\capture.exe", "").Replace(@"\tools\bin\capture.exe", "");
+                InstallLocation = InstallLocation.Replace(@"\", "/");
+                // A folder already found in the registry keeps its DisplayVersion and is not added
+                // again.
+                if (_output.FirstOrDefault(x => x.Value<string>("installPath").ToLower() == InstallLocation) == null)
+                {
+                    var joObject = new JObject();
+                    joObject["installPath"] = InstallLocation;
+                    joObject["version"] = info.FileVersion;
+                    _output.Add(joObject);
+                }
+            }
+            // Versions are ordered as strings, so "17.4" sorts before "9.0".
+            _output = new JArray(_output.OrderBy(x=>(string)x["version"]));
+            Console.WriteLine(JsonConvert.SerializeObject(_output));
+        }
+    }
+}

@@ -1,0 +1,1082 @@
+using Newtonsoft.Json;
+using OpenMcdf;
+using RTree;
+using System;
+using System.Drawing;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+
+namespace DranoTro
+{
+    public static partial class DsnGlobal
+    {
+        static UInt32 ParsingSegmentPin(byte[] bytes, uint index, DranoTro.Model.SchProject project)
+        {
+            if (bytes[index] != 0x17) { return index; }
+
+            index++;
+
+            var tmpBytes = bytes;
+            uint tmpIndex = index;
+            uint tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("Pin长度" + tmpSkipLength);
+            tmpIndex += 4;
+            tmpIndex += 19;
+            DranoTro.Model.SchPartData newPart = new DranoTro.Model.SchPartData();
+            newPart.PartType = "Pin";
+            var pageSize = project.Pages.Last().Parts;
+            pageSize.Add(newPart);
+            uint ReferenceLibCount = ReadLength(tmpBytes, tmpIndex, 2);
+
+            tmpIndex += 2;
+            for (int ReferenceLibID = 0; ReferenceLibID < ReferenceLibCount; ReferenceLibID++)
+            {
+
+                uint keyID = ReadLength(tmpBytes, tmpIndex, 4);
+
+                tmpIndex += 4;
+
+                uint valueID = ReadLength(tmpBytes, tmpIndex, 4);
+
+                tmpIndex += 4;
+                string value = string.Empty;
+                string keylable = string.Empty;
+                project.PropertyDict.TryGetValue(keyID, out keylable);
+                project.PropertyDict.TryGetValue(valueID, out value);
+                newPart.UserPropertys.Add(keylable, value);
+
+            }
+            tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, tmpSkipLength);
+
+            tmpIndex += 4;
+            tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            tmpIndex += tmpSkipLength;
+            uint refDes = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+
+            uint RefLib = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            string RefLibName2 = string.Empty;
+            project.PropertyDict.TryGetValue(RefLib, out RefLibName2);
+            UInt32 textLength2 = ReadLength(tmpBytes, tmpIndex, 2);
+
+            tmpIndex += 2;
+
+            string refDesStr = System.Text.Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)textLength2);
+
+            tmpIndex += textLength2;
+            Console.WriteLine("RefDes：" + refDesStr);
+
+            tmpIndex += 1;
+
+            uint AddLibrarySubIndex = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("AddLibrarySubIndex:" + AddLibrarySubIndex);
+            int coord_x = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_X:" + coord_x);
+            int coord_y = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Y:" + coord_y);
+            int stroke_x = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Stroke_X:" + stroke_x);
+            int stroke_y = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Stroke_Y:" + stroke_y);
+            int coord_rotate = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Rotate:" + coord_rotate);
+            int coord_mirr = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Mirr:" + coord_mirr);
+            byte Coords_Attr = bytes[tmpIndex];//unknown use
+
+            tmpIndex += 1;
+            Console.WriteLine("Coords_Attr:" + Coords_Attr);
+            uint Unknown2 = bytes[tmpIndex]; tmpIndex += 1;
+            Console.WriteLine("Coords_Unknown2:" + Unknown2);
+
+            tmpIndex += 2;
+
+            project.PropertyDict.TryGetValue(refDes, out newPart.Propertys.Value);
+
+            newPart.Propertys.PartIndex = 0;
+
+            newPart.Rotation = ((int)Unknown2 & 3) * 90;
+            newPart.Mirror = (Unknown2 & 4) == 4;
+            newPart.StartPoint = new float[2] { coord_rotate, coord_mirr };
+            newPart.Propertys.Package = refDesStr;
+            newPart.Propertys.PartSource = RefLibName2;
+
+
+
+
+            uint PartUserPropertyCount = ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int DesignatorID = 0; DesignatorID < PartUserPropertyCount; DesignatorID++)
+            {
+                tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, project);
+
+            }
+            if (PartUserPropertyCount > 1)
+            {
+                newPart.Propertys.DispValue = true;
+            }
+            else
+            {
+                newPart.Propertys.DispValue = false;
+            }
+            byte Segment37SubID = tmpBytes[tmpIndex];
+
+            tmpIndex += 1;
+            switch (Segment37SubID)
+            {
+                case 0x02:
+                    tmpIndex = ParsingSegmentSubText(tmpBytes, tmpIndex, project);
+                    break;
+                case 0x21:
+
+                    break;
+                case 0x22:
+                    break;
+                case 0x23:
+                    break;
+                case 0x40:
+                    break;
+                case 0x4B:
+                    break;
+            }
+
+
+            tmpIndex += 9;
+            return tmpIndex;
+
+        }
+
+        static UInt32 ParsingSegmentText(byte[] bytes, uint index, DranoTro.Model.SchProject project)
+        {
+            if (bytes[index] != 0x25) { return index; }
+            index++;
+
+            var tmpBytes = bytes;
+            uint tmpIndex = index;
+            uint tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("Sym长度" + tmpSkipLength);
+            tmpIndex += 4;
+            tmpIndex += 10;
+            var pageSize = project.Pages.Last();
+            DranoTro.Model.SchPartData newPart = new DranoTro.Model.SchPartData();
+            pageSize.Parts.Add(newPart);
+            newPart.PartType = "Sym";
+
+
+            uint ReferenceLibCount = ReadLength(tmpBytes, tmpIndex, 2);
+
+            tmpIndex += 2;
+            for (int ReferenceLibID = 0; ReferenceLibID < ReferenceLibCount; ReferenceLibID++)
+            {
+
+                uint keyID = ReadLength(tmpBytes, tmpIndex, 4);
+
+                tmpIndex += 4;
+
+                uint valueID = ReadLength(tmpBytes, tmpIndex, 4);
+
+                tmpIndex += 4;
+                string value = string.Empty;
+                string keylable = string.Empty;
+                project.PropertyDict.TryGetValue(keyID, out keylable);
+                project.PropertyDict.TryGetValue(valueID, out value);
+                newPart.UserPropertys.Add(keylable, value);
+
+            }
+            tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, tmpSkipLength);
+
+            tmpIndex += 4;
+            tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            tmpIndex += tmpSkipLength;
+
+            uint refDes = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+
+            uint Ref = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            string RefLib = string.Empty;
+            project.PropertyDict.TryGetValue(Ref, out RefLib);
+            UInt32 textLength2 = ReadLength(tmpBytes, tmpIndex, 2);
+
+            tmpIndex += 2;
+
+            string refDesStr = System.Text.Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)textLength2);
+
+            tmpIndex += textLength2;
+            Console.WriteLine("RefDes：" + refDesStr);
+
+            tmpIndex += 1;
+
+
+            uint AddLibrarySubIndex = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("AddLibrarySubIndex:" + AddLibrarySubIndex);
+            int coord_x = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_X:" + coord_x);
+            int coord_y = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Y:" + coord_y);
+            int stroke_x = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Stroke_X:" + stroke_x);
+            int stroke_y = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Stroke_Y:" + stroke_y);
+            int coord_rotate = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Rotate:" + coord_rotate);
+            int coord_mirr = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Mirr:" + coord_mirr);
+            byte Coords_Attr = bytes[tmpIndex];//unknown use
+
+            tmpIndex += 1;
+            Console.WriteLine("Coords_Attr:" + Coords_Attr);
+            uint Unknown2 = bytes[tmpIndex]; tmpIndex += 1;
+            Console.WriteLine("Coords_Unknown2:" + Unknown2);
+
+            tmpIndex += 2;
+            Console.WriteLine("Coords_Attr:" + Coords_Attr);
+
+
+            uint PartUserPropertyCount = ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int DesignatorID = 0; DesignatorID < PartUserPropertyCount; DesignatorID++)
+            {
+                tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, project);
+
+            }
+
+
+            byte Segment37SubID = tmpBytes[tmpIndex];
+
+            tmpIndex += 1;
+            switch (Segment37SubID)
+            {
+                case 0x02:
+                    tmpIndex = ParsingSegmentSubText(tmpBytes, tmpIndex, project);
+                    break;
+                case 0x21:
+
+                    break;
+                case 0x22:
+                    break;
+                case 0x23:
+                    break;
+                case 0x40:
+                    break;
+                case 0x4B:
+                    break;
+            }
+
+            project.PropertyDict.TryGetValue(refDes, out newPart.Propertys.Value);
+
+            newPart.StartPoint = new float[2] { coord_rotate, coord_mirr };
+            newPart.Rotation = ((int)Unknown2 & 3) * 90;
+            newPart.Mirror = (Unknown2 & 4) == 4;
+            newPart.Propertys.Package = refDesStr;
+            newPart.Propertys.PartIndex = 0;
+            newPart.Propertys.PartSource = RefLib;
+
+            return tmpIndex;
+        }
+
+        static UInt32 ParsingSegmentSym(byte[] bytes, uint index, DranoTro.Model.SchProject project)
+        {
+            if (bytes[index] != 0x26) { return index; }
+            index++;
+
+            var tmpBytes = bytes;
+            uint tmpIndex = index;
+            uint tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("Sym长度" + tmpSkipLength);
+            tmpIndex += 4;
+            tmpIndex += 10;
+            DranoTro.Model.SchPartData newPart = new DranoTro.Model.SchPartData();
+            var pageSize = project.Pages.Last().Parts;
+            pageSize.Add(newPart);
+            newPart.PartType = "Sym";
+
+            uint ReferenceLibCount = ReadLength(tmpBytes, tmpIndex, 2);
+
+            tmpIndex += 2;
+            for (int ReferenceLibID = 0; ReferenceLibID < ReferenceLibCount; ReferenceLibID++)
+            {
+
+                uint keyID = ReadLength(tmpBytes, tmpIndex, 4);
+
+                tmpIndex += 4;
+
+                uint valueID = ReadLength(tmpBytes, tmpIndex, 4);
+
+                tmpIndex += 4;
+                string value = string.Empty;
+                string keylable = string.Empty;
+                project.PropertyDict.TryGetValue(keyID, out keylable);
+                project.PropertyDict.TryGetValue(valueID, out value);
+                newPart.UserPropertys.Add(keylable, value);
+
+            }
+            tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, tmpSkipLength);
+
+            tmpIndex += 4;
+            tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            tmpIndex += tmpSkipLength;
+            uint refDes = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+
+            uint RefLib = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            string RefLibName2 = string.Empty;
+            project.PropertyDict.TryGetValue(RefLib, out RefLibName2);
+            UInt32 textLength2 = ReadLength(tmpBytes, tmpIndex, 2);
+
+            tmpIndex += 2;
+
+            string refDesStr = System.Text.Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)textLength2);
+
+            tmpIndex += textLength2;
+            Console.WriteLine("RefDes：" + refDesStr);
+
+            tmpIndex += 1;
+
+
+            uint AddLibrarySubIndex = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("AddLibrarySubIndex:" + AddLibrarySubIndex);
+            int coord_x = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_X:" + coord_x);
+            int coord_y = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Y:" + coord_y);
+            int stroke_x = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Stroke_X:" + stroke_x);
+            int stroke_y = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Stroke_Y:" + stroke_y);
+            int coord_rotate = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Rotate:" + coord_rotate);
+            int coord_mirr = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Mirr:" + coord_mirr);
+            byte Coords_Attr = bytes[tmpIndex];//unknown use
+
+            tmpIndex += 1;
+            Console.WriteLine("Coords_Attr:" + Coords_Attr);
+            uint Unknown2 = bytes[tmpIndex]; tmpIndex += 1;
+            Console.WriteLine("Coords_Unknown2:" + Unknown2);
+
+            tmpIndex += 2;
+            uint DayuCounts = ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int DayuID = 0; DayuID< DayuCounts; DayuID++)
+            {
+                tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, project);
+            }
+            byte Segment37SubID = tmpBytes[tmpIndex];
+
+            tmpIndex += 1;
+            switch (Segment37SubID)
+            {
+                case 0x02:
+                    tmpIndex = ParsingSegmentSubText(tmpBytes, tmpIndex, project);
+                    break;
+                case 0x21:
+
+                    break;
+                case 0x22:
+                    break;
+                case 0x23:
+                    break;
+                case 0x40:
+                    break;
+                case 0x4B:
+                    break;
+            }
+
+
+            project.PropertyDict.TryGetValue(refDes, out newPart.Propertys.Value);
+
+            newPart.StartPoint = new float[2] { coord_rotate, coord_mirr };
+            newPart.Rotation = ((int)Unknown2 & 3) * 90;
+            newPart.Mirror = (Unknown2 & 4) == 4;
+            newPart.Propertys.Package = refDesStr;
+            newPart.Propertys.PartIndex = 0;
+            newPart.Propertys.PartSource = RefLibName2;
+
+            return tmpIndex;
+        }
+
+        static UInt32 ParsingSegmentNetLabel(byte[] bytes, uint index, DranoTro.Model.SchProject project)
+        {
+            if (bytes[index] != 0x4D) { return index; }
+            index++;
+            var tmpBytes = bytes;
+            uint tmpIndex = index;
+            uint tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("继长度" + tmpSkipLength);
+            tmpIndex += 4;
+            tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, tmpSkipLength);
+            tmpIndex += 4;
+            tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+
+            tmpIndex += tmpSkipLength;
+            tmpIndex += 8;
+            uint NetLabelNameLength = ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            string NetLabelNameLength2 = System.Text.Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)NetLabelNameLength);
+            tmpIndex += NetLabelNameLength;
+            Console.WriteLine("NetLabEL：" + NetLabelNameLength2);
+            tmpIndex += 1;
+
+            uint AddLibrarySubIndex = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("AddLibrarySubIndex:" + AddLibrarySubIndex);
+            int coord_x = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_X:" + coord_x);
+            int coord_y = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Y:" + coord_y);
+            int stroke_x = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Stroke_X:" + stroke_x);
+            int stroke_y = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Stroke_Y:" + stroke_y);
+            int coord_rotate = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Rotate:" + coord_rotate);
+            int coord_mirr = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Mirr:" + coord_mirr);
+            byte Coords_Attr = bytes[tmpIndex];//unknown use
+
+            tmpIndex += 1;
+            Console.WriteLine("Coords_Attr:" + Coords_Attr);
+
+            tmpIndex += 3;
+
+            var pageSize = project.Pages.Last();
+            DranoTro.Model.SchPartData newPart = new DranoTro.Model.SchPartData();
+            newPart.PartType = "NetLabel";
+            newPart.StartPoint = new float[] { coord_rotate, coord_mirr };
+            pageSize.Parts.Add(newPart);
+
+            //Netlabel 约束
+            uint countRestriction = ReadLength(tmpBytes, tmpIndex, 2);
+
+            tmpIndex += 2;
+
+            for (int RestrictionID = 0; RestrictionID < countRestriction; RestrictionID++)
+            {
+                tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, project);
+            }
+            byte Segment4DSubID = tmpBytes[tmpIndex];
+            
+
+            tmpIndex += 1;
+            switch (Segment4DSubID)
+            {
+                case 0x02:
+                    tmpIndex = ParsingSegmentSubText(tmpBytes, tmpIndex, project);
+                    break;
+                case 0x21:
+
+                    break;
+                case 0x22:
+                    break;
+                case 0x23:
+                    break;
+                case 0x40:
+                    break;
+                case 0x4B:
+                    break;
+            }
+
+            uint layerLength = ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            string layer0 = System.Text.Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)layerLength);
+            tmpIndex += layerLength;
+            tmpIndex++;
+            Console.WriteLine("层：" + layer0);
+            uint layerLength2 = ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            string layerString1 = System.Text.Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)layerLength2);
+            tmpIndex += layerLength2;
+            tmpIndex++;
+            Console.WriteLine("层2：" + layerString1);
+
+            uint layerLength3 = ReadLength(tmpBytes, tmpIndex, 2);
+            tmpIndex += 2;
+            string layerString = System.Text.Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)layerLength3);
+            tmpIndex += layerLength3;
+            Console.WriteLine("层3：" + layerString);
+            tmpIndex += 1;
+            return tmpIndex;
+        }
+
+        static UInt32 ParsingSegmentLine(byte[] bytes, uint index, DranoTro.Model.SchProject project)
+        {
+            if (bytes[index] != 0x1D) { return index; }
+            index++;
+            var tmpBytes = bytes;
+            uint tmpIndex = index;
+            uint tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("Line长度" + tmpSkipLength);
+            tmpIndex += 4;
+            // Line 线段
+            tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, tmpSkipLength);
+            tmpIndex += 4;
+            tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            tmpIndex += tmpSkipLength;
+            UInt32 lineAttr = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("Coords_Attr:" + lineAttr);
+            int start_x = (int)ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("Start_X:" + start_x);
+            int start_y = (int)ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("Start_Y:" + start_y);
+            int end_x = (int)ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("End_X:" + end_x);
+            int end_y = (int)ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("End_Y:" + end_y);
+
+
+
+            var pageSize = project.Pages.Last();
+            var newPart = new DranoTro.Model.SchLineGraph();
+            newPart.PartType = "Line";
+            newPart.StartPoint = new float[] { start_x, start_y };
+            newPart.EndPoint = new float[] { end_x, end_y };
+            pageSize.Parts.Add(newPart);
+            tmpIndex += 8;
+            return tmpIndex;
+        }
+        static UInt32 ParsingSegmentPort(byte[] bytes, uint index, DranoTro.Model.SchProject project)
+        {
+            if (bytes[index] > 0x3e || bytes[index] < 0x37)
+            {
+                if (bytes[index] != 0x58)
+                {
+                    return index;
+                }
+            }
+            index++;
+            UInt32 tmpIndex = index;
+            byte myType;
+            UInt32 tmpSkipLength = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("Port长度" + tmpSkipLength);
+            tmpIndex += 4;
+            tmpIndex = ParsingSegmentDefaultProperties(bytes, tmpIndex, tmpSkipLength);
+
+            tmpIndex += 4;
+            tmpSkipLength = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            tmpIndex += tmpSkipLength;
+            tmpIndex += 8;
+
+            UInt32 Port_Name = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            string PortNameString = (System.Text.Encoding.Default.GetString(bytes, (int)tmpIndex, (int)Port_Name));
+            tmpIndex += Port_Name;
+            Console.WriteLine("网口名：" + PortNameString);
+            tmpIndex++;
+
+            UInt32 AddLibrary = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("AddLibrarySubIndex:" + AddLibrary);
+            int coord_x = (int)ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_X:" + coord_x);
+            int coord_y = (int)ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Y:" + coord_y);
+            int stroke_x = (int)ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Stroke_X:" + stroke_x);
+            int stroke_y = (int)ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Stroke_Y:" + stroke_y);
+            int coord_rotate = (int)ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Rotate:" + coord_rotate);
+            int coord_mirr = (int)ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("Coord_Mirr:" + coord_mirr);
+            UInt32 Coords_Attr = bytes[tmpIndex]; tmpIndex += 1;
+            Console.WriteLine("Coords_Attr:" + Coords_Attr);
+            tmpIndex += 3;
+            UInt32 subCounts = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            var pageSize = project.Pages.Last();
+            DranoTro.Model.SchPartData newPart = new DranoTro.Model.SchPartData();
+            newPart.PartType = "port";
+            pageSize.Parts.Add(newPart);
+
+            for (int subID = 0; subID < subCounts; subID++)
+            {
+                tmpIndex = ParsingSegmentDefaultProperties(bytes, tmpIndex, project);
+            }
+            myType = bytes[tmpIndex];
+
+            tmpIndex += 1;
+
+            switch (myType)
+            {
+                case 0x02:
+                    tmpIndex = ParsingSegmentSubText(bytes, tmpIndex, project);
+                    break;
+                case 0x21:
+
+                    break;
+                case 0x22:
+                    break;
+                case 0x23:
+                    break;
+                case 0x40:
+                    break;
+                case 0x4B:
+                    break;
+            }
+            Console.WriteLine("PortEnd:" + tmpIndex.ToString());
+            return tmpIndex;
+        }
+        static UInt32 ParsingSegmentLib(byte[] bytes, uint index, DranoTro.Model.SchProject project)
+        {
+            UInt32 textLength = ReadLength(bytes, index, 2);
+            index += 2;
+            string LibName = System.Text.Encoding.Default.GetString(bytes, (int)index, (int)textLength);
+            index += textLength;
+            index++;
+            Console.WriteLine("LibName:" + LibName);
+
+
+            //元件 Viewlogic logic;  
+            textLength = ReadLength(bytes, index, 2);
+            index += 2;
+            string Viewlogic = System.Text.Encoding.Default.GetString(bytes, (int)index, (int)textLength);
+            index += textLength;
+            index++;
+            Console.WriteLine("Viewlogic:" + Viewlogic);
+
+            textLength = ReadLength(bytes, index, 2);
+            index += 2;
+            String DeviceName = System.Text.Encoding.Default.GetString(bytes, (int)index, (int)textLength);
+            index += textLength;
+            index++;
+            Console.WriteLine("DeviceName:" + DeviceName);
+
+            textLength = ReadLength(bytes, index, 2);
+            index += 2;
+            string RefType = System.Text.Encoding.Default.GetString(bytes, (int)index, (int)textLength);
+            Console.WriteLine("RefType:" + RefType);
+            if (RefType.Length == 0)
+            {
+                RefType = "Unknown";
+            }
+            index += textLength;
+            index++;
+            uint LibFlag = bytes[index++] & 7u;
+            uint Label_Is_Visable = LibFlag & 1;
+            if (Label_Is_Visable == 1)
+            {
+                Console.WriteLine("器件标签可见");
+            }
+            uint val = (LibFlag & 4) >> 2;
+            if (val == 0)
+            {
+                Console.WriteLine("器件引脚号不可见");
+            }
+
+
+            index++;
+
+            var part = project.Libs.Last();
+            if(part==null)
+            {
+                return index;
+            }
+            part.PartPrefix = DeviceName;
+            part.Value = RefType;
+            part.PinNumberVisable = val == 0;
+            part.PinNameVisable = Label_Is_Visable == 1;
+
+            return index;
+
+
+
+        }
+
+        static DranoTro.Model.SchProject ParsingSegmentPage(DranoTro.Model.SchProject project, byte[] bytes)
+        {
+            UInt32 index = 0;
+            if (bytes[0] != 0x0A) { return project; }
+            index++;
+            UInt32 tmpIndex = index;
+            UInt32 tmpSkipLength = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+
+            Console.WriteLine("PageLength=" + tmpSkipLength+" ArraySize="+bytes.Length);
+            tmpIndex += 4;
+
+
+            tmpIndex = ParsingSegmentDefaultProperties(bytes, tmpIndex, tmpSkipLength);
+            tmpIndex += 4;
+
+            tmpSkipLength = ReadLength(bytes, tmpIndex, 4);
+
+
+            tmpIndex += 4;
+            tmpIndex += tmpSkipLength;
+            UInt32 textLength = ReadLength(bytes, tmpIndex, 2);
+
+
+            tmpIndex += 2;
+
+
+            string pageName = System.Text.Encoding.Default.GetString(bytes, (int)tmpIndex, (int)textLength);
+
+
+            Console.WriteLine("页名" + pageName);
+            var newPage = new DranoTro.Model.SchPageData();
+            newPage.PageName = pageName;
+            project.Pages.Add(newPage);
+            tmpIndex += textLength;
+            tmpIndex++;
+
+            textLength = ReadLength(bytes, tmpIndex, 2);
+
+            tmpIndex += 2;
+
+            string strBorderName = System.Text.Encoding.Default.GetString(bytes, (int)tmpIndex, (int)textLength);
+
+            tmpIndex += textLength + 1;
+
+            // 图框坐标区域
+
+            long dragFrameX = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("dragFrameX " + dragFrameX);
+            long dragFrameY = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("dragFrameY " + dragFrameY);
+
+
+            //结构大小字段备份
+            tmpIndex += 4;           //Structure Size backup
+            tmpIndex += 4;           //Structure Size backup
+            tmpIndex += 4;           //Structure Size backup
+            tmpIndex += 4;           //Structure Size backup
+
+
+
+            //图框尺寸
+            UInt32 dragFrameWidth = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("dragFrameWidth " + dragFrameWidth);
+            UInt32 dragFrameHeight = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("dragFrameHeight " + dragFrameHeight);
+            newPage.PageSize.Width=(float)dragFrameWidth;
+            newPage.PageSize.Height = (float)dragFrameHeight;
+
+            //图框中心的坐标
+            UInt32 dragFrameCenterX = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("dragFrameCenterX " + dragFrameCenterX);
+            tmpIndex += 2;
+
+            //格线
+            UInt32 GridColX = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("格线X " + GridColX);
+            UInt32 GridColY = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            Console.WriteLine("格线Y " + GridColY);
+            tmpIndex += 2;
+
+
+            // 主标题颜色
+            UInt32 titleMainColor = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("titleMainColor " + titleMainColor);
+
+            uint REDToAllegro = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("RedTo " + REDToAllegro);
+            tmpIndex += 48;
+            UInt32 dragFrameCenterY = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("dragFrameCenterY " + dragFrameCenterY);
+            tmpIndex += 4;
+            // 标题颜色
+            UInt32 titleColor = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("titleColor " + titleColor);
+            uint Green_Allegro = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("GreenTo " + Green_Allegro);
+            tmpIndex += 4;
+            UInt32 linkColor = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("linkColor " + linkColor);
+            UInt32 linkAreaColor = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("linkAreaColor " + linkAreaColor);
+            UInt32 hideLinkLogoColor = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("hideLinkLogoColor " + hideLinkLogoColor);
+            UInt32 otherText = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("otherTextColor " + otherText);
+            UInt32 BlueTo = ReadLength(bytes, tmpIndex, 4); tmpIndex += 4;
+            Console.WriteLine("BlueTo " + BlueTo);
+
+            // 绘图区域颜色
+            UInt32 partBackColor = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("partBackColor " + partBackColor);
+            uint FlagColor = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("FlagColor " + FlagColor);
+            UInt32 BorderColor = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("BorderColor " + BorderColor);
+            UInt32 TextColor = ReadLength(bytes, tmpIndex, 4);
+            tmpIndex += 4;
+            Console.WriteLine("TextColor " + TextColor);
+
+            textLength = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int PropertyID = 0; PropertyID < textLength; PropertyID++)
+            {
+                tmpIndex = ParsingPropertyRecord(bytes, tmpIndex, project);
+            }
+
+            UInt32 partTypeCount = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int PartTypeID = 0; PartTypeID < partTypeCount; PartTypeID++)
+            {
+                tmpIndex = ParsingPartTypeRecord(bytes, tmpIndex);
+            }
+
+            UInt32 typeValueCount = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int TypeValueID = 0; TypeValueID < typeValueCount; TypeValueID++)
+            {
+                tmpIndex = ParsingPropertyTypeValueRecord(bytes, tmpIndex);
+            }
+
+            UInt32 propertyTypeCount = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int PropertyTypeID = 0; PropertyTypeID < propertyTypeCount; PropertyTypeID++)
+            {
+                textLength = ReadLength(bytes, tmpIndex, 2);
+                tmpIndex += 2;
+                string propertyType = System.Text.Encoding.Default.GetString(bytes, (int)tmpIndex, (int)textLength);
+                Console.WriteLine("PropertyType:" + propertyType);
+                tmpIndex += textLength;
+                tmpIndex++;
+                tmpIndex += 4;
+            }
+
+            UInt32 keyValueCount = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int KeyValueID = 0; KeyValueID < keyValueCount; KeyValueID++)
+            {
+                tmpIndex = ParsingPropertyKeyValueRecord(bytes, tmpIndex, project);
+            }
+
+            UInt32 stringCount = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int StringID = 0; StringID < stringCount; StringID++)
+            {
+                tmpIndex = ParsingPropertyStringRecord(bytes, tmpIndex, project);
+            }
+
+            UInt32 pinCount = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int PinID = 0; PinID < pinCount; PinID++)
+            {
+                tmpIndex = ParsingSegmentPin(bytes, tmpIndex, project);
+            }
+
+            UInt32 textCount = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int TextID = 0; TextID < textCount; TextID++)
+            {
+                tmpIndex = ParsingSegmentText(bytes, tmpIndex, project);
+                tmpIndex += 5;
+            }
+
+            UInt32 symCount = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int SymID = 0; SymID < symCount; SymID++)
+            {
+                tmpIndex = ParsingSegmentSym(bytes, tmpIndex, project);
+                tmpIndex += 5;
+            }
+
+            UInt32 netLabelCount = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int NetLabelID = 0; NetLabelID < netLabelCount; NetLabelID++)
+            {
+                tmpIndex = ParsingSegmentNetLabel(bytes, tmpIndex, project);
+            }
+
+            UInt32 lineCount = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int LineID = 0; LineID < lineCount; LineID++)
+            {
+                tmpIndex = ParsingSegmentLine(bytes, tmpIndex, project);
+            }
+
+            UInt32 portCount = ReadLength(bytes, tmpIndex, 2);
+            tmpIndex += 2;
+            for (int PortID = 0; PortID < portCount; PortID++)
+            {
+                tmpIndex = ParsingSegmentPort(bytes, tmpIndex, project);
+            }
+
+
+            return project;
+
+        }
+
+        public static string GetFillStyleString(uint style)
+        {
+            string str = "FNONE";
+            switch (style)
+            {
+                case 0:
+                    str = "FNONE";
+                    break;
+                case 1:
+                    str = "FCLR";
+                    break;
+                case 2:
+                    str = "FSHADOW";
+                    break;
+                default:
+                    break;
+            }
+
+            return str;
+        }
+        public static string GetHatchStyleString(uint style)
+        {
+            string str = "NO_HATCH";
+            switch (style)
+            {
+                case 0:
+                    str = "NO_HATCH";
+                    break;
+                case 1:
+                    str = "MH_MHATCH4_0_15";
+                    break;
+                case 2:
+                    str = "MP_MESH4_S15";
+                    break;
+                case 3:
+                    str = "MP_MOUNT_S15";
+                    break;
+                case 4:
+                    str = "MP_MESH4_2_S15";
+                    break;
+                case 5:
+                    str = "MP_SMSTAR_S15";
+                    break;
+                default:
+                    break;
+            }
+
+            return str;
+        }
+        public static string GetLineStyleString(uint style)
+        {
+            string str = "S_SOLID";
+            switch (style)
+            {
+                case 0:
+                    str = "S_SOLID";
+                    break;
+                case 1:
+                    str = "S_DASH";
+                    break;
+                case 2:
+                    str = "S_DASHDOT";
+                    break;
+                case 3:
+                    str = "S_DOT";
+                    break;
+                case 4:
+                    str = "S_SMALLDASH";
+                    break;
+                case 5:
+                    str = "S_CUSTOM";
+                    break;
+
+                default:
+                    str = "S_SOLID";
+                    break;
+            }
+
+            return str;
+        }
+        public static string GetLineWidthString(uint width)
+        {
+            string str = "SW_0";
+            switch (width)
+            {
+                case 0:
+                    str = "SW_0";
+                    break;
+                case 1:
+                    str = "SW_SMALL";
+                    break;
+                case 2:
+                    str = "SW_MEDIUM";
+                    break;
+                case 3:
+                    str = "SW_LARGE";
+                    break;
+                default:
+                    break;
+            }
+
+            return str;
+        }
+
+    }
+
+
+}

@@ -1,0 +1,333 @@
+using SkiaSharp;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+using OpenMcdf;
+using System.Security;
+using DranoTro.Model;
+using DranoTro;
+
+namespace DranoTro
+{
+	public static partial class DsnGlobal
+	{ 
+		/// <summary>
+		/// Reads the Document, FileHeader, Storage and SchDoc parts into a single project, then
+		/// converts the coordinates. The streams are parsed in order, and each parser receives the
+		/// project built so far.
+		/// </summary>
+		public static SchProject StreamProperties(string FilePath)
+		{
+			SchProject schProject = new SchProject ();
+			List<string> storageNames = new List<string>(); 
+
+			CompoundFile file = new CompoundFile(FilePath); 
+            Action<CFItem> visitor = (item) => storageNames.Add(item.Name);
+			schProject.ProjectName = Path.GetFileName(FilePath);
+
+			CFStream textToRead = file.RootStorage.GetStream("Document");
+			if (textToRead != null) {
+				byte[] content = textToRead.GetData();
+				schProject = GetDocument(schProject, content);
+				System.Console.WriteLine (content);
+			}
+
+			CFStream fileHeader = file.RootStorage.GetStream("FileHeader");
+			if (fileHeader != null) {
+				byte[] content = fileHeader.GetData();
+				schProject = GetFileHeader(schProject, content);
+				System.Console.WriteLine (schProject);
+			}
+
+			CFStorage meiStorage = file.RootStorage.GetStorage ("Storage");
+			meiStorage.VisitEntries(visitor, false);
+			foreach(string name in storageNames) {
+				// Entries whose names contain PART are skipped and not parsed as library storage.
+				if (!name.Contains ("PART")) {
+					CFStream stream;
+					meiStorage.TryGetStream(name, out stream);
+					if (stream != null) {
+						byte[] contents = stream.GetData ();
+						schProject = GetStorage(schProject, contents);
+					}
+				}
+			}
+
+			CFStorage schdoc = file.RootStorage.GetStorage ("SchDoc");
+			storageNames.Clear();
+			schdoc.VisitEntries(visitor, false);
+
+			foreach(string name in storageNames) { 
+				List<string> subNames = new List<string>();
+				CFStorage storage =	schdoc.GetStorage (name);
+				storage.VisitEntries(item => subNames.Add(item.Name), false);
+				foreach (string subname in subNames) { 
+					List<string> childNames = new List<string>();
+					CFStorage subschDocStorage;
+					schdoc.GetStorage(name).TryGetStorage (subname, out subschDocStorage);
+					if (subschDocStorage != null) {				
+						subschDocStorage.VisitEntries(item => childNames.Add(item.Name), false);
+						foreach (string childname in childNames) {
+							CFStorage nodeStorage;
+							schdoc.GetStorage(name).GetStorage(subname).TryGetStorage(childname, out nodeStorage);
+							// Only stream leaves at the third level under SchDoc are parsed.
+							// Nested storages are skipped.
+							if (nodeStorage == null) {
+								System.Console.WriteLine(childname);
+								CFStream nodeStream;
+								schdoc.GetStorage(name).GetStorage(subname).TryGetStream(childname, out nodeStream);
+								if (nodeStream != null) {
+									byte[] contents = nodeStream.GetData ();
+									schProject = GetSchDoc(schProject, contents);
+								}
+							}
+						}
+					}
+				}
+			}
+			// Pages are read in storage order, so they are sorted by PageIndex here. The
+			// subtraction comparer assumes the indices are small enough that the difference cannot
+			// overflow.
+			schProject.Pages.Sort(delegate(SchPageData x,SchPageData y ){ return x.PageIndex - y.PageIndex ;} );
+
+			return GetAfterStreamProperties(schProject);
+		}
+
+		/// <summary>
+		/// Same as the overload above, except that in SchDoc it reads only the stream named
+		/// PageName under each storage's Data sub-storage.
+		/// </summary>
+		public static SchProject StreamProperties(string FilePath,string PageName)
+		{
+			SchProject schProject = new SchProject ();
+			List<string> storageNames = new List<string>(); 
+
+			CompoundFile file = new CompoundFile(FilePath); 
+			Action<CFItem> visitor = (item) => storageNames.Add(item.Name);
+			schProject.ProjectName = Path.GetFileName(FilePath);
+
+			Console.WriteLine("1-----Document----- 1");
+			CFStream textToRead = file.RootStorage.GetStream("Document");
+
+			if (textToRead != null) {
+				byte[] content = textToRead.GetData();
+				schProject = GetDocument(schProject, content);
+				System.Console.WriteLine (content);
+			}
+			Console.WriteLine("2-----FileHeader----- 2");
+			CFStream fileHeader = file.RootStorage.GetStream("FileHeader");
+			if (fileHeader != null) {
+				byte[] content = fileHeader.GetData();
+				schProject = GetFileHeader(schProject, content);
+				System.Console.WriteLine (schProject);
+			}
+			Console.WriteLine("3-----Storage-----3");
+			CFStorage meiStorage = file.RootStorage.GetStorage ("Storage");
+			meiStorage.VisitEntries(visitor, false);
+			foreach(string name in storageNames) {
+				if (!name.Contains ("PART")) {
+					CFStream stream;
+					meiStorage.TryGetStream(name, out stream);
+					if (stream != null) {
+						byte[] contents = stream.GetData ();
+						schProject = GetStorage(schProject, contents);
+					}
+				}
+			}
+			Console.WriteLine("4-----SchDoc-----4");
+			CFStorage schdoc = file.RootStorage.GetStorage ("SchDoc");
+			storageNames.Clear();
+			schdoc.VisitEntries(visitor, false);
+			foreach(string name in storageNames) {
+				schdoc.GetStorage (name).GetStorage ("Data").TryGetStream (PageName, out	CFStream schDocStorage);
+				if (schDocStorage != null) {				
+					byte[] contents = schDocStorage.GetData ();
+					schProject = GetSchDoc(schProject, contents);
+				}			
+			}
+
+			return GetAfterStreamProperties (schProject);
+		}
+
+		/// <summary>
+		/// Must run exactly once per load. Running it again would shift and flip the coordinates a
+		/// second time.
+		/// </summary>
+		private static SchProject GetAfterStreamProperties(SchProject schProject)
+		{
+			foreach (SchPartLibData Libs in schProject.Libs) {
+				foreach (PartData model in Libs.Datas) {					
+					 // pad
+					if (model.StartPoint != null) {
+						// Library coordinates are shifted so the symbol centre becomes the origin,
+						// and Y is flipped. Example: with BoundingBox[2]=40 and [3]=20, point
+						// (10,5) becomes (-10,5).
+						model.StartPoint = new float[] { model.StartPoint [0] - Libs.BoundingBox [2] / 2, Libs.BoundingBox [3] / 2 - model.StartPoint [1] };
+					}
+					if (model.EndPoint != null) {
+						model.EndPoint = new float[] { model.EndPoint [0] - Libs.BoundingBox [2] / 2, Libs.BoundingBox [3] / 2 - model.EndPoint [1] };				
+					}
+					// poly arc
+					if (model is SchSvgGraph graph) {
+						string newGraph = string.Empty;
+						string[] graphArray = graph.Svg.Split(new char[]{'M',
+                'A',
+                'L',
+                'C',
+                'Z'},StringSplitOptions.RemoveEmptyEntries );
+						foreach(string coordinates in graphArray) {
+							string[] graphs = coordinates.Split(new char[]{' ', ','}, StringSplitOptions.RemoveEmptyEntries);
+							// Splitting on the command letters leaves each segment as bare
+							// numbers, so the command is inferred from the count: 2 means a point,
+							// 6 a cubic curve, 7 an arc. Any other count is dropped. Every point
+							// after the first is written as a move, so line segments become moves.
+							if (graphs.Length == 2) {
+								if (newGraph != string.Empty) {
+									newGraph += "M";
+								}
+								newGraph += float.Parse (graphs [0]) - Libs.BoundingBox [2] / 2 + ","
+								+ (Libs.BoundingBox [3] / 2 - float.Parse (graphs [1]));
+							} else if (graphs.Length == 6) {
+								newGraph += "C"
+								+ (float.Parse (graphs [0]) - Libs.BoundingBox [2] / 2) + ","
+								+ (Libs.BoundingBox [3] / 2 - float.Parse (graphs [1])) + ","
+								+ (float.Parse (graphs [2]) - Libs.BoundingBox [2] / 2) + ","
+								+ (Libs.BoundingBox [3] / 2 - float.Parse (graphs [3])) + ","
+								+ (float.Parse (graphs [4]) - Libs.BoundingBox [2] / 2) + ","
+								+ (Libs.BoundingBox [3] / 2 - float.Parse (graphs [5]));
+							} else if (graphs.Length == 7) {
+								newGraph += "A"
+								+ graphs [0] + ","
+								+ graphs [1] + ","
+								+ graphs [2] + ","
+								+ graphs [3] + ","
+								+ Math.Abs (int.Parse (graphs [4]) - 1) + ","
+								+ (float.Parse (graphs [5]) - Libs.BoundingBox [2] / 2) + ","
+								+ (Libs.BoundingBox [3] / 2 - float.Parse (graphs [6]));
+
+							}
+						}
+						// The close command takes no numbers, so it is lost by the split and has
+						// to be added back from the source.
+						if (graph.Svg.EndsWith("Z")) {
+							newGraph += "Z";
+						}
+						graph.Svg = newGraph;
+					}
+				}
+			}
+
+			foreach (SchPageData pageData in schProject.Pages) {
+				int pageHeight = (int)pageData.PageSize.Height;
+				foreach (PartData model in pageData.Parts) {
+					if (model.StartPoint != null) {
+						// Page Y is flipped against the page height, truncated to an integer.
+						// Example: with a height of 800, Y=100 becomes 700.
+						model.StartPoint = new float[] { model.StartPoint [0], pageHeight - model.StartPoint [1] };
+					}
+					if (model.EndPoint != null) {
+						model.EndPoint = new float[] { model.EndPoint [0], pageHeight - model.EndPoint [1] };				
+					}
+					if (model is SchPartData partData) {						
+						// Parts whose LibReference matches no library keep their flipped
+						// StartPoint and get no centring or rotation change.
+						SchPartLibData Libs = schProject.Libs.Find (item => item.PartLibId == partData.Propertys.LibReference);
+						if (Libs == null) {
+							continue;
+						}
+						// The part's anchor moves by half the symbol size so it lines up with the
+						// library's centred coordinates. Width and height swap for 90/270
+						// rotations.
+						if (model.Rotation == 0 || model.Rotation == 180) {
+							model.StartPoint = new float[] { model.StartPoint [0] + Libs.BoundingBox [2] / 2,
+								model.StartPoint [1] - Libs.BoundingBox [3] / 2 };
+						}
+						if (model.Rotation == 90 || model.Rotation == 270) {
+							model.StartPoint = new float[] { model.StartPoint [0] + Libs.BoundingBox [3] / 2,
+								model.StartPoint [1] - Libs.BoundingBox [2] / 2 };
+							// Vertical rotations are stored as the opposite direction after the Y
+							// flip: 90 becomes -90, and 270 becomes 90.
+							model.Rotation = model.Rotation - 180;
+						}					
+					}
+					if (model is SchSvgGraph graph) {
+						string newGraph = string.Empty;
+						string[] graphArray = graph.Svg.Split (new char[]{'M',
+							'A',
+							'L',
+							'C',
+							'Z'},StringSplitOptions.RemoveEmptyEntries );
+						foreach (string coordinates in graphArray) {
+							string[] graphs = coordinates.Split (new char[]{ ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+							if (graphs.Length == 2) {
+								if (newGraph != string.Empty) {
+									newGraph += "M";
+								}
+								newGraph += float.Parse (graphs [0]) + ","
+								+ (pageHeight - float.Parse (graphs [1]));
+							} else if (graphs.Length == 6) {
+								newGraph += "C"
+								+ (float.Parse (graphs [0])) + ","
+								+ (pageHeight - float.Parse (graphs [1])) + ","
+								+ (float.Parse (graphs [2])) + ","
+								+ (pageHeight - float.Parse (graphs [3])) + ","
+								+ (float.Parse (graphs [4])) + ","
+								+ (pageHeight - float.Parse (graphs [5]));
+							} else if (graphs.Length == 7) {
+								newGraph += "A"
+								+ graphs [0] + ","
+								+ graphs [1] + ","
+								+ graphs [2] + ","
+								+ graphs [3] + ","
+								+ Math.Abs (int.Parse (graphs [4]) - 1) + ","
+								+ (float.Parse (graphs [5])) + ","
+								+ (pageHeight - float.Parse (graphs [6]));
+
+							}
+						}
+						if (graph.Svg.EndsWith ("Z")) {
+							newGraph += "Z";
+						}
+						graph.Svg = newGraph;
+					}
+				}
+			}
+			return schProject;
+		}
+
+		/// <summary>
+		/// Prepares the library parts and the page parts for display, then keeps only the libraries
+		/// whose Name matches a Package used by some part on a page.
+		/// </summary>
+		public static SchProject GetPagesViewData(SchProject schProject)
+		{
+			DsnGlobal.Paint.Typeface = SKTypeface.FromFamilyName ("宋体");
+			schProject.Pages.OrderBy (s => s.Name);
+			//对模块数据进行处理
+			foreach (SchPartLibData item in schProject.Libs) {
+				//从不同类型的原件中获取原件基本信息
+				foreach (PartData item2 in item.Datas) {
+					GetPart (item2, schProject.Libs);
+				}
+			}
+
+			List<string> Lnumber= new List<string>() ;
+			foreach (SchPageData item in schProject.Pages) {
+				foreach (PartData items in item.Parts) {
+					GetPart (items, schProject.Libs);
+					if( items is SchPartData){
+						Lnumber.Add (((SchPartData)items).Propertys.Package);
+					}				
+				}
+			}
+
+			// A library that no page part references by package is removed, including when there
+			// are no pages at all.
+			schProject.Libs.RemoveAll(item => Lnumber.Contains(item.Name)== false);
+			return schProject;
+
+		}
+
+	}
+}

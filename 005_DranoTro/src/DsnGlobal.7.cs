@@ -1,0 +1,684 @@
+using DranoTro.Model;
+using Newtonsoft.Json.Linq;
+using SkiaSharp;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+namespace DranoTro
+{
+    /// <summary>
+    /// DsnGyro数据解析静态类
+    /// </summary>
+    public static partial class DsnGlobal
+    {
+      
+
+        /// <summary>
+        /// 创建网络元素的显示数据
+        /// </summary>
+        private static void CreateNetDatas(PartData itemData, List<SchPartLibData> partDatas)
+        {
+            switch (itemData.PartType)
+            {
+                case "Label":
+                    SchTextGraph LabelNode = (SchTextGraph)itemData;
+                    LabelNode.Graph.Color = "#0000FF";
+                    // The type default colour is kept unless the item's own colour parses as an
+                    // SKColor. An empty, null or malformed colour falls back to the default.
+                    if (SKColor.TryParse(LabelNode.Color, out var color15))
+                    {
+                        LabelNode.Graph.Color = LabelNode.Color;
+                    }
+                    LabelNode.Graph.XY = LabelNode.StartPoint;
+                    // Data holds only an opening text fragment with no closing tags. The consumer
+                    // is expected to complete or parse it as a fragment.
+                    LabelNode.Graph.Data = "<text><tspan>" + LabelNode.Text;
+                    break;
+                case "Pin":
+                    SchLibPinGraph libpinNode = (SchLibPinGraph)itemData;
+                    libpinNode.Graph.Color = "#0000FF";
+                    if (SKColor.TryParse(libpinNode.Color, out var color16))
+                    {
+                        libpinNode.Graph.Color = libpinNode.Color;
+                    }
+                    libpinNode.Graph.Data = "<polyline " +
+                        "points=\"" + string.Join(",", libpinNode.StartPoint) + " " + string.Join(",", libpinNode.EndPoint);
+                    break;
+                case "Line":
+                case "line":
+                    SchLineGraph lineNode = (SchLineGraph)itemData;
+                    lineNode.Graph.Color = "#FF0000";
+                    if (SKColor.TryParse(lineNode.Color, out var color))
+                    {
+                        lineNode.Graph.Color = lineNode.Color;
+                    }
+                    lineNode.Graph.Width = lineNode.LineWidth;
+                    lineNode.Graph.Data = "<polyline " +
+                        "points=\"" + string.Join(",", lineNode.StartPoint) + " " + string.Join(",", lineNode.EndPoint);
+                    break;
+                case "Box":
+                    SchBoxGraph boxNode = (SchBoxGraph)itemData;
+                    boxNode.Graph.Color = "#FF0000";
+                    if (SKColor.TryParse(boxNode.Color, out var color12))
+                    {
+                        boxNode.Graph.Color = boxNode.Color;
+                    }
+                    // XY is the midpoint of the two corners. The rect width and height are the
+                    // corner differences, so a reversed box gives negative sizes.
+                    boxNode.Graph.XY = new float[2] { (boxNode.StartPoint[0] + boxNode.EndPoint[0]) / 2, (boxNode.StartPoint[1] + boxNode.EndPoint[1]) / 2 };
+                    if (boxNode.FillStyle == "Color")
+                    {
+                        boxNode.Graph.IsFill = true; ;
+                    }
+                    boxNode.Graph.Data = "<rect " +
+                        "width=\"" + (boxNode.EndPoint[0] - boxNode.StartPoint[0]) + "\" " +
+                        "height=\"" + (boxNode.EndPoint[1] - boxNode.StartPoint[1]) + "\" " +
+                        "rx=\"" + boxNode.RadiusX + "\" " +
+                        "ry=\"" + boxNode.RadiusY;
+                    break;
+                case "Svg":
+                    SchSvgGraph svgNode = (SchSvgGraph)itemData;
+                    svgNode.Graph.Color = "#FF0000";
+                    if (SKColor.TryParse(svgNode.Color, out var color19))
+                    {
+                        svgNode.Graph.Color = svgNode.Color;
+                    }
+                    if (svgNode.FillStyle == "Color")
+                    {
+                        svgNode.Graph.IsFill = true;
+                    }
+                    svgNode.Graph.Data = "<g>" + svgNode.Svg;
+                    break;
+                case "Ellipse":
+                    SchEllipseGraph ellipseNode = (SchEllipseGraph)itemData;
+                    
+                    ellipseNode.Graph.Color = "#FF0000";
+                    if (SKColor.TryParse(ellipseNode.Color, out var color13))
+                    {
+                        ellipseNode.Graph.Color = ellipseNode.Color;
+                    }
+                    if (ellipseNode.FillStyle == "Color")
+                    {
+                        ellipseNode.Graph.IsFill = true; ;
+                    }
+                    // rx and ry take the full span between the corners, not half of it. For
+                    // example, corners at X 0 and 10 give rx 10.
+                    ellipseNode.Graph.XY = new float[2] { (ellipseNode.StartPoint[0] + ellipseNode.EndPoint[0]) / 2, (ellipseNode.StartPoint[1] + ellipseNode.EndPoint[1]) / 2 };
+                    ellipseNode.Graph.Data = "<ellipse " +
+                        "rx=\"" + (ellipseNode.EndPoint[0] - ellipseNode.StartPoint[0]) + "\" " +
+                        "ry=\"" + (ellipseNode.EndPoint[1] - ellipseNode.StartPoint[1]);
+                    break;
+                case "Pic":
+                    SchPicGraph picNode = (SchPicGraph)itemData;
+                    picNode.Graph.Color = "#444444";
+                    if (SKColor.TryParse(picNode.Color, out var color14))
+                    {
+                        picNode.Graph.Color = picNode.Color;
+                    }
+                    picNode.Graph.XY = new float[2] { picNode.StartPoint[0], picNode.StartPoint[1] };
+                    // Here EndPoint is read directly as the width and height, not as a second
+                    // corner as it is for Box.
+                    picNode.Graph.Data = "<image x=\"" + picNode.StartPoint[0] + "\" " +
+                        "y=\"" + picNode.StartPoint[1] + "\" " +
+                        "width=\"" + picNode.EndPoint[0] + "\" " +
+                        "height=\"" + picNode.EndPoint[1] + "\" " +
+                        "href=\"" + picNode.Pic;
+                    break;
+                case "Wire":
+                    SchLineGraph wireNode = (SchLineGraph)itemData;
+                    wireNode.Graph.Color = "#AEC7E9";
+                    if (SKColor.TryParse(wireNode.Color, out var color17))
+                    {
+                        wireNode.Graph.Color = wireNode.Color;
+                    }
+                    wireNode.Graph.Width = wireNode.LineWidth;
+                    wireNode.Graph.Data = "<polyline " +
+                        "points=\"" + string.Join(",", wireNode.StartPoint) + " " + string.Join(",", wireNode.EndPoint);
+                    break;
+                case "Text":
+                    SchTextGraph textNode = (SchTextGraph)itemData;
+                    textNode.Graph.Color = "#FF0000";
+                    if (SKColor.TryParse(textNode.Color, out var color11))
+                    {
+                        textNode.Graph.Color = textNode.Color;
+                    }
+                    // Free text is raised by 7 units from its anchor, while Label text uses
+                    // StartPoint directly.
+                    textNode.Graph.XY = new float[2] { itemData.StartPoint[0], itemData.StartPoint[1] - 7 };
+                    textNode.Graph.Data = "<text><tspan>" + textNode.Text;
+                    break;
+                case "Junction":
+                    SchJunctionGraph junctionNode = (SchJunctionGraph)itemData;
+                    junctionNode.Graph.Color = "#0000FF";
+                    if (SKColor.TryParse(junctionNode.Color, out var color18))
+                    {
+                        junctionNode.Graph.Color = junctionNode.Color;
+                    }
+                    junctionNode.Graph.IsFill = true;
+                    junctionNode.Graph.XY = junctionNode.StartPoint;
+                    junctionNode.Graph.Data="<ellipse rx=\"4\" ry=\"4\"/>";
+                    break;
+                case "Ground":
+                    SchPartData groundNode = (SchPartData)itemData;
+                    // Library parts are matched by PartType against the library Name, taking the
+                    // first match. With no match, nothing is drawn for this item.
+                    SchPartLibData groundLib = partDatas.Find((a) => a.Name == groundNode.PartType);
+                    if (groundLib != null)
+                    {
+                        foreach (PartData itemDatalib in groundLib.Datas)
+                        {
+                            GraphPath groundPath = new GraphPath();
+                            groundPath.Color = "#0000FF";
+                            if (SKColor.TryParse(itemDatalib.Color, out var color1))
+                            {
+                                groundPath.Color = itemDatalib.Color;
+                            }
+                            groundPath.Path = new SKPath(itemDatalib.Graph.Path);
+                            // Rotation is negated so that a positive part angle turns the opposite
+                            // way to SkiaSharp's positive rotation. It is applied before the
+                            // offset, so the shape turns about its own library origin and is then
+                            // moved to StartPoint.
+                            groundPath.Path.Transform(SKMatrix.CreateRotationDegrees((float)-groundNode.Rotation));
+                            groundPath.Path.Offset(groundNode.StartPoint[0], groundNode.StartPoint[1]);
+                            groundNode.Graph.Add(groundPath);
+                        }
+
+                        GraphPath groundText = new GraphPath();
+                        groundText.Color = "#FF0000";
+                        // The ground value text sits just below the symbol centre: half the
+                        // library box height plus 1 below StartPoint. For example, a box height of
+                        // 20 at Y 100 gives Y 111.
+                        groundText.XY = new float[2] { groundNode.StartPoint[0], groundLib.Bbox.Height / 2 + groundNode.StartPoint[1] + 1 };
+                        groundText.Data = "<text><tspan>" + groundNode.Propertys.Value;
+                        groundNode.Graph.Add(groundText);
+                    }
+                    break;
+                case "Port":
+                case "OffPage":
+                    SchPartData portNode = (SchPartData)itemData;
+                    SchPartLibData portLib = partDatas.Find((a) => a.Name == portNode.PartType);
+                    if (portLib != null)
+                    {
+                        float[] pointlabel = new float[2];
+                        foreach (PartData itemDatalib in portLib.Datas)
+                        {
+                            GraphPath portPath = new GraphPath();
+                            portPath.Color = "#0000FF";
+                            if (SKColor.TryParse(itemDatalib.Color, out var color1))
+                            {
+                                portPath.Color = itemDatalib.Color;
+                            }
+                            // A filled shape always takes the item's own colour, even when that
+                            // colour failed to parse above, overriding the default.
+                            if (itemDatalib.FillStyle == "Color")
+                            {
+                                portPath.IsFill = true;
+                                portPath.Color = itemDatalib.Color;
+                            }
+                            portPath.Path = new SKPath(itemDatalib.Graph.Path);
+                            portPath.Path.Transform(SKMatrix.CreateRotationDegrees((float)-portNode.Rotation));
+                            portPath.Path.Offset(portNode.StartPoint[0], portNode.StartPoint[1]);
+                            portNode.Graph.Add(portPath);
+
+                            // The last pin in the library wins. If the library has no pin,
+                            // pointlabel stays (0,0), and none of the label branches below match
+                            // unless StartPoint is also at the origin.
+                            if (itemDatalib.PartType == "Pin")
+                            {
+                                pointlabel = new float[2]
+                                {
+                                    portPath.Path.LastPoint.X,
+                                    portPath.Path.LastPoint.Y
+                                };
+                            }
+                        }
+
+                        // The pin end is compared against the port origin with exact float
+                        // equality after rotation. Tiny rounding from rotations that are not
+                        // multiples of 90 degrees can leave every branch unmatched, so no label is
+                        // drawn.
+                        if (pointlabel[0] == portNode.StartPoint[0] && pointlabel[1] > portNode.StartPoint[1])
+                        {
+                            GraphPath portLabel = new GraphPath();
+                            portLabel.Rot = 90;
+                            portLabel.Color = "#FF0000";
+                            if (SKColor.TryParse(portNode.Color, out var labelColor))
+                            {
+                                portLabel.Color = portNode.Color;
+                            }
+                            portLabel.XY = new float[2] { pointlabel[0] + 3, portNode.StartPoint[1] - 60 };
+                            portLabel.Data = "<text><tspan>" + portNode.Propertys.Value;
+                            portNode.Graph.Add(portLabel);
+                        }
+                        if (pointlabel[0] == portNode.StartPoint[0] && pointlabel[1] < portNode.StartPoint[1])
+                        {
+                            GraphPath portLabel = new GraphPath();
+                            portLabel.Rot = 90;
+                            portLabel.Color = "#FF0000";
+                            if (SKColor.TryParse(portNode.Color, out var labelColor))
+                            {
+                                portLabel.Color = portNode.Color;
+                            }
+                            portLabel.XY = new float[2] { pointlabel[0] + 3, portNode.StartPoint[1] + 60 };
+                            // This variant prefixes "(" to the value text, unlike the branch
+                            // above.
+                            portLabel.Data = "<text><tspan>(" + portNode.Propertys.Value;
+                            portNode.Graph.Add(portLabel);
+                        }
+                        if (pointlabel[0] > portNode.StartPoint[0] && pointlabel[1] == portNode.StartPoint[1])
+                        {
+                            GraphPath portLabel = new GraphPath();
+                            portLabel.Color = "#FF0000";
+                            if (SKColor.TryParse(portNode.Color, out var labelColor))
+                            {
+                                portLabel.Color = portNode.Color;
+                            }
+                            portLabel.XY = new float[2] { portNode.StartPoint[0] - 60, pointlabel[1] - 3 };
+                            portLabel.Data = "<text><tspan>" + portNode.Propertys.Value;
+                            portNode.Graph.Add(portLabel);
+                        }
+                        if (pointlabel[0] < portNode.StartPoint[0] && pointlabel[1] == portNode.StartPoint[1])
+                        {
+                            GraphPath portLabel = new GraphPath();
+                            portLabel.Color = "#FF0000";
+                            if (SKColor.TryParse(portNode.Color, out var labelColor))
+                            {
+                                portLabel.Color = portNode.Color;
+                            }
+                            portLabel.XY = new float[2] { portNode.StartPoint[0] + 60, pointlabel[1] - 3 };
+                            portLabel.Data = "<text><tspan>(" + portNode.Propertys.Value;
+                            portNode.Graph.Add(portLabel);
+                        }
+                        // When the pin end sits exactly on the origin, the label side comes from
+                        // Rotation alone. Any value other than 90, 180 or 270, including negatives
+                        // and 360, takes the default placement.
+                        if (pointlabel[0] == portNode.StartPoint[0] && pointlabel[1] == portNode.StartPoint[1])
+                        {
+                            GraphPath portLabel = new GraphPath();
+                            portLabel.Color = "#FF0000";
+                            if (SKColor.TryParse(portNode.Color, out var labelColor))
+                            {
+                                portLabel.Color = portNode.Color;
+                            }
+                            switch (portNode.Rotation)
+                            {
+                                case 90:
+                                    portLabel.XY = new float[2] { portNode.StartPoint[0] + 3, pointlabel[1] - 25 };
+                                    portLabel.Rot = 90;
+                                    portLabel.Data = "<text><tspan>(" + portNode.Propertys.Value;
+                                    break;
+                                case 180:
+                                    portLabel.XY = new float[2] { portNode.StartPoint[0] - 25, pointlabel[1] - 3 };
+                                    portLabel.Data = "<text><tspan>(" + portNode.Propertys.Value;
+                                    break;
+                                case 270:
+                                    portLabel.XY = new float[2] { portNode.StartPoint[0] - 3, pointlabel[1] + 25 };
+                                    portLabel.Rot = 270;
+                                    portLabel.Data = "<text><tspan>(" + portNode.Propertys.Value;
+                                    break;
+                                default:
+                                    portLabel.XY = new float[2] { portNode.StartPoint[0] + 25, pointlabel[1] - 3 };
+                                    portLabel.Data = "<text><tspan>" + portNode.Propertys.Value;
+                                    break;
+                            }
+                            portNode.Graph.Add(portLabel);
+                        }
+                    }
+                    break;
+                case "Part":
+                    SchPartData partDataNode = (SchPartData)itemData;
+                    SchPartLibData partDatalib = partDatas.Find((a) => a.Name == partDataNode.PartType);
+
+                    if (partDatalib != null)
+                    {
+                        foreach (PartData itemDatalib in partDatalib.Datas)
+                        {
+
+                            GraphPath gph = new GraphPath();
+                            gph.Color = "#0000FF";
+                            if (SKColor.TryParse(itemDatalib.Color, out var color1))
+                            {
+                                gph.Color = itemDatalib.Color;
+                            }
+                            if (itemDatalib.FillStyle == "Color")
+                            {
+                                gph.IsFill = true;
+                                gph.Color = itemDatalib.Color;
+                            }
+                            gph.Path = new SKPath(itemDatalib.Graph.Path);
+                            // Mirroring flips X before rotating, so the flip happens in library
+                            // space. Swapping the order would mirror across a turned axis and give
+                            // a different shape for 90 and 270 degrees.
+                            if (partDataNode.Mirror)
+                            {
+                                gph.Path.Transform(SKMatrix.CreateScale(-1, 1));
+                            }
+                            gph.Path.Transform(SKMatrix.CreateRotationDegrees((float)-partDataNode.Rotation));
+                            gph.Path.Offset(partDataNode.StartPoint[0], partDataNode.StartPoint[1]);
+
+                            partDataNode.Graph.Add(gph);
+
+                            // This runs after gph is added to Graph, but it changes the same
+                            // object, so the recolour still shows. The pin path must already be
+                            // transformed, because the label helpers read its final end points.
+                            if (itemDatalib.PartType == "Pin")
+                            {
+                                gph.Color = "#0000FF";
+                                if (SKColor.TryParse(itemDatalib.Color, out var color2))
+                                {
+                                    gph.Color = itemDatalib.Color;
+                                }
+                                if (partDatalib.PinNameVisable)
+                                {
+                                    partDataNode.Graph.AddRange(createLabga(gph.Path, ((SchLibPinGraph)itemDatalib).PinName));
+                                }
+                                if (partDatalib.PinNumberVisable)
+                                {
+                                    partDataNode.Graph.AddRange(createbookga(gph.Path, ((SchLibPinGraph)itemDatalib).PinNum));
+                                }
+                            }
+                        }
+
+                        GraphPath gathComponte = new GraphPath();
+                        gathComponte.Color = "#FF0000";
+                        gathComponte.XY = new float[2] { partDataNode.StartPoint[0], partDataNode.StartPoint[1] + 1 };
+                        gathComponte.Data = "<text><tspan>" + partDataNode.Propertys.Part_Reference;
+                        partDataNode.Graph.Add(gathComponte);
+
+
+                        GraphPath gath = new GraphPath();
+                        gath.Color = "#FF0000";
+                        gath.XY = new float[2] { partDataNode.StartPoint[0], partDataNode.StartPoint[1] - 5 };
+                        gath.Data = "<text><tspan>" + partDataNode.Propertys.Value;
+                        partDataNode.Graph.Add(gath);
+
+                    }
+                    break;
+            }
+        }
+
+        private static List<GraphPath> createLabga(SKPath gp,string text)
+        {
+            List<GraphPath> grapds = new List<GraphPath>();
+
+            GraphPath gath = new GraphPath();
+            gath.Color = "rgb(255,255,0)";
+            // The pin's orientation comes from its transformed bounds. A path wider than it is
+            // tall counts as horizontal, and anything else is treated as vertical and rotated 90
+            // degrees. A zero-length pin falls into the vertical case.
+            if (gp.Bounds.Height < gp.Bounds.Width)
+            {
+                // Comparing the first point with the last point tells which way the pin runs, so
+                // the name can sit beyond its outer end on the correct side. Points[0] throws if
+                // the path is empty.
+                if (gp.Points[0].X > gp.LastPoint.X)
+                {
+                    gath.XY = new float[2] { gp.LastPoint.X - 2, gp.LastPoint.Y - 3 };
+                    gath.Data = "<g title=\"" + "PinName" + "\"><text transform=\"translate(-3,0)\"><tspan>" + text;
+
+                    grapds.Add(gath);
+                }
+                else
+                {
+                    gath.XY = new float[2] { gp.LastPoint.X + 2, gp.LastPoint.Y - 3 };
+                    gath.Data = "<g title=\"" + "PinName" + "\"><text><tspan>" + text;
+
+                    grapds.Add(gath);
+                }
+            }
+            else
+            {
+                gath.Rot = 90;
+                if (gp.Points[0].Y > gp.LastPoint.Y)
+                {
+                    gath.XY = new float[2] { gp.LastPoint.X + 3, gp.LastPoint.Y - 2 };
+                    gath.Data = "<g title=\"" + "PinName" + "\"><text transform=\"translate(-3,0)\"><tspan>" + text;
+
+                    grapds.Add(gath);
+                }
+                else
+                {
+                    gath.XY = new float[2] { gp.LastPoint.X + 3, gp.LastPoint.Y + 2 };
+                    gath.Data = "<g title=\"" + "PinName" + "\"><text><tspan>" + text;
+
+                    grapds.Add(gath);
+                }
+
+            }
+            return grapds;
+        }
+      
+       
+        private static List<GraphPath> createbookga(SKPath gp,string text)
+        {
+            List<GraphPath> grapds = new List<GraphPath>();
+
+            GraphPath gath = new GraphPath();
+            gath.Color = "#FF0000";
+            // The pin number is placed on the side opposite the pin name from createLabga, so the
+            // two texts do not overlap at the same end.
+            if (gp.Bounds.Height < gp.Bounds.Width)
+            {
+                if (gp.Points[0].X > gp.LastPoint.X)
+                {
+                    gath.XY = new float[2] { gp.LastPoint.X + 2, gp.LastPoint.Y +1};
+                    gath.Data = "<g title=\"" + "Pinnum" + "\"><text>" + text;
+
+                    grapds.Add(gath);
+                }
+                else
+                {
+                    gath.XY = new float[2] { gp.LastPoint.X - 2, gp.LastPoint.Y + 1 };
+                    gath.Data = "<g title=\"" + "Pinnum" + "\"><text transform=\"translate(-3,0)\">" + text;
+
+                    grapds.Add(gath);
+                }
+            }
+            else
+            {
+                gath.Rot = 90;
+                if (gp.Points[0].Y > gp.LastPoint.Y)
+                {
+                    gath.XY = new float[2] { gp.LastPoint.X - 1, gp.LastPoint.Y + 2 };
+                    gath.Data = "<g title=\"" + "Pinnum" + "\"><text>" + text;
+
+                    grapds.Add(gath);
+                }
+                else
+                {
+                    gath.XY = new float[2] { gp.LastPoint.X - 1, gp.LastPoint.Y - 2 };
+                    gath.Data = "<g title=\"" + "Pinnum" + "\"><text transform=\"translate(-3,0)\">" + text;
+                    
+                    grapds.Add(gath);
+                }
+
+            }
+            return grapds;
+        }
+
+
+        
+
+        /// <summary>
+        /// Builds the bounding box of a library part by splitting each shape record on '~' and
+        /// naming its fields from the "mappingNet" list that the record's first field selects in
+        /// the parsed DsnGlobal.data. Fields whose "type" entry is 1 are read as floats, and an
+        /// empty numeric field becomes 0. Fields past the end of a record are skipped, so a later
+        /// lookup of a missing key returns null.
+        /// </summary>
+        private static RectangleF GetBBox(LCEDAPartParentData NodeData)
+        {
+            JObject joson = JObject.Parse(DsnGlobal.data);
+            float[] point = new float[2];
+            float maxX = 0;
+            float maxY = 0;
+            // The minimum starts at 99999, so coordinates at or above that never lower it. The
+            // maximum starts at 0, so shapes with only negative coordinates never raise it. Both
+            // cases fall through to the stored BBox below.
+            float minX = 99999;
+            float minY = 99999;
+
+            string[] str = NodeData.shape;
+            foreach (string item in str)
+            {
+                point[0] = 0;
+                point[1] = 0;
+                string[] item1 = item.Split('~');
+
+                JObject dataN = new JObject();
+                for (int i = 0; i < joson[item1[0]]["mappingNet"].Count(); i++)
+                {
+                    if (item1.Length > i)
+                    {
+                        if ((int)joson[item1[0]]["type"][i] == 1)
+                        {
+                            if (item1[i].Length == 0)
+                            {
+                                dataN[(string)((JArray)(joson[item1[0]]["mappingNet"]))[i]] = 0;
+                            }
+                            else
+                            {
+                                dataN[(string)((JArray)(joson[item1[0]]["mappingNet"]))[i]] = float.Parse(item1[i]);
+                            }
+
+                        }
+                        else
+                        {
+                            dataN[(string)((JArray)(joson[item1[0]]["mappingNet"]))[i]] = item1[i];
+                        }
+                    }
+
+                }
+                if (dataN["net"].ToString() == "Pin")
+                {
+                    string[] strpoint = dataN["pointList"].ToString().Split(' ');
+                    for (int i = 0; i < strpoint.Length / 2; i++)
+                    {
+                        point[0] = (float)Convert.ToDouble(strpoint[2 * i]);
+                        point[1] = (float)Convert.ToDouble(strpoint[2 * i + 1]);
+                        maxX = maxX > point[0] ? maxX : point[0];
+                        maxY = maxY > point[1] ? maxY : point[1];
+                        minX = minX < point[0] ? minX : point[0];
+                        minY = minY < point[1] ? minY : point[1];
+                    }
+                }
+                else if (dataN["net"].ToString() == "Text")
+                {
+                    // The split is zero-width after each '>', so every piece keeps its closing
+                    // '>'. Only pieces ending in '>' are kept. Fields 1 and 2 of each space-split
+                    // piece are taken as the point.
+                    foreach (var item65 in Regex.Split(dataN["text"].ToString(), @"(?<=>)").Where(s => s.EndsWith(">")))
+                    {
+                        // This reuses str, the array being enumerated by the outer foreach.
+                        // Because the foreach already holds the original array, the outer loop
+                        // itself goes on unchanged.
+                        str = item65.Split(' ');
+                        if (str.Length >= 3)
+                        {
+                            point[0] = (float)Convert.ToDouble(str[1]);
+                            point[1] = (float)Convert.ToDouble(str[2]);
+                            maxX = maxX > point[0] ? maxX : point[0];
+                            maxY = maxY > point[1] ? maxY : point[1];
+                            minX = minX < point[0] ? minX : point[0];
+                            minY = minY < point[1] ? minY : point[1];
+                        }
+                    }
+                }
+                else if (dataN["net"].ToString() == "Pth")
+                {
+                    foreach (var item65 in SKPath.ParseSvgPathData(dataN["text"].ToString()).Points)
+                    {
+                        point[0] = (float)item65.X;
+                        point[1] = (float)item65.Y;
+                        maxX = maxX > point[0] ? maxX : point[0];
+                        maxY = maxY > point[1] ? maxY : point[1];
+                        minX = minX < point[0] ? minX : point[0];
+                        minY = minY < point[1] ? minY : point[1];
+                    }
+                }
+                else if (dataN["net"].ToString() == "Polygon")
+                {
+                    string[] strpoint = dataN["pointList"].ToString().Split(' ');
+                    for (int i = 0; i < strpoint.Length / 2; i++)
+                    {
+                        point[0] = (float)Convert.ToDouble(strpoint[2 * i]);
+                        point[1] = (float)Convert.ToDouble(strpoint[2 * i + 1]);
+                        maxX = maxX > point[0] ? maxX : point[0];
+                        maxY = maxY > point[1] ? maxY : point[1];
+                        minX = minX < point[0] ? minX : point[0];
+                        minY = minY < point[1] ? minY : point[1];
+                    }
+                }
+                else if (dataN["net"].ToString() == "Line")
+                {
+
+                    // X and Y are swapped here: the first slot takes startY and the second startX,
+                    // and the same holds for the end point below. Which axis of the result each
+                    // value widens depends on this order.
+                    point[0] = (float)Convert.ToDouble(dataN["startY"].ToString());
+                    point[1] = (float)Convert.ToDouble(dataN["startX"].ToString());
+                    maxX = maxX > point[0] ? maxX : point[0];
+                    maxY = maxY > point[1] ? maxY : point[1];
+                    minX = minX < point[0] ? minX : point[0];
+                    minY = minY < point[1] ? minY : point[1];
+                    point[0] = (float)Convert.ToDouble(dataN["endY"].ToString());
+                    point[1] = (float)Convert.ToDouble(dataN["endX"].ToString());
+                    maxX = maxX > point[0] ? maxX : point[0];
+                    maxY = maxY > point[1] ? maxY : point[1];
+                    minX = minX < point[0] ? minX : point[0];
+                    minY = minY < point[1] ? minY : point[1];
+
+                }
+                else if (dataN["net"].ToString() == "Rectangle")
+                {
+
+                    float x = (float)Convert.ToDouble(dataN["x"].ToString());
+                    float y = (float)Convert.ToDouble(dataN["y"].ToString());
+                    float w = (float)Convert.ToDouble(dataN["width"].ToString());
+                    float h = (float)Convert.ToDouble(dataN["height"].ToString());
+                    // A rectangle widens the box by its far corner (x+w, y+h). A negative width or
+                    // height pulls that corner back toward the origin instead.
+                    float maxX1 = x + w;
+                    float maxY1 = y + h;
+                    maxX = maxX > maxX1 ? maxX : maxX1;
+                    maxY = maxY > maxY1 ? maxY : maxY1;
+                    minX = minX < x ? minX : x;
+                    minY = minY < y ? minY : y;
+                }
+                else if (dataN["net"].ToString() == "Solid")
+                {
+                    double cx = Convert.ToDouble(dataN["cx"].ToString());
+                    double cy = Convert.ToDouble(dataN["cy"].ToString());
+                    double rx = Convert.ToDouble(dataN["rx"].ToString());
+                    double ry = Convert.ToDouble(dataN["ry"].ToString());
+                    // An ellipse widens the box by its centre plus or minus the radii. For
+                    // example, cx 10 and rx 4 span X 6 to 14.
+                    float minX1 = (float)(cx - rx);
+                    float minY1 = (float)(cy - ry);
+                    float maxX1 = (float)(cx + rx);
+                    float maxY1 = (float)(cy + ry);
+                    maxX = maxX > maxX1 ? maxX : maxX1;
+                    maxY = maxY > maxY1 ? maxY : maxY1;
+                    minX = minX < minX1 ? minX : minX1;
+                    minY = minY < minY1 ? minY : minY1;
+
+                }
+            }
+            // The start values double as "nothing found" markers. 99999 means no shape set a
+            // minimum, and 0 means no shape set a maximum. A part whose real maximum is 0, or lies
+            // wholly at negative coordinates, therefore takes its stored BBox width or height
+            // instead.
+            minX = (minX == 99999) ? (float)NodeData.BBox.x : minX;
+            minY = (minY == 99999) ? (float)NodeData.BBox.y : minY;
+            maxX = (maxX == 0) ? (float)NodeData.BBox.width : maxX;
+            maxY = (maxY == 0) ? (float)NodeData.BBox.height : maxY;
+            // The third and fourth arguments are the largest X and Y, not a width and height, so
+            // Right and Bottom come out as min plus max. For example, min (10,20) and max (50,60)
+            // give Right 60 and Bottom 80. Callers that read Width and Height get 50 and 60.
+            return new RectangleF(minX, minY, maxX, maxY);
+        }
+    }
+}
