@@ -7,7 +7,6 @@ using System.IO;
 using CommonUtility;
 using velranor.Manager;
 using System.Web;
-using velranor.Controller;
 
 namespace EDA_Frame.HttpClient
 {

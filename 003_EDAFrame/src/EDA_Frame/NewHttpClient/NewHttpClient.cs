@@ -5,7 +5,6 @@ using System.IO;
 using System.Web;
 using CommonUtility;
 using CommonUtility.Extension;
-using velranor.Controller;
 using velranor.Manager;
 
 namespace EDA_Frame.NewHttpClient

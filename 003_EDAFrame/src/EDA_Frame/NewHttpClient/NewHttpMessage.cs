@@ -1,86 +1,124 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
-using System.Web;
-using System.Windows.Forms;
-using CommonUtility;
 using CommonUtility.Extension;
-using velranor.Manager;
+using CommonUtility;
 
 namespace EDA_Frame.NewHttpClient
 {
+    /// <summary>
+    /// Wraps one request's context, the action id and key id, so the reply can be handed back to a
+    /// caller-supplied handler together with them.
+    /// </summary>
     public class NewHttpMessage
     {
         private HttpClientInfo httpInfo;
-
         private string actionId;
         private string keyId;
 
-        public NewHttpMessage(HttpWebRequest req, HttpClientInfo info, string _actionId, string _keyId)
+        public NewHttpMessage(HttpWebRequest req, HttpClientInfo info, string _actionId,string _keyId)
         {
+            // With a null info the constructor returns early, so httpInfo, actionId and keyId all
+            // stay null and the handler later receives null ids.
             if (info == null)
+            {
                 return;
+            }
+            httpInfo = info;
             actionId = _actionId;
             keyId = _keyId;
-            httpInfo = info;
         }
 
+        /// <summary>
+        /// 打包数据
+        /// </summary>
         public byte[] PackData(string paramString, short encryType = 0)
         {
-            return ServiceBytesPwdHelper.Encry(paramString, encryType,httpInfo);
+            // encryType is not read; the body is always plain UTF-8 bytes of paramString.
+            byte[] data = null;
+            var resultBytes = Encoding.UTF8.GetBytes(paramString);
+            data = resultBytes;
+            return data;
         }
 
-        public void ReadMessage(HttpWebRequest req, Action<string, string, int, string> processDataCallback)
+        /// <summary>
+        /// 接收数据
+        /// </summary>
+        public void ReadMessage(HttpWebRequest req, Action<string, string, int,string> processDataCallback)
         {
-            StringBuilder logSb = new StringBuilder();
-            HttpWebResponse res = null;
+            var s_builder = new StringBuilder();
+
+            HttpWebResponse response = null;
             Stream resStream = null;
-            MemoryStream ms = null;
+            MemoryStream writeMemory = null;
             try
             {
-                logSb.AppendFormat("请求时间:{0:yyyy-MM-dd HH:mm:ss.fff}{1}", DateTime.Now, Environment.NewLine);
-                res = (HttpWebResponse)req.GetResponse();
-                resStream = res.GetResponseStream();
-                int resultCode = res.Headers.Get("ResultCode").ToInt32(0);
-                int encryType = res.Headers.Get("BodyEncryType").ToInt32(0);
+                s_builder.AppendFormat("请求时间:{0:yyyy-MM-dd HH:mm:ss.fff}{1}", DateTime.Now, Environment.NewLine);
+                // GetResponse throws WebException for non-success HTTP statuses, so the handler is
+                // only called when a response body is actually received.
+                response = (HttpWebResponse)req.GetResponse();
 
-                logSb.AppendFormat("请求结束时间:{0:yyyy-MM-dd HH:mm:ss.fff}{1}", DateTime.Now, Environment.NewLine);
-                logSb.AppendFormat("PackageResultCode={0}{1}", resultCode, Environment.NewLine);
-                logSb.AppendFormat("ResultMessage={0}{1}", HttpUtility.UrlDecode(res.Headers.Get("ResultMessage")), Environment.NewLine);
-                logSb.AppendFormat("BodyEncryptType={0}{1}", encryType, Environment.NewLine);
+                resStream = response.GetResponseStream();
 
-                ms = new MemoryStream();
-                byte[] read = new byte[255];
-                int size = resStream.Read(read, 0, read.Length);
-                while (size > 0)
+                // The result code travels in a response header, not in the body; the handler gets
+                // it as a separate argument.
+                var resultCodeString = response.Headers.Get("ResultCode");
+                var _resultCode = resultCodeString.ToInt32();//错误码
+
+
+                var bodyEncryptTypeString = response.Headers.Get("BodyEncryptType");
+
+
+                var _bodyEncryptType = bodyEncryptTypeString.ToInt32();
+                s_builder.AppendFormat("请求结束时间:{0:yyyy-MM-dd HH:mm:ss.fff}{1}", DateTime.Now, Environment.NewLine);
+                s_builder.AppendFormat("PackageResultCode={0}{1}", _resultCode, Environment.NewLine);
+                // ResultMessage is URL-encoded in the header, so it is decoded before logging.
+                s_builder.AppendFormat("ResultMessage={0}{1}", System.Web.HttpUtility.UrlDecode(response.Headers.Get("ResultMessage")), Environment.NewLine);
+                s_builder.AppendFormat("BodyEncryptType={0}{1}", _bodyEncryptType, Environment.NewLine);
+
+                writeMemory = new MemoryStream();
+                var data = new byte[255];
+                //---接收请求返回内容
+                int readCount = resStream.Read(data, 0, data.Length);
+
+                // Read returns 0 only at end of stream, so the body is copied in 255-byte chunks
+                // until then.
+                while (readCount > 0)
                 {
-                    ms.Write(read, 0, size);
-                    size = resStream.Read(read, 0, read.Length);
-                }
-                read = ms.ToArray();
+                    writeMemory.Write(data, 0, readCount);
 
-                string resString = string.Empty;
-                if (resultCode == 0 && read != null && read.Length > 0)
-                {
-                    resString = ServiceBytesPwdHelper.Decrypt(read, (short)encryType,httpInfo);
-
-                    logSb.AppendFormat("请求返回值={1}{0}{1}", resString, Environment.NewLine);
+                    readCount = resStream.Read(data, 0, data.Length);
                 }
-                processDataCallback.Invoke(actionId, resString, resultCode,keyId);
+                data = writeMemory.ToArray();
+
+                var responseString = Encoding.UTF8.GetString(data);
+                Console.WriteLine(responseString);
+                // The handler runs inside the try, so an exception it throws is rethrown here and
+                // the streams are still closed by finally.
+                processDataCallback(actionId, responseString, _resultCode,keyId);
+
+
             }
             catch (Exception ex)
             {
-
-                DebugLog.getInstance().addLog(LOG_MODULE.DEFAULT, LOG_LEVEL.ERROR, ex.Message);
                 throw ex;
             }
             finally
             {
-                if (ms != null) ms.Close();
+                //关闭流
+                if (writeMemory != null) writeMemory.Close();
                 if (resStream != null) resStream.Close();
-                if (res != null) res.Close();
+                if (response != null) response.Close();
+
             }
+
         }
+
+
+
+
     }
 }

@@ -4,13 +4,13 @@ using System.Data.Common;
 using System.Net.Sockets;
 using System.Text;
 
-namespace AlgIPC
+namespace velranor.Servers
 {
     /// <summary>
     /// Accumulates received bytes. Each message is a 4-byte length followed by that many bytes of
     /// hex text.
     /// </summary>
-    class Message
+    public class Message
     {
         /// <summary>
         /// The 1 MiB buffer caps a message body at 1048572 bytes, and the range check discards
