@@ -23,7 +23,7 @@ namespace EDA_Frame.NewHttpClient
         object oLock = new object();
         string lastUrl = "";
         HttpClientInfo info = new HttpClientInfo();
-        static readonly string NewApiServiceAddress = "http://203.0.113.10:8001/";
+        static string NewApiServiceAddress => Environment.GetEnvironmentVariable("EDA_NEW_API_ADDRESS") ?? "http://203.0.113.10:8001/";
 
         /// <summary>
         /// 初始化服务端连接信息
