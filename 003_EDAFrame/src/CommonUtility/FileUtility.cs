@@ -281,7 +281,7 @@ namespace CommonUtility
             {
                 // Yields a path relative to the root, e.g. root "c:\data\" and file
                 // "c:\data\a\b.txt" give "a\b.txt".
-                var relationPath = rootFile.FullName.Replace(directory, string.Empty);
+                var relationPath = rootFile.FullName.Replace("/", "\\").Replace(directory, string.Empty);
                 filePaths.Add(relationPath);
             }
             while (stack.Count > 0)
@@ -299,7 +299,7 @@ namespace CommonUtility
                     for (int i = 0; i < files.Length; i++)
                     {
                         FileInfo file = files[i];
-                        var relationPath = file.FullName.Replace(directory, string.Empty);
+                        var relationPath = file.FullName.Replace("/", "\\").Replace(directory, string.Empty);
                         filePaths.Add(relationPath);
                     }
                 }

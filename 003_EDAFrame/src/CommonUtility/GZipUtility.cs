@@ -329,6 +329,8 @@ namespace CommonUtility
                                     break;
                                 }
                             }
+                            // The stream is closed below, so its pending writes must end first.
+                            System.Threading.SpinWait.SpinUntil(() => asyncNumber == 0 || !canExecute);
 
                         }
                     }
@@ -361,9 +363,9 @@ namespace CommonUtility
         /// </summary>
         private static bool IsPathInsideDirectory(string path, string baseDir)
         {
-            string fullBase = Path.GetFullPath(baseDir);
+            string fullBase = Path.GetFullPath(baseDir).Replace("/", "\\");
             if (!fullBase.EndsWith("\\")) fullBase += "\\";
-            string fullPath = Path.GetFullPath(path);
+            string fullPath = Path.GetFullPath(path).Replace("/", "\\");
             return fullPath.StartsWith(fullBase, StringComparison.OrdinalIgnoreCase);
         }
 
