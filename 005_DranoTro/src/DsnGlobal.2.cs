@@ -63,7 +63,7 @@ namespace DranoTro
             part.Mirror = false;
             part.Svg = h.bw(1117975088) + strSvg;
 
-            Index = SkipRef4(content, Index, strLen);
+            Index = FindStartEndByte(content, Index, strLen);
             Index += 4;
 
             strLen = ReadLength(content, Index, 4);
@@ -90,35 +90,35 @@ namespace DranoTro
             switch (tag)
             {
                 case 0x28:
-                    Index = ReadRect(content, Index, sch);
+                    Index = FindBoxGraph(content, Index, sch);
                     break;
 
                 case 0x29:
-                    Index = ReadCircle(content, Index, sch);
+                    Index = FindLineGraph(content, Index, sch);
                     break;
 
                 case 0x2a:
-                    Index = ReadRoundRect(content, Index, sch);
+                    Index = FindSvgGraph(content, Index, sch);
                     break;
 
                 case 0x2b:
-                    Index = ReadEllipse(content, Index, sch);
+                    Index = FindEllipseGraph(content, Index, sch);
                     break;
 
                 case 0x2c:
-                    Index = ReadEllipseArc(content, Index, sch);
+                    Index = FindPolygonGraph(content, Index, sch);
                     break;
                 case 0x2d:
-                    Index = ReadPolygon(content, Index, sch);
+                    Index = FindPolygonGridGraph(content, Index, sch);
                     break;
                 case 0x2e:
-                    Index = ReadLine(content, Index, sch);
+                    Index = FindTextFrameGraph(content, Index, sch);
                     break;
                 case 0x2f:
-                    Index = ReadPolyLine(content, Index, sch);
+                    Index = FindPicGraph(content, Index, sch);
                     break;
                 case 0x30:
-                    Index = ReadBezier(content, Index, sch);
+                    Index = FindHelperGraph(content, Index, sch);
                     break;
                 case 0x57:
                     Index = ReadSvg(content, Index, sch);
@@ -128,7 +128,7 @@ namespace DranoTro
                     strLen = ReadLength(content, Index, 4);
                     Index += 4;
                     Index += strLen;
-                    Index = SkipRef4(content, Index, strLen);
+                    Index = FindStartEndByte(content, Index, strLen);
                     Index += 4;
                     Index += 8;
                     break;
@@ -150,7 +150,7 @@ namespace DranoTro
             Index += 4;
             Console.WriteLine("content:" + length.ToString());
 
-            Index = SkipRef4(content, Index, length);
+            Index = FindStartEndByte(content, Index, length);
             Index += 4;
 
             length = ReadLength(content, Index, 4);
@@ -279,7 +279,7 @@ namespace DranoTro
             Console.WriteLine("subLen:" + subLen.ToString());
             Index += 4;
 
-            Index = SkipRef4(content, Index, subLen);
+            Index = FindStartEndByte(content, Index, subLen);
             Index += 4;
 
             subLen = ReadLength(content, Index, 4);
@@ -347,7 +347,7 @@ namespace DranoTro
             int j = 0;
             for (j = 0; j < subNetLen; j++)
             {
-                Index = skipNetAlias(content, Index, sch);
+                Index = FindText(content, Index, sch);
             }
 
             uint ptCount = ReadLength(content, Index, 2);
@@ -355,7 +355,7 @@ namespace DranoTro
             int k = 0;
             for (k = 0; k < ptCount; k++)
             {
-                Index = skipDisplayProperty(content, Index, sch);
+                Index = FindParameters(content, Index, sch);
             }
 
             uint penStyle = ReadLength(content, Index, 4);
@@ -388,7 +388,7 @@ namespace DranoTro
             Console.WriteLine("subLen:" + subLen.ToString());
             Index += 4;
 
-            Index = SkipRef4(content, Index, subLen);
+            Index = FindStartEndByte(content, Index, subLen);
             Index += 4;
 
             subLen = ReadLength(content, Index, 4);
@@ -418,7 +418,7 @@ namespace DranoTro
             int j = 0;
             for (j = 0; j < subPropLen; j++)
             {
-                Index = skipDisplayProperty(content, Index, sch);
+                Index = FindParameters(content, Index, sch);
             }
 
             return Index;
@@ -438,7 +438,7 @@ namespace DranoTro
             Console.WriteLine("subLen:" + subLen.ToString());
             Index += 4;
 
-            Index = SkipRef4(content, Index, subLen);
+            Index = FindStartEndByte(content, Index, subLen);
             Index += 4;
 
             subLen = ReadLength(content, Index, 4);
@@ -489,12 +489,12 @@ namespace DranoTro
             int k;
             for (k = 0; k < cntGraph; k++)
             {
-                Index = skipDisplayProperty(content, Index, sch);
+                Index = FindParameters(content, Index, sch);
             }
 
             Index++;
 
-            Index = skipMorphismBody(content, Index, sch);
+            Index = analysisSEColumn(content, Index, sch);
 
             strLen = ReadLength(content, Index, 2);
             Index += 2;
@@ -554,7 +554,7 @@ namespace DranoTro
                 part.UserPropertys.Add(sk, sv);
             }
 
-            Index = SkipRef4(content, Index, subLen);
+            Index = FindStartEndByte(content, Index, subLen);
             Index += 4;
 
             subLen = ReadLength(content, Index, 4);
@@ -628,7 +628,7 @@ namespace DranoTro
             int k;
             for (k = 0; k < subLen; k++)
             {
-                Index = skipDisplayProperty(content, Index, sch);
+                Index = FindParameters(content, Index, sch);
             }
 
             if (subLen > 1)
@@ -776,7 +776,7 @@ namespace DranoTro
 
             Index++;
 
-            Index = SkipRef4(content, Index, strLen);
+            Index = FindStartEndByte(content, Index, strLen);
             Index += 4;
 
             uint len = ReadLength(content, Index, 4);
@@ -826,7 +826,7 @@ namespace DranoTro
             uint aliasing = ReadLength(content, Index, 4);
             Index += 4;
             Console.WriteLine("aliasing:" + aliasing.ToString());
-            Index = SkipRef4(content, Index, strLen);
+            Index = FindStartEndByte(content, Index, strLen);
             Index += 4;
 
             strLen = ReadLength(content, Index, 4);
@@ -881,7 +881,7 @@ namespace DranoTro
             uint fillcolor = ReadLength(content, Index, 4);
             Index += 4;
             Console.WriteLine("fillcolor:" + fillcolor.ToString());
-            Index = SkipRef4(content, Index, strLen);
+            Index = FindStartEndByte(content, Index, strLen);
             Index += 4;
 
             strLen = ReadLength(content, Index, 4);
@@ -944,7 +944,7 @@ namespace DranoTro
             uint aliasing = ReadLength(content, Index, 4);
             Index += 4;
             Console.WriteLine("aliasing:" + aliasing.ToString());
-            Index = SkipRef4(content, Index, strLen);
+            Index = FindStartEndByte(content, Index, strLen);
             Index += 4;
 
             strLen = ReadLength(content, Index, 4);

@@ -55,7 +55,7 @@ namespace DranoTro
             Console.WriteLine("填充样式特性ID：" + uiFillStyleAttrID);
 
             //颜色信息
-            StreamPos = ParseCOLORINFO(UsbData, StreamPos, uiDataBlockLength);
+            StreamPos = FindStartEndByte(UsbData, StreamPos, uiDataBlockLength);
             
             //参数化
             StreamPos = StreamPos + SizeOf4;
@@ -146,7 +146,7 @@ namespace DranoTro
             }
 
             //颜色信息
-            StreamPos = ParseCOLORINFO(UsbData, StreamPos, uiDataBlockLength);
+            StreamPos = FindStartEndByte(UsbData, StreamPos, uiDataBlockLength);
 
             //参数化
             StreamPos = StreamPos + SizeOf4;
@@ -225,7 +225,7 @@ namespace DranoTro
             }
 
             //颜色信息
-            StreamPos = ParseCOLORINFO(UsbData, StreamPos, uiDataBlockLength);
+            StreamPos = FindStartEndByte(UsbData, StreamPos, uiDataBlockLength);
 
             //参数整体参数化结构
             StreamPos = StreamPos + SizeOf4;
@@ -300,7 +300,7 @@ namespace DranoTro
             StreamPos = StreamPos + uiDataBlockLength;
 
             //颜色信息
-            StreamPos = ParseCOLORINFO(UsbData, StreamPos, uiDataBlockLength);
+            StreamPos = FindStartEndByte(UsbData, StreamPos, uiDataBlockLength);
 
             //参数化
             StreamPos = StreamPos + SizeOf4;
@@ -326,7 +326,7 @@ namespace DranoTro
             StreamPos = StreamPos + SizeOf4;
 
             //颜色信息
-            StreamPos = ParseCOLORINFO(UsbData, StreamPos, uiDataBlockLength);
+            StreamPos = FindStartEndByte(UsbData, StreamPos, uiDataBlockLength);
 
             //参数化
             StreamPos = StreamPos + SizeOf4;
@@ -357,13 +357,13 @@ namespace DranoTro
                 switch (ucItemType)
                 {
                     case 0x28:
-                        StreamPos = ParseSchEllipse(UsbData, StreamPos, cSchProject);
+                        StreamPos = ReadRectInfo(UsbData, StreamPos, cSchProject);
                         break;
                     case 0x29:
-                        StreamPos = ParseSArcInst(UsbData, StreamPos, cSchProject);
+                        StreamPos = ReadTextInfo(UsbData, StreamPos, cSchProject);
                         break;
                     case 0x2a:
-                        StreamPos = ParseSPieInst(UsbData, StreamPos, cSchProject);
+                        StreamPos = ReadArcInfo(UsbData, StreamPos, cSchProject);
                         break;
                     case 0x2b:
                         StreamPos = ParseSRoundRectInst(UsbData, StreamPos, cSchProject);
@@ -375,7 +375,7 @@ namespace DranoTro
                         StreamPos = ParseSPolyline(UsbData, StreamPos, cSchProject);
                         break;
                     case 0x2e:
-                        StreamPos = ParseSRectangle(UsbData, StreamPos, cSchProject);
+                        StreamPos = ReadModelInfo(UsbData, StreamPos, cSchProject);
                         break;
                     case 0x2f:
                         StreamPos = ParseSText(UsbData, StreamPos, cSchProject);
@@ -454,7 +454,7 @@ namespace DranoTro
             }
 
             //颜色信息
-            StreamPos = ParseCOLORINFO(UsbData, StreamPos, uiDataBlockLength);
+            StreamPos = FindStartEndByte(UsbData, StreamPos, uiDataBlockLength);
 
             //参数化
             StreamPos = StreamPos + SizeOf4;
@@ -497,13 +497,13 @@ namespace DranoTro
             switch (ucItemType)
             {
                 case 0x28:
-                    StreamPos = ParseSchEllipse(UsbData, StreamPos, cSchProject);
+                    StreamPos = ReadRectInfo(UsbData, StreamPos, cSchProject);
                     break;
                 case 0x29:
-                    StreamPos = ParseSArcInst(UsbData, StreamPos, cSchProject);
+                    StreamPos = ReadTextInfo(UsbData, StreamPos, cSchProject);
                     break;
                 case 0x2a:
-                    StreamPos = ParseSPieInst(UsbData, StreamPos, cSchProject);
+                    StreamPos = ReadArcInfo(UsbData, StreamPos, cSchProject);
                     break;
                 case 0x2b:
                     StreamPos = ParseSRoundRectInst(UsbData, StreamPos, cSchProject);
@@ -515,7 +515,7 @@ namespace DranoTro
                     StreamPos = ParseSPolyline(UsbData, StreamPos, cSchProject);
                     break;
                 case 0x2e:
-                    StreamPos = ParseSRectangle(UsbData, StreamPos, cSchProject);
+                    StreamPos = ReadModelInfo(UsbData, StreamPos, cSchProject);
                     break;
                 case 0x2f:
                     StreamPos = ParseSText(UsbData, StreamPos, cSchProject);
@@ -546,7 +546,7 @@ namespace DranoTro
             Console.WriteLine("外部参数数据块长度：" + uiDataBlockLength);
 
             //颜色信息
-            StreamPos = ParseCOLORINFO(UsbData, StreamPos, uiDataBlockLength);
+            StreamPos = FindStartEndByte(UsbData, StreamPos, uiDataBlockLength);
 
             //参数化
             StreamPos = StreamPos + SizeOf4;
@@ -599,7 +599,7 @@ namespace DranoTro
             StreamPos = StreamPos + SizeOf4;
 
             //颜色信息
-            StreamPos = ParseCOLORINFO(UsbData, StreamPos, uiDataBlockLength);
+            StreamPos = FindStartEndByte(UsbData, StreamPos, uiDataBlockLength);
 
             //数据块长度
             StreamPos = StreamPos + SizeOf4;
@@ -719,7 +719,7 @@ namespace DranoTro
             StreamPos = StreamPos + SizeOf4;
 
             //颜色信息
-            StreamPos = ParseCOLORINFO(UsbData, StreamPos, uiDataBlockLength);
+            StreamPos = FindStartEndByte(UsbData, StreamPos, uiDataBlockLength);
 
             //参数化
             StreamPos = StreamPos + SizeOf4;
@@ -906,7 +906,7 @@ namespace DranoTro
             StreamPos = StreamPos + SizeOf4;
 
             //颜色信息
-            StreamPos = ParseCOLORINFO(UsbData, StreamPos, uiDataBlockLength);
+            StreamPos = FindStartEndByte(UsbData, StreamPos, uiDataBlockLength);
 
             //参数化
             StreamPos = StreamPos + SizeOf4;
@@ -1016,7 +1016,7 @@ namespace DranoTro
             StreamPos = StreamPos + SizeOf4;
 
             //颜色信息
-            StreamPos = ParseCOLORINFO(UsbData, StreamPos, uiDataBlockLength);
+            StreamPos = FindStartEndByte(UsbData, StreamPos, uiDataBlockLength);
 
             //参数化
             StreamPos = StreamPos + SizeOf4;
@@ -1127,7 +1127,7 @@ namespace DranoTro
             StreamPos = StreamPos + SizeOf4;
 
             //颜色信息
-            StreamPos = ParseCOLORINFO(UsbData, StreamPos, uiDataBlockLength);
+            StreamPos = FindStartEndByte(UsbData, StreamPos, uiDataBlockLength);
 
             //参数化
             StreamPos = StreamPos + SizeOf4;

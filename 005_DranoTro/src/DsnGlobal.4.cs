@@ -48,7 +48,7 @@ namespace DranoTro
                 newPart.UserPropertys.Add(keylable, value);
 
             }
-            tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, tmpSkipLength);
+            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, tmpSkipLength);
 
             tmpIndex += 4;
             tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
@@ -119,7 +119,7 @@ namespace DranoTro
             tmpIndex += 2;
             for (int DesignatorID = 0; DesignatorID < PartUserPropertyCount; DesignatorID++)
             {
-                tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, project);
+                tmpIndex = FindParameters(tmpBytes, tmpIndex, project);
 
             }
             if (PartUserPropertyCount > 1)
@@ -136,7 +136,7 @@ namespace DranoTro
             switch (Segment37SubID)
             {
                 case 0x02:
-                    tmpIndex = ParsingSegmentSubText(tmpBytes, tmpIndex, project);
+                    tmpIndex = analysisTextColumn(tmpBytes, tmpIndex - 1, project);
                     break;
                 case 0x21:
 
@@ -195,7 +195,7 @@ namespace DranoTro
                 newPart.UserPropertys.Add(keylable, value);
 
             }
-            tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, tmpSkipLength);
+            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, tmpSkipLength);
 
             tmpIndex += 4;
             tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
@@ -257,7 +257,7 @@ namespace DranoTro
             tmpIndex += 2;
             for (int DesignatorID = 0; DesignatorID < PartUserPropertyCount; DesignatorID++)
             {
-                tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, project);
+                tmpIndex = FindParameters(tmpBytes, tmpIndex, project);
 
             }
 
@@ -268,7 +268,7 @@ namespace DranoTro
             switch (Segment37SubID)
             {
                 case 0x02:
-                    tmpIndex = ParsingSegmentSubText(tmpBytes, tmpIndex, project);
+                    tmpIndex = analysisTextColumn(tmpBytes, tmpIndex - 1, project);
                     break;
                 case 0x21:
 
@@ -332,7 +332,7 @@ namespace DranoTro
                 newPart.UserPropertys.Add(keylable, value);
 
             }
-            tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, tmpSkipLength);
+            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, tmpSkipLength);
 
             tmpIndex += 4;
             tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
@@ -390,7 +390,7 @@ namespace DranoTro
             tmpIndex += 2;
             for (int DayuID = 0; DayuID< DayuCounts; DayuID++)
             {
-                tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, project);
+                tmpIndex = FindParameters(tmpBytes, tmpIndex, project);
             }
             byte Segment37SubID = tmpBytes[tmpIndex];
 
@@ -398,7 +398,7 @@ namespace DranoTro
             switch (Segment37SubID)
             {
                 case 0x02:
-                    tmpIndex = ParsingSegmentSubText(tmpBytes, tmpIndex, project);
+                    tmpIndex = analysisTextColumn(tmpBytes, tmpIndex - 1, project);
                     break;
                 case 0x21:
 
@@ -436,7 +436,7 @@ namespace DranoTro
             tmpIndex += 4;
             Console.WriteLine("继长度" + tmpSkipLength);
             tmpIndex += 4;
-            tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, tmpSkipLength);
+            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, tmpSkipLength);
             tmpIndex += 4;
             tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
@@ -491,7 +491,7 @@ namespace DranoTro
 
             for (int RestrictionID = 0; RestrictionID < countRestriction; RestrictionID++)
             {
-                tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, project);
+                tmpIndex = FindParameters(tmpBytes, tmpIndex, project);
             }
             byte Segment4DSubID = tmpBytes[tmpIndex];
             
@@ -500,7 +500,7 @@ namespace DranoTro
             switch (Segment4DSubID)
             {
                 case 0x02:
-                    tmpIndex = ParsingSegmentSubText(tmpBytes, tmpIndex, project);
+                    tmpIndex = analysisTextColumn(tmpBytes, tmpIndex - 1, project);
                     break;
                 case 0x21:
 
@@ -548,7 +548,7 @@ namespace DranoTro
             Console.WriteLine("Line长度" + tmpSkipLength);
             tmpIndex += 4;
             // Line 线段
-            tmpIndex = ParsingSegmentDefaultProperties(tmpBytes, tmpIndex, tmpSkipLength);
+            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, tmpSkipLength);
             tmpIndex += 4;
             tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
@@ -596,7 +596,7 @@ namespace DranoTro
             tmpIndex += 4;
             Console.WriteLine("Port长度" + tmpSkipLength);
             tmpIndex += 4;
-            tmpIndex = ParsingSegmentDefaultProperties(bytes, tmpIndex, tmpSkipLength);
+            tmpIndex = FindStartEndByte(bytes, tmpIndex, tmpSkipLength);
 
             tmpIndex += 4;
             tmpSkipLength = ReadLength(bytes, tmpIndex, 4);
@@ -644,7 +644,7 @@ namespace DranoTro
 
             for (int subID = 0; subID < subCounts; subID++)
             {
-                tmpIndex = ParsingSegmentDefaultProperties(bytes, tmpIndex, project);
+                tmpIndex = FindParameters(bytes, tmpIndex, project);
             }
             myType = bytes[tmpIndex];
 
@@ -653,7 +653,7 @@ namespace DranoTro
             switch (myType)
             {
                 case 0x02:
-                    tmpIndex = ParsingSegmentSubText(bytes, tmpIndex, project);
+                    tmpIndex = analysisTextColumn(bytes, tmpIndex - 1, project);
                     break;
                 case 0x21:
 
@@ -749,7 +749,7 @@ namespace DranoTro
             tmpIndex += 4;
 
 
-            tmpIndex = ParsingSegmentDefaultProperties(bytes, tmpIndex, tmpSkipLength);
+            tmpIndex = FindStartEndByte(bytes, tmpIndex, tmpSkipLength);
             tmpIndex += 4;
 
             tmpSkipLength = ReadLength(bytes, tmpIndex, 4);
@@ -769,6 +769,8 @@ namespace DranoTro
             Console.WriteLine("页名" + pageName);
             var newPage = new DranoTro.Model.SchPageData();
             newPage.PageName = pageName;
+            // Pages are numbered in the order their streams are read.
+            newPage.PageIndex = project.Pages.Count;
             project.Pages.Add(newPage);
             tmpIndex += textLength;
             tmpIndex++;
@@ -879,21 +881,21 @@ namespace DranoTro
             tmpIndex += 2;
             for (int PropertyID = 0; PropertyID < textLength; PropertyID++)
             {
-                tmpIndex = ParsingPropertyRecord(bytes, tmpIndex, project);
+                tmpIndex = analysisTextColumn(bytes, tmpIndex, project);
             }
 
             UInt32 partTypeCount = ReadLength(bytes, tmpIndex, 2);
             tmpIndex += 2;
             for (int PartTypeID = 0; PartTypeID < partTypeCount; PartTypeID++)
             {
-                tmpIndex = ParsingPartTypeRecord(bytes, tmpIndex);
+                tmpIndex = skipPropertyWithIndex(bytes, tmpIndex);
             }
 
             UInt32 typeValueCount = ReadLength(bytes, tmpIndex, 2);
             tmpIndex += 2;
             for (int TypeValueID = 0; TypeValueID < typeValueCount; TypeValueID++)
             {
-                tmpIndex = ParsingPropertyTypeValueRecord(bytes, tmpIndex);
+                tmpIndex = skipPropertyValue(bytes, tmpIndex);
             }
 
             UInt32 propertyTypeCount = ReadLength(bytes, tmpIndex, 2);
@@ -913,14 +915,14 @@ namespace DranoTro
             tmpIndex += 2;
             for (int KeyValueID = 0; KeyValueID < keyValueCount; KeyValueID++)
             {
-                tmpIndex = ParsingPropertyKeyValueRecord(bytes, tmpIndex, project);
+                tmpIndex = ReadWire(bytes, tmpIndex, project);
             }
 
             UInt32 stringCount = ReadLength(bytes, tmpIndex, 2);
             tmpIndex += 2;
             for (int StringID = 0; StringID < stringCount; StringID++)
             {
-                tmpIndex = ParsingPropertyStringRecord(bytes, tmpIndex, project);
+                tmpIndex = ReadPart(bytes, tmpIndex, project);
             }
 
             UInt32 pinCount = ReadLength(bytes, tmpIndex, 2);

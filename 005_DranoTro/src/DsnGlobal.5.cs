@@ -202,7 +202,7 @@ namespace DranoTro
             var dataLen = ReadLength(bytes, pos, 4); pos += 4;
             Console.WriteLine(h.bw(1117974142) + dataLen.ToString());
             pos += 4;
-            pos = loadPartData(bytes, pos, dataLen);
+            pos = FindStartEndByte(bytes, pos, dataLen);
             pos += 4;
             var len = ReadLength(bytes, pos, 4); pos += 4;
             pos += len;
@@ -271,13 +271,13 @@ namespace DranoTro
                             pos = loadPartData(bytes, pos, schProject);
                             break;
                         case (byte)PropDataType.T_BOOL:
-                            pos = getBoolType(bytes, pos, schProject);
+                            pos = ParseSSchSymLibInst(bytes, pos, schProject);
                             break;
                         case (byte)PropDataType.T_STRING:
-                            pos = getStringType(bytes, pos, schProject);
+                            pos = ParseSSchSymLibInst_embedded(bytes, pos, schProject);
                             break;
                         case (byte)PropDataType.T_DISPLAY_PROP:
-                            pos = getDispPropType(bytes, pos, schProject);
+                            pos = ParseSSchSymLibPart(bytes, pos, schProject);
                             break;
                         case (byte)PropDataType.T_NETPIN:
                         case (byte)PropDataType.T_BUSPIN:
@@ -319,7 +319,7 @@ namespace DranoTro
                             pos+=4;
                             break;
                         case 0x18:
-                            pos = getObjectType(bytes, pos, schProject);
+                            pos = ParseSchSymLib(bytes, pos, schProject);
                             break;
                         case (byte)PropDataType.T_PART:
                             pos = loadPartData(bytes, pos, schProject);
@@ -376,7 +376,7 @@ namespace DranoTro
             pos += 4;
             Console.WriteLine(h.bw(1117974486) + len.ToString());
             pos += 4;
-            pos = loadPartData(bytes, pos, len);
+            pos = FindStartEndByte(bytes, pos, len);
             pos += 4;
             len = ReadLength(bytes, pos, 4);
             pos += 4;
@@ -409,7 +409,7 @@ namespace DranoTro
             pos += 2;
             for (int n = 0; n < lines; n++)
             {
-                pos = loadLibraryData(bytes, pos, schProject);
+                pos = ParseSEmbeddedItemStruct(bytes, pos, schProject);
             }
             pos += 4;
             var width = ReadLength(bytes, pos, 2);
@@ -424,19 +424,19 @@ namespace DranoTro
             for (int n = 0; n < nLines; n++)
             {
                 if (bytes[pos] == 0x00){pos+=1;continue;  }
-                pos = loadRecSet(bytes, pos, schProject);
+                pos = ParseSPartPin(bytes, pos, schProject);
             }
 
             nLines = ReadLength(bytes, pos, 2);
             pos += 2;
             for (int n = 0; n < nLines; n++)
             {
-                pos = loadLabelSet(bytes, pos, schProject);
+                pos = ParseSSchBaseItemDataInst(bytes, pos, schProject);
             }
-            pos = loadPartProperties(bytes, pos, schProject);
+            pos = ParsingSegmentLib(bytes, pos, schProject);
             return pos;
         }
-        static private uint loadPartData(byte[] bytes, uint pos, SchProject schProject, string newName)
+        static private uint loadPartData(byte[] bytes, uint pos, SchProject schProject, string newName = null)
         {
             if (bytes[pos] != 0x20)
             {
@@ -446,7 +446,7 @@ namespace DranoTro
             var nDataLen = ReadLength(bytes, pos, 4);pos+=4;
             Console.WriteLine(h.bw(1117974391) + nDataLen.ToString());
             pos+=4;
-            pos = loadPartData(bytes, pos, nDataLen);
+            pos = FindStartEndByte(bytes, pos, nDataLen);
             pos += 4;
             uint len = ReadLength(bytes, pos, 4);
             pos+=4;
@@ -547,7 +547,7 @@ namespace DranoTro
             var nDataLen = ReadLength(bytes, pos, 4); pos += 4;
             Console.WriteLine(h.bw(1117970608) + nDataLen.ToString());
             pos += 4;
-            pos = loadPartData(bytes, pos, nDataLen);
+            pos = FindStartEndByte(bytes, pos, nDataLen);
             pos += 4;
             var len = ReadLength(bytes, pos, 4);
             pos += 4;
@@ -604,7 +604,7 @@ namespace DranoTro
             if (nDataLen > bytes.Length) nDataLen = (uint)(bytes.Length - pos - 1 - 4);
             Console.WriteLine(h.bw(1117970646) + nDataLen.ToString());
             pos += 4;
-            pos = loadPartData(bytes, pos, nDataLen);
+            pos = FindStartEndByte(bytes, pos, nDataLen);
             pos += 4;
             uint len = ReadLength(bytes, pos, 4);
             pos += 4;

@@ -29,14 +29,14 @@ namespace DranoTro
 			CFStream textToRead = file.RootStorage.GetStream("Document");
 			if (textToRead != null) {
 				byte[] content = textToRead.GetData();
-				schProject = GetDocument(schProject, content);
+				schProject = loadSchData(schProject, content);
 				System.Console.WriteLine (content);
 			}
 
 			CFStream fileHeader = file.RootStorage.GetStream("FileHeader");
 			if (fileHeader != null) {
 				byte[] content = fileHeader.GetData();
-				schProject = GetFileHeader(schProject, content);
+				schProject = loadHeaderData(schProject, content);
 				System.Console.WriteLine (schProject);
 			}
 
@@ -49,7 +49,7 @@ namespace DranoTro
 					meiStorage.TryGetStream(name, out stream);
 					if (stream != null) {
 						byte[] contents = stream.GetData ();
-						schProject = GetStorage(schProject, contents);
+						schProject = loadData(schProject, contents);
 					}
 				}
 			}
@@ -79,7 +79,7 @@ namespace DranoTro
 								schdoc.GetStorage(name).GetStorage(subname).TryGetStream(childname, out nodeStream);
 								if (nodeStream != null) {
 									byte[] contents = nodeStream.GetData ();
-									schProject = GetSchDoc(schProject, contents);
+									schProject = ParsingSegmentPage(schProject, contents);
 								}
 							}
 						}
@@ -112,14 +112,14 @@ namespace DranoTro
 
 			if (textToRead != null) {
 				byte[] content = textToRead.GetData();
-				schProject = GetDocument(schProject, content);
+				schProject = loadSchData(schProject, content);
 				System.Console.WriteLine (content);
 			}
 			Console.WriteLine("2-----FileHeader----- 2");
 			CFStream fileHeader = file.RootStorage.GetStream("FileHeader");
 			if (fileHeader != null) {
 				byte[] content = fileHeader.GetData();
-				schProject = GetFileHeader(schProject, content);
+				schProject = loadHeaderData(schProject, content);
 				System.Console.WriteLine (schProject);
 			}
 			Console.WriteLine("3-----Storage-----3");
@@ -131,7 +131,7 @@ namespace DranoTro
 					meiStorage.TryGetStream(name, out stream);
 					if (stream != null) {
 						byte[] contents = stream.GetData ();
-						schProject = GetStorage(schProject, contents);
+						schProject = loadData(schProject, contents);
 					}
 				}
 			}
@@ -143,7 +143,7 @@ namespace DranoTro
 				schdoc.GetStorage (name).GetStorage ("Data").TryGetStream (PageName, out	CFStream schDocStorage);
 				if (schDocStorage != null) {				
 					byte[] contents = schDocStorage.GetData ();
-					schProject = GetSchDoc(schProject, contents);
+					schProject = ParsingSegmentPage(schProject, contents);
 				}			
 			}
 
@@ -308,14 +308,14 @@ namespace DranoTro
 			foreach (SchPartLibData item in schProject.Libs) {
 				//从不同类型的原件中获取原件基本信息
 				foreach (PartData item2 in item.Datas) {
-					GetPart (item2, schProject.Libs);
+					CreateNetDatas (item2, schProject.Libs);
 				}
 			}
 
 			List<string> Lnumber= new List<string>() ;
 			foreach (SchPageData item in schProject.Pages) {
 				foreach (PartData items in item.Parts) {
-					GetPart (items, schProject.Libs);
+					CreateNetDatas (items, schProject.Libs);
 					if( items is SchPartData){
 						Lnumber.Add (((SchPartData)items).Propertys.Package);
 					}				

@@ -30,7 +30,7 @@ namespace DranoTro
             {
                 LCEDAPartParent_tag item1 = Parts.subparts[j];
                 JObject lineInfo;
-                RectangleF boundrect = ParseGetBoundBox(item1.dataStr);
+                RectangleF boundrect = GetBBox(item1.dataStr);
                 SchPartLibData schpartlib = new SchPartLibData();
                 // Width and height come from the bound box minus its X and Y and are truncated to
                 // whole units; the box itself is always anchored at 0,0.

@@ -12,7 +12,6 @@ using DranoTro.Model;
 using RTree;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using DranoTro.Command;
 using System.Security.Cryptography;
 
 namespace DranoTro

@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
 using System.Text;
-using static DranoTro.Model.Common;
 using Newtonsoft.Json;
 using DranoTro.Model;
 using Newtonsoft.Json.Linq;
-using static DranoTro.LibExtend;
 using SkiaSharp;
 using System.Drawing.Drawing2D;
 using System.Drawing;

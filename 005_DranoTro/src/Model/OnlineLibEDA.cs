@@ -1,4 +1,3 @@
-using DranoTro.Command;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SkiaSharp;
@@ -250,5 +249,68 @@ namespace DranoTro.Model
 
         public float x;
         public float y;
+    }
+
+    /// <summary>
+    /// Head parameters: the part's name, its reference prefix and its package.
+    /// </summary>
+    public class LCEDAPackageParentHeadPara
+    {
+        public string name;
+        public string pre;
+        public string package;
+    }
+
+    /// <summary>
+    /// A component from the online library: its symbol (dataStr, or one per subpart) and its
+    /// footprint.
+    /// </summary>
+    public class LCEDASchAndPCBPackageDatas
+    {
+        public string title;
+
+        public LCEDAPartParentData dataStr;
+
+        public List<LCEDAPartParent_tag> subparts;
+
+        public LCEDAPackageDetail LCPCBPackageData;
+    }
+
+    /// <summary>
+    /// One subpart of a component.
+    /// </summary>
+    public class LCEDAPartParent_tag
+    {
+        public LCEDAPartParentData dataStr;
+    }
+
+    /// <summary>
+    /// Symbol data: head origin and parameters, the '~'-separated shape strings and the stored
+    /// bound box.
+    /// </summary>
+    public class LCEDAPartParentData
+    {
+        public LCEDAPackageParentHead head;
+
+        public string[] shape;
+
+        public LCEDAPartBBox BBox;
+    }
+
+    public class LCEDAPartBBox
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+    }
+
+    /// <summary>
+    /// What a part search answers: the part's number and its package.
+    /// </summary>
+    public class LCEDAPart
+    {
+        public string number;
+        public string package;
     }
 }

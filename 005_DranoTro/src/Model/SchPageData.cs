@@ -8,6 +8,18 @@ namespace DranoTro.Model
     public class SchPageData
     {
         public string PageName=string.Empty;
+        [JsonIgnore]
+        public string Name
+        {
+            get
+            {
+                return PageName;
+            }
+        }
+        /// <summary>
+        /// Place of the page in reading order, for sorting.
+        /// </summary>
+        public int PageIndex;
         public int PageNumber;
         public List<PartData> Parts = new List<PartData>();
         [JsonIgnore]

@@ -9,6 +9,18 @@ namespace DranoTro.Model
 	public class SchPartLibData
 	{
 		public string PackageName;
+		[JsonIgnore]
+		public string Name
+		{
+			get
+			{
+				return PackageName;
+			}
+		}
+		/// <summary>
+		/// The library's own id, which a placed part names as its Propertys.LibReference.
+		/// </summary>
+		public string PartLibId;
 		public int PartIndex;
 		public string Type = string.Empty;
 		public string PartSource = string.Empty;
