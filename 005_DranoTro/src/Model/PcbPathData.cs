@@ -13,7 +13,7 @@ namespace DranoTro.Model
         public string Layer;
 
         /// <summary>
-        /// Stroke width; 0 for a filled shape.
+        /// Stroke width of a track, arc or outline.
         /// </summary>
         public float Width;
 
