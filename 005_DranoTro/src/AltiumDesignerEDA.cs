@@ -1613,9 +1613,9 @@ namespace DranoTro
                     junction.Rotation = 0;
                     junction.Mirror = false;
                     color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
-                    // Junctions write the high byte first, the reverse of the order used by
-                    // ToColorString.
-                    junction.Color = DsnGlobal.Str_ColorPrefix + string.Format(DsnGlobal.Fmt_ColorByte, (color >> 16) % 256) + string.Format(DsnGlobal.Fmt_ColorByte, (color >> 8) % 256) + string.Format(DsnGlobal.Fmt_ColorByte, color % 256);
+                    // Mended: the bytes were written high byte first, the reverse of every other
+                    // record; now the same order as ToColorString.
+                    junction.Color = ToColorString(color);
                     proj.Pages.Last().Parts.Add(junction);
                     return proj;
                 }
