@@ -50,16 +50,16 @@ namespace DranoTro
         /// <summary>
         /// Field names of an online-library shape string per shape tag, for GetBBox: the Nth
         /// '~'-separated field is stored under mappingNet[N], as a float where type[N] is 1. Field
-        /// 0 is the tag, stored as "net". The fields sit where ShowLCSchSymbol's own table puts
-        /// them once the tag is counted.
+        /// 0 is the tag, stored as "net"; where the entry names a "net", that shape kind replaces
+        /// it. The fields sit where ShowLCSchSymbol's own table puts them.
         /// </summary>
         const string data = @"{
-'R': { 'mappingNet': ['net', 'x', 'y', 'width', 'height'], 'type': [0, 1, 1, 1, 1] },
-'E': { 'mappingNet': ['net', 'cx', 'cy', 'rx', 'ry'], 'type': [0, 1, 1, 1, 1] },
-'L': { 'mappingNet': ['net', 'startX', 'startY', 'endX', 'endY'], 'type': [0, 1, 1, 1, 1] },
-'PG': { 'mappingNet': ['net', 'pointList'], 'type': [0, 0] },
-'PL': { 'mappingNet': ['net', 'pointList'], 'type': [0, 0] },
-'PT': { 'mappingNet': ['net', 'text'], 'type': [0, 0] },
+'R': { 'net': 'Rectangle', 'mappingNet': ['net', 'x', 'y', 'width', 'height'], 'type': [0, 1, 1, 1, 1] },
+'E': { 'net': 'Solid', 'mappingNet': ['net', 'cx', 'cy', 'rx', 'ry'], 'type': [0, 1, 1, 1, 1] },
+'L': { 'net': 'Line', 'mappingNet': ['net', 'startX', 'startY', 'endX', 'endY'], 'type': [0, 1, 1, 1, 1] },
+'PG': { 'net': 'Polygon', 'mappingNet': ['net', 'pointList'], 'type': [0, 0] },
+'PL': { 'net': 'Pin', 'mappingNet': ['net', 'pointList'], 'type': [0, 0] },
+'PT': { 'net': 'Pth', 'mappingNet': ['net', 'text'], 'type': [0, 0] },
 'P': { 'mappingNet': ['net'], 'type': [0] },
 'T': { 'mappingNet': ['net'], 'type': [0] },
 'A': { 'mappingNet': ['net'], 'type': [0] },

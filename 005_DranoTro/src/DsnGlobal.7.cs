@@ -552,6 +552,7 @@ namespace DranoTro
                     }
 
                 }
+                dataN["net"] = joson[item1[0]]["net"] ?? dataN["net"];
                 if (dataN["net"].ToString() == "Pin")
                 {
                     string[] strpoint = dataN["pointList"].ToString().Split(' ');
@@ -615,17 +616,14 @@ namespace DranoTro
                 else if (dataN["net"].ToString() == "Line")
                 {
 
-                    // X and Y are swapped here: the first slot takes startY and the second startX,
-                    // and the same holds for the end point below. Which axis of the result each
-                    // value widens depends on this order.
-                    point[0] = (float)Convert.ToDouble(dataN["startY"].ToString());
-                    point[1] = (float)Convert.ToDouble(dataN["startX"].ToString());
+                    point[0] = (float)Convert.ToDouble(dataN["startX"].ToString());
+                    point[1] = (float)Convert.ToDouble(dataN["startY"].ToString());
                     maxX = maxX > point[0] ? maxX : point[0];
                     maxY = maxY > point[1] ? maxY : point[1];
                     minX = minX < point[0] ? minX : point[0];
                     minY = minY < point[1] ? minY : point[1];
-                    point[0] = (float)Convert.ToDouble(dataN["endY"].ToString());
-                    point[1] = (float)Convert.ToDouble(dataN["endX"].ToString());
+                    point[0] = (float)Convert.ToDouble(dataN["endX"].ToString());
+                    point[1] = (float)Convert.ToDouble(dataN["endY"].ToString());
                     maxX = maxX > point[0] ? maxX : point[0];
                     maxY = maxY > point[1] ? maxY : point[1];
                     minX = minX < point[0] ? minX : point[0];

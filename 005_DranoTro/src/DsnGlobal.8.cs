@@ -21,8 +21,8 @@ namespace DranoTro
             // Field-name table per shape tag: the Nth '~'-separated field of a shape string is
             // stored under the Nth name here. Empty names are placeholders that keep later fields
             // at their position; repeated empty names overwrite each other, so those fields are
-            // discarded.
-            string lcschjsonfile = @"{'A': ['cx', 'cy', '', 'color', 'linewidth', 'linetype', 'filltype', '', '', '', 'visible', 'fillcolor'], 'E': ['cx', 'cy', 'radiusx', 'radiusy', 'linecolor', 'linewidth', 'linetype', 'fillcolor', 'filltype', '', 'visible'], 'P': ['pinnum', '', '', '', '', 'type', '', 'pos', 'line', 'circle', 'line2'], 'R': ['x', 'y', 'width', 'height', 'linecolor', 'linewidth', 'linetype', 'fillcolor', 'filltype', '', 'visible'], 'PL': ['points', '', '', '', 'color', '', 'filltype', 'fillcolor'], 'PG': ['points', '', '', '', 'linecolor', 'linewidth', 'linetype', 'fillcolor', 'filltype'], 'T': ['x', 'y', 'rotation', 'anchor', 'fontsize', 'content', 'unknow', '', 'fontfamily', '', 'visible', 'linecolor', 'bold', 'italic', 'isinput', 'isoutput', 'isgroundsymbol', 'refpindot'], 'L': ['x1', 'y1', 'x2', 'y2', 'linecolor', 'linewidth', 'linetype'], 'SG': ['filltype', 'linecolor', 'linewidth', '', '', '', '', '', '', 'visible', 'd', 'fillcolor'], 'AL': ['d', '', '', '', 'linecolor', 'linewidth', '', 'filltype', 'fillcolor'], 'I': ['x1', 'y1', 'x2', 'y2', 'rotation', 'fileid', 'visible', '', 'width', 'height', 'title', 'href', 'embedFileId']}";
+            // discarded. Field 0 is the tag, so each list starts with an empty name.
+            string lcschjsonfile = @"{'A': ['', 'cx', 'cy', 'points', 'color', 'linewidth', 'linetype', 'filltype', '', '', '', 'visible', 'fillcolor'], 'E': ['', 'cx', 'cy', 'radiusx', 'radiusy', 'linecolor', 'linewidth', 'linetype', 'fillcolor', 'filltype', '', 'visible'], 'P': ['', 'pinnum', '', '', '', '', 'type', '', 'pos', 'line', 'circle', 'line2'], 'R': ['', 'x', 'y', 'width', 'height', 'linecolor', 'linewidth', 'linetype', 'fillcolor', 'filltype', '', 'visible'], 'PL': ['', 'points', '', '', '', 'color', '', 'filltype', 'fillcolor'], 'PG': ['', 'points', '', '', '', 'linecolor', 'linewidth', 'linetype', 'fillcolor', 'filltype'], 'T': ['', 'x', 'y', 'rotation', 'anchor', 'fontsize', 'content', 'unknow', '', 'fontfamily', '', 'visible', 'linecolor', 'bold', 'italic', 'isinput', 'isoutput', 'isgroundsymbol', 'refpindot'], 'L': ['', 'x1', 'y1', 'x2', 'y2', 'linecolor', 'linewidth', 'linetype'], 'SG': ['', 'filltype', 'linecolor', 'linewidth', '', '', '', '', '', '', 'visible', 'points', 'fillcolor'], 'AL': ['', 'points', '', '', '', 'linecolor', 'linewidth', '', 'filltype', 'fillcolor'], 'PT': ['', 'points'], 'PI': ['', 'points'], 'I': ['', 'x1', 'y1', 'x2', 'y2', 'rotation', 'fileid', 'visible', '', 'width', 'height', 'title', 'href', 'embedFileId']}";
             JObject datas = JObject.Parse(lcschjsonfile);
             SchProject datalist = new SchProject();
 
@@ -201,9 +201,6 @@ namespace DranoTro
                                 svggraph.Svg = "";
 
 
-                                // Neither table entry for SG or AL has a "points" field, so this
-                                // reads an empty string or null; no points are added unless that
-                                // changes.
                                 string[] Xys = lineInfo["points"].ToString().Split(' ');
                                 // Pairs are read as x y; a trailing odd value is ignored. Each
                                 // pair is shifted to the origin with Y flipped, and pairs are
@@ -240,9 +237,6 @@ namespace DranoTro
                                 schpartlib.Datas.Add(line);
                                 break;
                             case "A":
-                            // The PT and PI tags have no table entry, so they are skipped earlier
-                            // and never reach this case. Only A arrives here, and A also has no
-                            // "points" field.
                             case "PT":
                             case "PI":
                                 SchSvgGraph svggraph2 = new SchSvgGraph();
@@ -336,7 +330,7 @@ namespace DranoTro
             pcbsym.Name = obj.LCPCBPackageData.title.Replace('.', '_');
              
             //生成字典接受json字符串，查对应属性
-            string pcbjsonfile = "{'TRACK': ['', '', '', 'net', 'layer', 'linewidth', 'PointsList', 'Not_Value'], 'PAD': ['shape', 'centerX', 'centerY', 'width', 'height', 'layerid', 'net', 'number', 'holeradius', 'points', 'rotation', 'id', 'holelength', 'holepointy'], 'arc': ['id', 'net', 'layer', 'linewidth', 'start', 'arc', 'end'], 'vhole': ['x', 'y', 'holeradius', 'radf', 'designrule', '', 'plated'], 'text': ['type', 'x', 'y', 'rotation', 'numbervisible', 'numbersize', 'strwidth', 'layer', 'net', 'Num', 'Size', 'linewidth', 'TextDefine', 'nvisiable'], 'svg': ['id', 'layerid', 'width', 'points'], 'rect': ['layerid', 'x', 'y', 'width', 'height']}";
+            string pcbjsonfile = "{'TRACK': ['type', '', '', 'net', 'layer', 'linewidth', 'PointsList', 'Not_Value'], 'PAD': ['type', 'shape', 'centerX', 'centerY', 'width', 'height', 'layerid', 'net', 'number', 'holeradius', 'points', 'rotation', 'id', 'holelength', 'holepointy'], 'ARC': ['type', 'id', 'net', 'layer', 'linewidth', 'start', 'arc', 'end'], 'VIA': ['type', 'x', 'y', 'holeradius', 'radf', 'designrule', '', 'plated'], 'text': ['type', 'x', 'y', 'rotation', 'numbervisible', 'numbersize', 'strwidth', 'layer', 'net', 'Num', 'Size', 'linewidth', 'TextDefine', 'nvisiable'], 'svg': ['type', 'id', 'layerid', 'width', 'points'], 'SOLIDREGION': ['type', 'layer', 'points'], 'rect': ['type', 'layerid', 'x', 'y', 'width', 'height']}";
             //创建jarray对象，jobject封装字符串
             JObject datas = JObject.Parse(pcbjsonfile);
 
@@ -349,10 +343,8 @@ namespace DranoTro
                 //conStrs数组
                 string[] conStrs;
                 conStrs = item.Split('~');
-                // This is a substring test on the whole table text, not a key lookup. Tags such as
-                // "ARC", "VIA" or "SOLIDREGION" do not appear in it in that case, so they would be
-                // skipped here; a tag that matches only as a fragment makes the table lookup below
-                // return null.
+                // This is a substring test on the whole table text, not a key lookup: a tag that
+                // matches only as a fragment makes the table lookup below return null.
                 if (pcbjsonfile.Contains(conStrs[0]))
                 {
                     lineInfo = new JObject();
@@ -382,8 +374,6 @@ namespace DranoTro
                     }
                     if (!Int32.TryParse(layer, out _))
                     {
-                        // The table has no "type" field, so this lookup returns null and ToString
-                        // throws unless a "type" value is present.
                         switch (lineInfo["type"].ToString())
                         {
                             case "PAD":
@@ -500,8 +490,8 @@ namespace DranoTro
                                         case "RECT":
                                             pathData = new PcbPathData();
                                             pathData.Layer = layer;
-                                            // Rectangular pad outline drawn from 0,0 to (w,h).
-                                            pathData.Data = $"M0,0 L{w} {h} Z";
+                                            // Rectangular pad outline, w by h, centred on the pad.
+                                            pathData.Data = $"M{-w / 2},{-h / 2} L{w / 2},{-h / 2} L{w / 2},{h / 2} L{-w / 2},{h / 2} Z";
                                             if (w == h)
                                             {
                                                 paddef.PadName = "Rect_" + w.ToString();

@@ -351,7 +351,7 @@ namespace DranoTro
         /// <returns>返回的数组：型号，封装</returns>
         public static LCEDAPart SearchPart(string argument)
         {
-            string url = "https://c.szlcsc.com/products/search.html";
+            string url = Environment.GetEnvironmentVariable("EDA_PART_SEARCH_ADDRESS") ?? "https://c.szlcsc.com/products/search.html";
 
             string postData = JsonConvert.SerializeObject(new { symbol = argument });
             try
@@ -387,7 +387,7 @@ namespace DranoTro
         public static LCEDASchAndPCBPackageDatas GetComponentsFromId(string uuid)
         {
             // No catch here, so network and JSON errors reach the caller.
-            string url = "https://pro.lceda.cn/api/components/" + uuid;
+            string url = (Environment.GetEnvironmentVariable("EDA_COMPONENTS_ADDRESS") ?? "https://pro.lceda.cn/api/components/") + uuid;
 
             HttpWebRequest myHttpWebRequest = (HttpWebRequest)WebRequest.Create(url);
             myHttpWebRequest.KeepAlive = false;
