@@ -47,11 +47,8 @@ namespace DranoTro
                 Index += 2;
                 Console.WriteLine("PtY: " + ptY.ToString());
 
-                if (index % 3 == 1)
-                {
-                    strSvg += "/";
-                }
-
+                // A "/" was put before every third point here; path data has no such mark and
+                // GetAfterStreamProperties could not read the number it stuck to, so it is dropped.
                 strSvg += "L" + ptY.ToString() + " " + ptX.ToString();
             }
 
@@ -528,6 +525,7 @@ namespace DranoTro
             uint strLen;
 
             uint subLen = ReadLength(content, Index, 4);
+            uint recordLength = subLen;
             Index += 4;
             Console.WriteLine("subLen:" + subLen.ToString());
 
@@ -554,7 +552,9 @@ namespace DranoTro
                 part.UserPropertys.Add(sk, sv);
             }
 
-            Index = FindStartEndByte(content, Index, subLen);
+            // The end marker is looked for within the record's length; the property-pair count
+            // was used here, so a part with no pairs was read from the wrong place.
+            Index = FindStartEndByte(content, Index, recordLength);
             Index += 4;
 
             subLen = ReadLength(content, Index, 4);
@@ -618,6 +618,8 @@ namespace DranoTro
             name = name.Replace("_THP_PWR_SOH_SCHA", string.Empty);
 
             part.Propertys.Package = name;
+            // The symbol the part is placed from, named as the library records name it (PartLibId).
+            part.Propertys.LibReference = name;
             part.Propertys.PartIndex = 0;
             part.Propertys.PartSource = partSource;
 

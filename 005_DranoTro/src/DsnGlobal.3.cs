@@ -142,7 +142,8 @@ namespace DranoTro
                 {
                     strPointList += ", ";
                 }
-                strPointList += "<point x=\"" + x.ToString() + "<point x=\"" + y.ToString();
+                // The y value was written under a second x name.
+                strPointList += "<point x=\"" + x.ToString() + "\" y=\"" + y.ToString();
             }
 
             //颜色信息
@@ -221,7 +222,8 @@ namespace DranoTro
                 {
                     strPointList += ", ";
                 }
-                strPointList += "<point x=\"" + j.ToString() + "<point x=\"" + k.ToString();
+                // The y value was written under a second x name.
+                strPointList += "<point x=\"" + j.ToString() + "\" y=\"" + k.ToString();
             }
 
             //颜色信息
@@ -656,7 +658,8 @@ namespace DranoTro
            
             var cSchDev = cSchProject.Libs.Last();
             SchLibPinGraph pin = new SchLibPinGraph();
-            pin.PartType = "Svg";
+            // "Svg" made CreateNetDatas take the pin for a path.
+            pin.PartType = "Pin";
             pin.PinName = PinName;
             pin.PinType = GetPinTypeString(eNetKind);
             if ((usNetMark & 0x0001) != 0)
@@ -745,6 +748,8 @@ namespace DranoTro
                 //添加一个新的器件类
                 cSchDev = new SchPartLibData();
                 cSchDev.PackageName = strBarCode.Replace(".", string.Empty);
+                // The symbol's name as read is its id: a placed part names it as its LibReference.
+                cSchDev.PartLibId = strBarCode;
                 cSchDev.PartIndex = 0;
                 cSchDev.Type = "Ellipse";
                 cSchProject.Libs.Add(cSchDev);
@@ -943,6 +948,7 @@ namespace DranoTro
                 //添加一个新的器件类
                 cSchDev = new SchPartLibData();
                 cSchDev.PackageName = strBarCode.Replace(".", string.Empty);
+                cSchDev.PartLibId = strBarCode;
                 cSchDev.Type = "SymLibInst";
                 cSchDev.PartIndex = 0;
                 cSchProject.Libs.Add(cSchDev);
@@ -1053,6 +1059,7 @@ namespace DranoTro
                 //添加一个新的器件类
                 SchDev = new SchPartLibData();
                 SchDev.PackageName = strBarCode.Replace(".", string.Empty);
+                SchDev.PartLibId = strBarCode;
                 SchDev.PartIndex = 0;
                 SchDev.Type = "SymLibInstEmbedded";
                 SchDev.PinNumberVisable = true;
@@ -1164,6 +1171,7 @@ namespace DranoTro
                 //添加一个新的器件类
                 cSchDev = new SchPartLibData();
                 cSchDev.PackageName = strBarCode.Replace(".", string.Empty);
+                cSchDev.PartLibId = strBarCode;
                 cSchDev.PartIndex = 0;
                 cSchDev.Type = "SymLibPart";
                 cSchDev.PinNumberVisable = true;

@@ -25,7 +25,8 @@ namespace DranoTro
             tmpIndex += 4;
             tmpIndex += 19;
             DranoTro.Model.SchPartData newPart = new DranoTro.Model.SchPartData();
-            newPart.PartType = "Pin";
+            // A port is a placed part: "Pin" made CreateNetDatas take it for a library pin.
+            newPart.PartType = "Port";
             var pageSize = project.Pages.Last().Parts;
             pageSize.Add(newPart);
             uint ReferenceLibCount = ReadLength(tmpBytes, tmpIndex, 2);

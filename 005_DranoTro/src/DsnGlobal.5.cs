@@ -393,6 +393,7 @@ namespace DranoTro
             {
                 libData = new SchPartLibData();
                 libData.PackageName = PackagePartName.Replace(h.bw(1117975884), string.Empty);
+                libData.PartLibId = PackagePartName;
                 libData.PartIndex = 0;
                 libData.Type = h.bw(1117976802);
                 schProject.Libs.Add(libData);
@@ -495,7 +496,9 @@ namespace DranoTro
             }
             else
             {
-                libData = tl.ElementAt(0);
+                // The list is empty when no library has this type, and taking its first element
+                // threw; libData now stays null, as the check below expects.
+                libData = tl.ElementAtOrDefault(0);
             }
             if (libData != null)
             {

@@ -163,9 +163,10 @@ namespace DranoTro
                     break;
                 case "Ground":
                     SchPartData groundNode = (SchPartData)itemData;
-                    // Library parts are matched by PartType against the library Name, taking the
-                    // first match. With no match, nothing is drawn for this item.
-                    SchPartLibData groundLib = partDatas.Find((a) => a.Name == groundNode.PartType);
+                    // The library is the first whose Name is the part's Package (its PartType, a
+                    // kind such as "Ground", was compared here and named no library). With no
+                    // match, nothing is drawn for this item.
+                    SchPartLibData groundLib = partDatas.Find((a) => a.Name == groundNode.Propertys.Package);
                     if (groundLib != null)
                     {
                         foreach (PartData itemDatalib in groundLib.Datas)
@@ -199,7 +200,7 @@ namespace DranoTro
                 case "Port":
                 case "OffPage":
                     SchPartData portNode = (SchPartData)itemData;
-                    SchPartLibData portLib = partDatas.Find((a) => a.Name == portNode.PartType);
+                    SchPartLibData portLib = partDatas.Find((a) => a.Name == portNode.Propertys.Package);
                     if (portLib != null)
                     {
                         float[] pointlabel = new float[2];
@@ -330,7 +331,7 @@ namespace DranoTro
                     break;
                 case "Part":
                     SchPartData partDataNode = (SchPartData)itemData;
-                    SchPartLibData partDatalib = partDatas.Find((a) => a.Name == partDataNode.PartType);
+                    SchPartLibData partDatalib = partDatas.Find((a) => a.Name == partDataNode.Propertys.Package);
 
                     if (partDatalib != null)
                     {
@@ -397,6 +398,42 @@ namespace DranoTro
 
                     }
                     break;
+            }
+        }
+
+        /// <summary>
+        /// CreateNetDatas writes each drawing as the opening of an SVG element, while GraphPath
+        /// builds its path with GetGraphFromData, which reads PathType strings. This gives the
+        /// PathType string for such an element: polyline points as Poly, rect as Rec, ellipse as
+        /// Oval (rx and ry hold the full sizes), the path after "&lt;g&gt;" as Path, image as Pic
+        /// and any text as left-aligned Text. Other data is returned unchanged.
+        /// </summary>
+        internal static string GetPathTypeData(string data)
+        {
+            if (!data.StartsWith("<"))
+            {
+                return data;
+            }
+            Dictionary<string, string> attributes = new Dictionary<string, string>();
+            foreach (Match match in Regex.Matches(data, "(\\w+)=\"([^\"]*)"))
+            {
+                attributes[match.Groups[1].Value] = match.Groups[2].Value;
+            }
+            string content = data.Substring(data.LastIndexOf('>') + 1);
+            switch (Regex.Match(data, "^<(\\w+)").Groups[1].Value)
+            {
+                case "polyline":
+                    return "Poly~M" + attributes["points"];
+                case "rect":
+                    return "Rec~" + attributes["width"] + "~" + attributes["height"] + "~" + attributes["rx"] + "~" + attributes["ry"];
+                case "ellipse":
+                    return "Oval~" + attributes["rx"] + "~" + attributes["ry"];
+                case "image":
+                    return "Pic";
+                case "g" when data.StartsWith("<g>"):
+                    return "Path~" + content;
+                default:
+                    return "Text~LEFT~" + Paint.TextSize + "~false~" + content;
             }
         }
 

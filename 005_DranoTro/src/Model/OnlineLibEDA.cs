@@ -46,8 +46,9 @@ namespace DranoTro.Model
                 _data = value;
 
                 // Rot and XY are read at the moment Data is set. If they are set later, Path keeps
-                // the old position. JSON fields declared before Data are read first.
-                Path = DsnGlobal.GetGraphFromData(_data, Rot, new SKPoint(XY[0], XY[1]));
+                // the old position. JSON fields declared before Data are read first. The SVG
+                // element openings that CreateNetDatas writes are read as their PathType strings.
+                Path = DsnGlobal.GetGraphFromData(DsnGlobal.GetPathTypeData(_data), Rot, new SKPoint(XY[0], XY[1]));
 
                 // Solid and Text shapes are filled; other shapes keep whatever IsFill already
                 // held.
