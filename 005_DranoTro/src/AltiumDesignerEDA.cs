@@ -1613,8 +1613,6 @@ namespace DranoTro
                     junction.Rotation = 0;
                     junction.Mirror = false;
                     color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
-                    // Mended: the bytes were written high byte first, the reverse of every other
-                    // record; now the same order as ToColorString.
                     junction.Color = ToColorString(color);
                     proj.Pages.Last().Parts.Add(junction);
                     return proj;

@@ -47,8 +47,6 @@ namespace DranoTro
                 Index += 2;
                 Console.WriteLine("PtY: " + ptY.ToString());
 
-                // A "/" was put before every third point here; path data has no such mark and
-                // GetAfterStreamProperties could not read the number it stuck to, so it is dropped.
                 strSvg += "L" + ptY.ToString() + " " + ptX.ToString();
             }
 
@@ -203,6 +201,11 @@ namespace DranoTro
             return Index;
         }
 
+        private static UInt32 skipDisplayProperty(byte[] content, UInt32 Index, SchProject sch)
+        {
+            return FindParameters(content, Index, null);
+        }
+
         private static UInt32 analysisSEColumn(byte[] content, UInt32 Index, SchProject sch)
         {
             var tag = content[Index];
@@ -352,7 +355,7 @@ namespace DranoTro
             int k = 0;
             for (k = 0; k < ptCount; k++)
             {
-                Index = FindParameters(content, Index, sch);
+                Index = skipDisplayProperty(content, Index, sch);
             }
 
             uint penStyle = ReadLength(content, Index, 4);
@@ -415,7 +418,7 @@ namespace DranoTro
             int j = 0;
             for (j = 0; j < subPropLen; j++)
             {
-                Index = FindParameters(content, Index, sch);
+                Index = skipDisplayProperty(content, Index, sch);
             }
 
             return Index;
@@ -486,7 +489,7 @@ namespace DranoTro
             int k;
             for (k = 0; k < cntGraph; k++)
             {
-                Index = FindParameters(content, Index, sch);
+                Index = skipDisplayProperty(content, Index, sch);
             }
 
             Index++;
@@ -552,8 +555,7 @@ namespace DranoTro
                 part.UserPropertys.Add(sk, sv);
             }
 
-            // The end marker is looked for within the record's length; the property-pair count
-            // was used here, so a part with no pairs was read from the wrong place.
+            // The end marker is looked for within the record's length.
             Index = FindStartEndByte(content, Index, recordLength);
             Index += 4;
 

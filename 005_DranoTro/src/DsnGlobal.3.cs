@@ -140,10 +140,9 @@ namespace DranoTro
                 Console.WriteLine("X：" + x);
                 if (i != 0)
                 {
-                    strPointList += ", ";
+                    strPointList += " L";
                 }
-                // The y value was written under a second x name.
-                strPointList += "<point x=\"" + x.ToString() + "\" y=\"" + y.ToString();
+                strPointList += x.ToString() + "," + y.ToString();
             }
 
             //颜色信息
@@ -169,7 +168,7 @@ namespace DranoTro
             SchSvg.HatchStyle = iFillStyleAttrID.ToString();
             SchSvg.Rotation = 0;
             SchSvg.Mirror = false;
-            SchSvg.Svg = "<svg><polyline points=\"" + strPointList + "\" style=\"fill:none;fill-rule:evenodd;stroke-width:1;stroke-linecap:round;stroke-linejoin:round\"/></svg>";
+            SchSvg.Svg = "M" + strPointList + " Z";
             item.Datas.Add(SchSvg);
 
             return StreamPos;
@@ -220,10 +219,9 @@ namespace DranoTro
                 Console.WriteLine("X：" + j);
                 if (i != 0)
                 {
-                    strPointList += ", ";
+                    strPointList += " L";
                 }
-                // The y value was written under a second x name.
-                strPointList += "<point x=\"" + j.ToString() + "\" y=\"" + k.ToString();
+                strPointList += j.ToString() + "," + k.ToString();
             }
 
             //颜色信息
@@ -247,7 +245,7 @@ namespace DranoTro
             SchSvg.LineWidth = (int)iLineStyleIndex2;
             SchSvg.Rotation = 0;
             SchSvg.Mirror = false;
-            SchSvg.Svg = "<svg><polyline points=\"" + strPointList;
+            SchSvg.Svg = "M" + strPointList;
 
             return StreamPos;
         }
@@ -658,7 +656,6 @@ namespace DranoTro
            
             var cSchDev = cSchProject.Libs.Last();
             SchLibPinGraph pin = new SchLibPinGraph();
-            // "Svg" made CreateNetDatas take the pin for a path.
             pin.PartType = "Pin";
             pin.PinName = PinName;
             pin.PinType = GetPinTypeString(eNetKind);

@@ -25,7 +25,7 @@ namespace DranoTro
             tmpIndex += 4;
             tmpIndex += 19;
             DranoTro.Model.SchPartData newPart = new DranoTro.Model.SchPartData();
-            // A port is a placed part: "Pin" made CreateNetDatas take it for a library pin.
+            // A port is a placed part.
             newPart.PartType = "Port";
             var pageSize = project.Pages.Last().Parts;
             pageSize.Add(newPart);
@@ -882,7 +882,7 @@ namespace DranoTro
             tmpIndex += 2;
             for (int PropertyID = 0; PropertyID < textLength; PropertyID++)
             {
-                tmpIndex = analysisTextColumn(bytes, tmpIndex, project);
+                tmpIndex = analysisSHLColumn(bytes, tmpIndex, project);
             }
 
             UInt32 partTypeCount = ReadLength(bytes, tmpIndex, 2);

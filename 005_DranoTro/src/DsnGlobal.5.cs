@@ -496,8 +496,7 @@ namespace DranoTro
             }
             else
             {
-                // The list is empty when no library has this type, and taking its first element
-                // threw; libData now stays null, as the check below expects.
+                // Null when no library has this type; its pins are then read and not numbered.
                 libData = tl.ElementAtOrDefault(0);
             }
             if (libData != null)
@@ -524,7 +523,7 @@ namespace DranoTro
                     {
                         cbytes.ToString();
                     }
-                    for (int i = 0; i < libData.Datas.Count; i++)
+                    for (int i = 0; libData != null && i < libData.Datas.Count; i++)
                     {
                         var tps = libData.Datas[i] as SchLibPinGraph;
                         if (tps != null)

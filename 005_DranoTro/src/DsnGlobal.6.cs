@@ -180,12 +180,10 @@ namespace DranoTro
 							string[] graphs = coordinates.Split(new char[]{' ', ','}, StringSplitOptions.RemoveEmptyEntries);
 							// Splitting on the command letters leaves each segment as bare
 							// numbers, so the command is inferred from the count: 2 means a point,
-							// 6 a cubic curve, 7 an arc. Any other count is dropped. Every point
-							// after the first is written as a move, so line segments become moves.
+							// 6 a cubic curve, 7 an arc. Any other count is dropped. The first
+							// point is a move and every later point a line-to.
 							if (graphs.Length == 2) {
-								if (newGraph != string.Empty) {
-									newGraph += "M";
-								}
+								newGraph += newGraph == string.Empty ? "M" : "L";
 								newGraph += float.Parse (graphs [0]) - Libs.BoundingBox [2] / 2 + ","
 								+ (Libs.BoundingBox [3] / 2 - float.Parse (graphs [1]));
 							} else if (graphs.Length == 6) {
@@ -261,9 +259,7 @@ namespace DranoTro
 						foreach (string coordinates in graphArray) {
 							string[] graphs = coordinates.Split (new char[]{ ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 							if (graphs.Length == 2) {
-								if (newGraph != string.Empty) {
-									newGraph += "M";
-								}
+								newGraph += newGraph == string.Empty ? "M" : "L";
 								newGraph += float.Parse (graphs [0]) + ","
 								+ (pageHeight - float.Parse (graphs [1]));
 							} else if (graphs.Length == 6) {

@@ -107,7 +107,7 @@ namespace DranoTro
             Console.WriteLine($"\t{"unknow3:"}{unknow}");
             currentIndex += 2;
             currentIndex++;
-            schpart = project.Pages.Last().Parts.Last() as SchPartData;
+            schpart = project?.Pages.Last().Parts.Last() as SchPartData;
             if (schpart == null)
                 return currentIndex;
 

@@ -54,9 +54,10 @@ namespace DranoTro.Sch.Tests
 
     /// <summary>
     /// Writes a schematic design file with OpenMcdf 3.3.0: FileHeader (string table Reference,
-    /// Value, 10k, VCC, IN), Document (symbol RES 40x20: a rectangle and pin 1; a part record
-    /// naming it), Storage (packages PORTR 20x10 with a pin and CAP in stream Pkg; stream PARTS,
-    /// which the reader skips), SchDoc/Design/Data with pages Page1 and Page2 (empty), 1200x1000.
+    /// Value, 10k, VCC, IN), Document (symbol RES 40x20: a rectangle, a polygon, a polyline and
+    /// pin 1; a part record naming it and pin 1), Storage (packages PORTR 20x10 with a pin and CAP
+    /// in stream Pkg; stream PARTS, which the reader skips), SchDoc/Design/Data with pages Page1
+    /// and Page2 (empty but for a title block), 1200x1000.
     /// </summary>
     internal static class DesignFile
     {
@@ -67,10 +68,12 @@ namespace DranoTro.Sch.Tests
                 Put(root, "FileHeader", new Bytes().Z(48).U16(1).Z(190).U32(5)
                     .S("Reference").S("Value").S("10k").S("VCC").S("IN").U16(0).Z(8).S(""));
                 Put(root, "Document", new Bytes().Z(2).U16(1).S("Cache").U16(2)
-                    .S("RES").Z(10).Head(0x21).S("RES").S("Resistors").U32(0).U16(1)
+                    .S("RES").Z(10).Head(0x21).S("RES").S("Resistors").U32(0).U16(3)
                     .B(0x28, 0).U32(256).Z(4).U32(0).U32(0).U32(40).U32(20).Z(16).M().U32(0)
+                    .B(0x2C, 0).U32(256).Z(20).U16(3).U16(0).U16(0).U16(0).U16(40).U16(20).U16(0).M().U32(0)
+                    .B(0x2D, 0).U32(256).Z(12).U16(2).U16(20).U16(0).U16(20).U16(40).M().U32(0)
                     .Z(4).U16(40).U16(20).U16(1).Pin("1", 50, 10, 40, 10).U16(0)
-                    .S("RES").Z(10).Head(0x20).S("").S("RES").U16(0)
+                    .S("RES").Z(10).Head(0x20).S("").S("RES").U16(1).S("1").B(0)
                     .Z(6));
                 Storage storage = root.CreateStorage("Storage");
                 Put(storage, "Pkg", Packages("PORTR", "CAP"));
@@ -81,9 +84,10 @@ namespace DranoTro.Sch.Tests
                     Put(data, "Page1", Page("Page1").U16(1)
                         .Head(0x14).U32(1).Z(4).U32(0).U32(100).U32(200).U32(300).U32(200).B(2)
                         .U16(1).Head(0x31, 0).U32(150).U32(195).Z(12).S("NET1").U16(0).Z(8)
-                        .U16(1).Head(0x0D, 34).U32(-1).U32(-1).S("RES").Z(12).U16(500).U16(400).Z(4)
+                        .U16(2).Head(0x0D, 34).U32(-1).U32(-1).S("RES").Z(12).U16(500).U16(400).Z(4)
                         .U16(1).Head(0x27, 0).U32(0).U16(10).U16(20).Z(6)
                         .Z(1).S("R1").U32(2).Z(10).U16(0).S("").Z(2)
+                        .Head(0x0C).Z(8).S("BLK").Z(20).U16(1).Head(0x27, 0).U32(0).U16(33).U16(44).Z(6).Z(1).S("B1").Z(16)
                         .U16(1).Head(0x17, 25).U32(4).U32(-1).S("PORTR").Z(12).U16(100).U16(400).Z(4).U16(0).Z(10)
                         .U16(1).Head(0x25, 16).U32(3).U32(-1).S("VCC").Z(12).U16(600).U16(100).Z(4).U16(0).Z(6)
                         .U16(0).U16(0)
@@ -96,11 +100,11 @@ namespace DranoTro.Sch.Tests
         }
 
         /// <summary>
-        /// A page's head and its first four lists, left empty: title blocks, part types, type
-        /// values and property types.
+        /// A page's head and its first four lists: one title block, then part types, type values
+        /// and property types, left empty.
         /// </summary>
         private static Bytes Page(string name) =>
-            new Bytes().Head(0x0A).S(name).S("A").Z(24).U32(1200).U32(1000).Z(124).Z(8);
+            new Bytes().Head(0x0A).S(name).S("A").Z(24).U32(1200).U32(1000).Z(124).U16(1).B(0x41).U32(16).Z(20).Z(6);
 
         private static Bytes Packages(string withPin, string other) =>
             new Bytes().U16(1).Head(0x06).S("Lib").S("").U16(0).U16(2)

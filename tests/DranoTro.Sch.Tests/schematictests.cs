@@ -49,15 +49,16 @@ namespace DranoTro.Sch.Tests
             Assert.Equal(new[] { "R1", "10k", "RES", "RES" }, new[] { part.Reference, part.Value, part.Package, part.LibReference });
             Assert.Equal(new[] { "Port", "Sym", "Line", "port" }, page.Parts.Skip(4).Take(4).Select(p => p.PartType));
             Assert.Equal(new[] { "IN", "VCC" }, page.Parts.Skip(4).Take(2).Select(p => ((SchPartData)p).Propertys.Value));
-            Assert.Equal("700,100M750,50", ((SchSvgGraph)page.Parts[8]).Svg);
+            Assert.Equal("M700,100L750,50", ((SchSvgGraph)page.Parts[8]).Svg);
 
             // Stream PARTS of the Storage is skipped; library shapes are moved to the symbol's centre.
             Assert.Equal(new[] { "RES", "PORTR", "CAP" }, project.Libs.Select(l => l.Name));
             SchPartLibData symbol = project.Libs[0];
             Assert.Equal(new[] { "RES", "Resistors" }, new[] { symbol.PartLibId, symbol.PartSource });
             Assert.Equal(new float[] { 0, 0, 40, 20 }, symbol.BoundingBox);
-            Assert.Equal(new[] { "SchBoxGraph:-20,10>20,-10", "SchLibPinGraph:30,0>20,0" }, symbol.Datas.Select(Where));
-            SchLibPinGraph pin = (SchLibPinGraph)symbol.Datas[1];
+            Assert.Equal(new[] { "SchBoxGraph:-20,10>20,-10", "SchSvgGraph:", "SchSvgGraph:", "SchLibPinGraph:30,0>20,0" }, symbol.Datas.Select(Where));
+            Assert.Equal(new[] { "M-20,10L20,10L-20,-10Z", "M-20,-10L20,-10" }, symbol.Datas.OfType<SchSvgGraph>().Select(g => g.Svg));
+            SchLibPinGraph pin = (SchLibPinGraph)symbol.Datas[3];
             Assert.Equal(new[] { "Pin", "1" }, new[] { pin.PartType, pin.PinName });
             Assert.Equal(new[] { "J", "C" }, project.Libs.Skip(1).Select(l => l.PartPrefix));
 
@@ -73,7 +74,7 @@ namespace DranoTro.Sch.Tests
             SchProject project = DsnGlobal.GetPagesViewData(DsnGlobal.StreamProperties(path));
 
             Assert.Equal(new[] { "RES", "PORTR" }, project.Libs.Select(l => l.Name));
-            Assert.All(project.Libs.SelectMany(l => l.Datas).OfType<SchLibPinGraph>(), p => Assert.False(p.Graph.Path.IsEmpty));
+            Assert.All(project.Libs.SelectMany(l => l.Datas).Where(d => d is SchLibPinGraph || d is SchSvgGraph), d => Assert.False(d.Graph.Path.IsEmpty));
             SchPageData page = project.Pages[0];
             Assert.False(page.Parts.Single(p => p.PartType == "Line").Graph.Path.IsEmpty);
             // The port is drawn with its package's pin, placed at the port.
