@@ -330,7 +330,7 @@ namespace DranoTro
             pcbsym.Name = obj.LCPCBPackageData.title.Replace('.', '_');
              
             //生成字典接受json字符串，查对应属性
-            string pcbjsonfile = "{'TRACK': ['type', '', '', 'net', 'layer', 'linewidth', 'PointsList', 'Not_Value'], 'PAD': ['type', 'shape', 'centerX', 'centerY', 'width', 'height', 'layerid', 'net', 'number', 'holeradius', 'points', 'rotation', 'id', 'holelength', 'holepointy'], 'ARC': ['type', 'id', 'net', 'layer', 'linewidth', 'start', 'arc', 'end'], 'VIA': ['type', 'x', 'y', 'holeradius', 'radf', 'designrule', '', 'plated'], 'text': ['type', 'x', 'y', 'rotation', 'numbervisible', 'numbersize', 'strwidth', 'layer', 'net', 'Num', 'Size', 'linewidth', 'TextDefine', 'nvisiable'], 'svg': ['type', 'id', 'layerid', 'width', 'points'], 'SOLIDREGION': ['type', 'layer', 'points'], 'rect': ['type', 'layerid', 'x', 'y', 'width', 'height']}";
+            string pcbjsonfile = "{'TRACK': ['type', '', '', 'net', 'layer', 'linewidth', 'PointsList', 'Not_Value'], 'PAD': ['type', 'shape', 'centerX', 'centerY', 'width', 'height', 'layer', 'net', 'number', 'holeradius', 'points', 'rotation', 'id', 'holelength', 'holepointy'], 'ARC': ['type', 'id', 'net', 'layer', 'linewidth', 'start', 'arc', 'end'], 'VIA': ['type', 'x', 'y', 'holeradius', 'radf', 'designrule', '', 'plated'], 'text': ['type', 'x', 'y', 'rotation', 'numbervisible', 'numbersize', 'strwidth', 'layer', 'net', 'Num', 'Size', 'linewidth', 'TextDefine', 'nvisiable'], 'svg': ['type', 'id', 'layer', 'width', 'points'], 'SOLIDREGION': ['type', 'layer', 'points'], 'rect': ['type', 'layer', 'x', 'y', 'width', 'height']}";
             //创建jarray对象，jobject封装字符串
             JObject datas = JObject.Parse(pcbjsonfile);
 
@@ -663,8 +663,7 @@ namespace DranoTro
                                 {
                                     strpoints += " z";
                                     // Silkscreen outlines on the top layer are moved to
-                                    // TopOverlay. Other svg shapes get "M0" before their points,
-                                    // so the first coordinate they are written with starts with 0.
+                                    // TopOverlay.
                                     if (lineInfo["id"].ToString() == "silkscreen" && layer.ToString() == "TopLayer")
                                     {
                                         //这部分导入丝印图层
@@ -675,7 +674,7 @@ namespace DranoTro
                                     {
                                         //一般svg导入路径
                                         svgpath.Layer = layer;
-                                        svgpath.Data = "M0" + strpoints;
+                                        svgpath.Data = "M" + strpoints;
                                     }
 
                                 }

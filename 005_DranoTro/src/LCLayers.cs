@@ -1,17 +1,17 @@
 /// <summary>
-/// Values count up from Top = 1 to Multi = 11, and PlaceBoundTop is fixed at 99.
+/// Values count up from TopLayer = 1 to MultiLayer = 11, and PlaceBoundTop is fixed at 99.
 /// </summary>
 public enum LCLayers{
-	Top=1,
-	Bottom,
+	TopLayer=1,
+	BottomLayer,
 	SilkTop,
 	SilkBot,
-	PastTop,
-	PastBot,
-	SoldTop,
-	SoldBot,
+	TopPaste,
+	BottomPaste,
+	TopSolderMask,
+	BottomSolderMask,
 	Ratline,
 	Outline,
-	Multi,
+	MultiLayer,
 	PlaceBoundTop=99
 }

@@ -1,9 +1,6 @@
 // Stand-in for the RTree package's RTree<T> and Rectangle (namespace RTree) as DranoTro calls
-// them, plus Intersects to read items back: each item is stored under its rectangle in the
-// spatial index of the RBush.Signed package.
+// them: each item is stored under its rectangle in the spatial index of the RBush.Signed package.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using RBush;
 
 namespace RTree
@@ -29,14 +26,6 @@ namespace RTree
         public void Add(Rectangle rect, T item)
         {
             index.Insert(new Entry(rect, item));
-        }
-
-        /// <summary>
-        /// The items whose rectangles meet rect.
-        /// </summary>
-        public List<T> Intersects(Rectangle rect)
-        {
-            return index.Search(rect.Envelope).Select(e => e.Item).ToList();
         }
 
         private sealed class Entry : ISpatialData

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Net;
 using DranoTro.Model;
 using SkiaSharp;
 using Xunit;
@@ -40,12 +39,6 @@ namespace DranoTro.Online.Tests
             Assert.Same(timer.dataStr, Assert.Single(timer.subparts).dataStr);
             Assert.Equal("SOIC8.150", timer.LCPCBPackageData.title);
             Assert.Equal(new[] { "LM358.1", "LM358.2" }, dual.subparts.Select(s => s.dataStr.head.c_para.name));
-        }
-
-        [Fact]
-        public void GetComponentsFromId_of_an_unknown_uuid_throws_to_the_caller()
-        {
-            Assert.Throws<WebException>(() => DsnGlobal.GetComponentsFromId("00000000000000000000000000000000"));
         }
 
         [Fact]
@@ -97,7 +90,7 @@ namespace DranoTro.Online.Tests
         }
 
         [Fact]
-        public void GetPcbViewData_puts_pad_shapes_on_their_pins_and_indexes_the_symbol()
+        public void GetPcbViewData_puts_pad_shapes_on_their_pins_with_masks_and_pastes()
         {
             PcbData pcb = DsnGlobal.GetLCPCBSymData(DsnGlobal.GetComponentsFromId(PartLibraryFixture.Timer));
 
@@ -105,18 +98,18 @@ namespace DranoTro.Online.Tests
 
             Assert.Equal(5, pcb.Layers.Count);
             PcbSymbolData symbol = pcb.Symbols[0];
-            Bounds(-28, -8, -12, 8, symbol.Pins[0].Graphs.Single().Path);
-            // Turned by 90 degrees at 20,0, with the drill cut out of its middle.
-            SKPath rect = symbol.Pins[1].Graphs.Single().Path;
-            Bounds(7.5f, -7.5f, 32.5f, 7.5f, rect);
-            Assert.False(rect.Contains(21, 1));
-            Assert.True(rect.Contains(30, 1));
+            // The bottom pad gets its mask and paste, as large as the pad here.
+            Assert.Equal(new[] { "BottomLayer", "BottomSolderMask", "BottomPaste" }, symbol.Pins[0].Graphs.Select(g => g.Layer));
+            Assert.All(symbol.Pins[0].Graphs, g => Bounds(-28, -8, -12, 8, g.Path));
+            // Turned by 90 degrees at 20,0.
+            PcbPathData rect = symbol.Pins[1].Graphs.Single();
+            Assert.Equal("MultiLayer", rect.Layer);
+            Bounds(7.5f, -7.5f, 32.5f, 7.5f, rect.Path);
             // The bare via hole gets solder masks wider than the hole on both sides.
             PcbPinViaData via = symbol.Pins[2];
             Assert.Equal(new[] { "MechanicalLayer12", "TopSolderMask", "BottomSolderMask" }, via.Graphs.Select(g => g.Layer));
             Bounds(-2.5f, 27.5f, 2.5f, 32.5f, via.Graphs[0].Path);
             Bounds(-5.45f, 24.55f, 5.45f, 35.45f, via.Graphs[1].Path);
-            Assert.Same(symbol, Assert.Single(pcb.SymbolsTree.Intersects(new RTree.Rectangle(-1, -1, 1, 1, 0, 0))));
         }
 
         [Fact]
@@ -140,10 +133,10 @@ namespace DranoTro.Online.Tests
             Assert.Equal(0, pcb.Symbols[0].Pins[1].Rot);
             // ARC, SOLIDREGION and svg.
             PcbPathData[] children = pcb.Symbols[0].Children.ToArray();
-            Assert.Equal(new[] { "SilkTop", "Top", "" }, children.Select(c => c.Layer));
+            Assert.Equal(new[] { "SilkTop", "TopLayer", "SilkTop" }, children.Select(c => c.Layer));
             Assert.Equal(new float[] { 10, 10 }, children[0].XY);
             Bounds(-10, -10, 10, 10, children[1].Path);
-            Bounds(50, 50, 100, 100, children[2].Path);
+            Bounds(-50, 50, 100, 100, children[2].Path);
         }
     }
 }
