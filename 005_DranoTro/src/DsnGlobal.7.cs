@@ -163,9 +163,8 @@ namespace DranoTro
                     break;
                 case "Ground":
                     SchPartData groundNode = (SchPartData)itemData;
-                    // The library is the first whose Name is the part's Package (its PartType, a
-                    // kind such as "Ground", was compared here and named no library). With no
-                    // match, nothing is drawn for this item.
+                    // The library is the first whose Name is the part's Package. With no match,
+                    // nothing is drawn for this item.
                     SchPartLibData groundLib = partDatas.Find((a) => a.Name == groundNode.Propertys.Package);
                     if (groundLib != null)
                     {
