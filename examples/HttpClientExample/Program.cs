@@ -22,10 +22,12 @@ namespace HttpClientExample
                 client.usrList[i] = args[0].TrimEnd('/') + new Uri(client.usrList[i]).AbsolutePath;
             }
             AutoResetEvent replied = new AutoResetEvent(false);
+            Thread echoWorker = null;
             IHandlerMgr.getInstance().RegisterHttpHandler("SetKey", (o, code, keyId) => replied.Set());
             IHandlerMgr.getInstance().RegisterHttpHandler("Echo", (o, code, keyId) =>
             {
                 Console.WriteLine("Echo reply (ResultCode {0}): {1}", code, o);
+                echoWorker = Thread.CurrentThread;
                 replied.Set();
             });
 
@@ -43,6 +45,9 @@ namespace HttpClientExample
                 Console.Error.WriteLine("no reply from " + args[0]);
                 return 1;
             }
+            // Waits for HttpClient's worker to leave the handler: Mono aborts it at shutdown, and
+            // its catch then retries the request on a new thread.
+            echoWorker.Join();
             return 0;
         }
     }

@@ -157,12 +157,18 @@ namespace AlgIPC.Tests
         }
 
         [Fact]
-        public void ServerMessagesReachStdoutAndOtherLinesReachTheServer()
+        public void ServerMessagesReachStdoutWholeAndOtherLinesReachTheServer()
         {
             using (var server = Listen())
             {
                 server.Send(Message.PackData("打开 design.brd"));
                 Assert.Equal("打开 design.brd", Reply());
+                // Sent while the first of many 4000-character lines of a reply is out.
+                input.WriteLine("{\"Command\":\"GetHzCode\",\"Data\":{\"params\":[\"utf8\"]}}");
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => lines.Count > 0, 10000));
+                server.Send(Message.PackData("mid-reply"));
+                Assert.Equal("GetHzCode", (string)JObject.Parse(Reply())["Command"]);
+                Assert.Equal("mid-reply", Reply());
 
                 input.WriteLine("{\"Command\":\"OpenFile\",\"Data\":{}}");
                 input.WriteLine("plain 文本");

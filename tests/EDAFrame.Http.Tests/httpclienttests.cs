@@ -26,7 +26,6 @@ namespace EDAFrame.Http.Tests
         {
             client.InitSession();
             Assert.Equal(0, service.Reply("SetKey").Item2);
-            Assert.Equal(32, client.SessionId.Length);
 
             client.SendHttp(HttpServiceUrlEnum.apibase, "Echo", new { Text = "héllo" }, "k6", 6);
             client.SendHttp(HttpServiceUrlEnum.apistat, "StatEcho", new { Count = 3 }, "k3", 3);

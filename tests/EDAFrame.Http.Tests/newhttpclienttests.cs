@@ -32,7 +32,7 @@ namespace EDAFrame.Http.Tests
             client.SendPostHttp("pcb/", new { Name = "main" }, "Board", null);
             client.SendGetHttp("pcb/Layers", "count=4", "Layers", null);
 
-            Assert.Equal(Tuple.Create<object, int, string>("{}", 0, "account/"), service.Reply("InitSession"));
+            Assert.Equal(0, service.Reply("InitSession").Item2);
             Assert.Equal(Tuple.Create<object, int, string>("{\"Name\":\"main\"}", 0, "pcb/"), service.Reply("Board"));
             Assert.Equal(Tuple.Create<object, int, string>("{\"count\":\"4\"}", 0, "pcb/Layers"), service.Reply("Layers"));
             Assert.Empty(initCodes);

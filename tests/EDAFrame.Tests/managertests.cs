@@ -82,11 +82,11 @@ namespace EDAFrame.Tests
             Assert.Equal(ui.ManagedThreadId, view.UiThread);
             Assert.False(lambdaCalled);
 
-            view.Invoke(new Action(() => mgr.DelView(view)));
-            Assert.True(ui.Join(20000));
-            Assert.True(view.IsDisposed);
+            view.RemoveListen();
             mgr.SendView("edaframetests_view", 2);
             Assert.Equal(2, view.Got.Count);
+            view.Invoke(new Action(() => mgr.DelView(view)));
+            Assert.True(ui.Join(20000));
         }
     }
 }

@@ -7,12 +7,12 @@ namespace CommonUtility
     public class CryptographyUtility
     {
         /// <summary>
-        /// The key text is taken as it is in enc (24 characters for a three-key 3DES); a null iv is
-        /// fine in ECB. Padding is PKCS7.
+        /// The key text is taken as it is in enc (24 characters for a three-key 3DES); iv is not
+        /// used. Padding is PKCS7.
         /// </summary>
         public static byte[] TripleDesEncrypt(string key, string iv, byte[] data, Encoding enc, CipherMode mode)
         {
-            using (TripleDESCryptoServiceProvider des = CreateTripleDes(key, iv, enc, mode))
+            using (TripleDESCryptoServiceProvider des = CreateTripleDes(key, enc, mode))
             using (ICryptoTransform transform = des.CreateEncryptor())
             {
                 return transform.TransformFinalBlock(data, 0, data.Length);
@@ -20,25 +20,21 @@ namespace CommonUtility
         }
 
         /// <summary>
-        /// ECB by default, which reverses the ECB encrypt calls.
+        /// ECB, which reverses the ECB encrypt calls; iv is not used.
         /// </summary>
-        public static byte[] TripleDesDecrypt(string key, string iv, byte[] data, Encoding enc, CipherMode mode = CipherMode.ECB)
+        public static byte[] TripleDesDecrypt(string key, string iv, byte[] data, Encoding enc)
         {
-            using (TripleDESCryptoServiceProvider des = CreateTripleDes(key, iv, enc, mode))
+            using (TripleDESCryptoServiceProvider des = CreateTripleDes(key, enc, CipherMode.ECB))
             using (ICryptoTransform transform = des.CreateDecryptor())
             {
                 return transform.TransformFinalBlock(data, 0, data.Length);
             }
         }
 
-        private static TripleDESCryptoServiceProvider CreateTripleDes(string key, string iv, Encoding enc, CipherMode mode)
+        private static TripleDESCryptoServiceProvider CreateTripleDes(string key, Encoding enc, CipherMode mode)
         {
             TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider();
             des.Key = enc.GetBytes(key);
-            if (iv != null)
-            {
-                des.IV = enc.GetBytes(iv);
-            }
             des.Mode = mode;
             des.Padding = PaddingMode.PKCS7;
             return des;

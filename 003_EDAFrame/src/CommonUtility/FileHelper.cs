@@ -14,10 +14,7 @@ namespace CommonUtility
         /// </summary>
         public static void DeleteFile(string filePath)
         {
-            if (File.Exists(filePath))
-            {
-                File.Delete(filePath);
-            }
+            File.Delete(filePath);
         }
     }
 }

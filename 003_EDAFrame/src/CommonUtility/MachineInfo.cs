@@ -1,25 +1,22 @@
 using System;
-using System.IO;
 using System.Management;
 
 namespace CommonUtility
 {
     /// <summary>
-    /// Processor and BIOS identifiers of this machine, read from WMI on Windows and from /proc and
-    /// /sys elsewhere; empty when neither can be read, never null.
+    /// Processor and BIOS identifiers of this machine, read from WMI; empty when WMI cannot give
+    /// them, never null.
     /// </summary>
     public class MachineInfo
     {
         public static string cpuId()
         {
-            string id = wmiValue("Win32_Processor", "ProcessorId");
-            return id.Length > 0 ? id : fileValue("/proc/cpuinfo", "model name");
+            return wmiValue("Win32_Processor", "ProcessorId");
         }
 
         public static string biosId()
         {
-            string id = wmiValue("Win32_BIOS", "SerialNumber");
-            return id.Length > 0 ? id : fileValue("/sys/class/dmi/id/bios_version", null);
+            return wmiValue("Win32_BIOS", "SerialNumber");
         }
 
         private static string wmiValue(string wmiClass, string property)
@@ -47,32 +44,6 @@ namespace CommonUtility
                         return value.ToString().Trim();
                     }
                 }
-            }
-            return string.Empty;
-        }
-
-        /// <summary>
-        /// The first line of the file, or with a name the value of its first "name : value" line.
-        /// </summary>
-        private static string fileValue(string path, string name)
-        {
-            try
-            {
-                foreach (string line in File.ReadAllLines(path))
-                {
-                    if (name == null)
-                    {
-                        return line.Trim();
-                    }
-                    int colon = line.IndexOf(':');
-                    if (colon > 0 && line.Substring(0, colon).Trim() == name)
-                    {
-                        return line.Substring(colon + 1).Trim();
-                    }
-                }
-            }
-            catch (Exception)
-            {
             }
             return string.Empty;
         }

@@ -3,6 +3,7 @@ using velranor.Servers;
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using Message = velranor.Servers.Message;
@@ -130,6 +131,8 @@ namespace velranor.SocketClient
 
         public string FilestatusOpen = null;
 
+        // One call writes all its lines before another starts, whichever thread calls.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void SendToAlg(string datas)
         {
 
