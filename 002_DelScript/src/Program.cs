@@ -22,7 +22,7 @@ namespace DelScript
         {
             List<CadenceInstallInfo> result = new List<CadenceInstallInfo>();
             // Each subkey is one uninstall entry; only those whose Publisher contains "Cadence",
-            // that have an InstallLocation and whose DisplayName lacks "Manage" are returned.
+            // that have a non-empty InstallLocation and whose DisplayName lacks "Manage" are returned.
             string[] names = key.GetSubKeyNames();
             foreach (string name in names)
             {
@@ -35,12 +35,11 @@ namespace DelScript
                     if (publisher.ToString().IndexOf("Cadence") >= 0)
                     {
                         object installPath = unistallKey.GetValue("InstallLocation");
-                        if (installPath != null)
+                        if (installPath != null && installPath.ToString().Length > 0)
                         {
                             string path = installPath.ToString();
                             // Trailing backslash is trimmed so later paths join with exactly one
-                            // separator, e.g. "C:\Cad\" becomes "C:\Cad". An empty InstallLocation
-                            // would throw here.
+                            // separator, e.g. "C:\Cad\" becomes "C:\Cad".
                             if (path[path.Length - 1] == '\\')
                             {
                                 path = path.Substring(0, path.Length - 1);
@@ -65,6 +64,7 @@ namespace DelScript
                         }
                     }
                 }
+                unistallKey.Close();
             }
             return result;
         }
@@ -125,8 +125,9 @@ namespace DelScript
             if (!File.Exists(oldScriptPath) || !File.Exists(pasteScriptPath))
             {
                 //如果用户选择了根路径，那么程序就自动寻找下面有哪些目录，逐个尝试
+                // A folder that no longer exists has no subfolders to try.
                 DirectoryInfo di = new DirectoryInfo(selectPath);
-                DirectoryInfo[] directories = di.GetDirectories();
+                DirectoryInfo[] directories = di.Exists ? di.GetDirectories() : new DirectoryInfo[0];
                 int directoriesCount = directories.Length;
 
                 int i = 0;

@@ -41,7 +41,7 @@ namespace GetCadencePath
                 {
                     foreach (var _path in path)
                     {
-                        var currentRegistry = registry.OpenSubKey(_path);
+                        using (var currentRegistry = registry.OpenSubKey(_path))
                         if (currentRegistry != null)
                         {
                             var subNames = currentRegistry.GetSubKeyNames();
@@ -49,7 +49,7 @@ namespace GetCadencePath
                             {
                                 foreach (var subname in subNames)
                                 {
-                                    var subCurrentRegistry = currentRegistry.OpenSubKey(subname);
+                                    using (var subCurrentRegistry = currentRegistry.OpenSubKey(subname))
                                     if (subCurrentRegistry != null)
                                     {
                                         var value = subCurrentRegistry.GetValue("DisplayName", "").ToString();
@@ -95,7 +95,17 @@ namespace GetCadencePath
             Array.Copy(captures, 0, processes, allegros.Length, captures.Length);
             foreach (var process in processes)
             {
-                var info = FileVersionInfo.GetVersionInfo(process.MainModule.FileName);
+                FileVersionInfo info;
+                try
+                {
+                    info = FileVersionInfo.GetVersionInfo(process.MainModule.FileName);
+                }
+                catch (Exception)
+                {
+                    // A process whose main module cannot be read (elevated, another user's, other
+                    // bitness, or already exited) is skipped.
+                    continue;
+                }
                 // Stripping the executable's known relative path leaves the install root, e.g.
                 // c:\cad\tools\bin\allegro.exe gives c:/cad.
                 var InstallLocation = process.MainModule.FileName.ToLower().Replace(@"\tools\pcb\bin\allegro.exe", "").Replace(@"\tools\bin\allegro.exe", "");

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -82,6 +83,31 @@ namespace Tools.Tests
         }
 
         [Fact]
+        public void GetCadencePathSkipsAnAllegroProcessWhoseModuleCannotBeRead()
+        {
+            MakeFile(@"cad/tools/bin/allegro.exe");
+            AddEntry(Registry.CurrentUser, Uninstall, "toolstest_a", Path.Combine(root, "cad"));
+            // An allegro that has exited but is not yet reaped by its parent: its main module is gone.
+            var info = new ProcessStartInfo("sh", "-c \"cp /bin/true allegro; ./allegro & echo $!; read x; wait\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                WorkingDirectory = root,
+            };
+            using (var parent = Process.Start(info))
+            {
+                var stat = "/proc/" + parent.StandardOutput.ReadLine() + "/stat";
+                while (!File.ReadAllText(stat).Contains(") Z")) Thread.Sleep(10);
+                try
+                {
+                    Assert.Contains(JArray.Parse(Run("GetCadencePath.exe")), x => (string)x["installPath"] == root + "/cad");
+                }
+                finally { parent.StandardInput.Close(); parent.WaitForExit(); }
+            }
+        }
+
+        [Fact]
         public void DelScriptRemovesScriptsAndClassesKey()
         {
             var tcl = MakeFile(@"cad/tools/capture/tclscripts/capAutoLoad/Gyro.tcl");
@@ -103,6 +129,22 @@ namespace Tools.Tests
             Assert.Equal("keep", File.ReadAllText(other));
             Assert.Single(Directory.GetFileSystemEntries(Path.Combine(root, "empty")));
             Assert.True(File.Exists(managed));
+            Assert.Null(Registry.ClassesRoot.OpenSubKey("VelraNor"));
+        }
+
+        [Theory]
+        [InlineData(null)]   // an empty InstallLocation
+        [InlineData("gone")] // a folder removed after install
+        public void DelScriptCleansTheOtherInstallsPastAnEntryWithoutFolder(string missing)
+        {
+            var tcl = MakeFile(@"cad/tools/capture/tclscripts/capAutoLoad/Gyro.tcl");
+            AddEntry(Registry.CurrentUser, Uninstall, "toolstest_a", missing == null ? "" : Path.Combine(root, missing), version: "16.6");
+            AddEntry(Registry.CurrentUser, Uninstall, "toolstest_b", Path.Combine(root, "cad"));
+            Registry.ClassesRoot.CreateSubKey("VelraNor").Close();
+
+            Run("DelScript.exe");
+
+            Assert.False(File.Exists(tcl));
             Assert.Null(Registry.ClassesRoot.OpenSubKey("VelraNor"));
         }
     }

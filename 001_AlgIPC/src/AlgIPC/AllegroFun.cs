@@ -77,7 +77,7 @@ namespace AlgIPC
             // The same install listed under more than one root is added once per root.
             foreach (var item in reglist)//所有根注册表下 遍历所有卸载信息
             {
-                RegistryKey software = item.OpenSubKey(subkeyName);
+                using (RegistryKey software = item.OpenSubKey(subkeyName))
                 if (software != null)
                 {
                     string[] keyNames = software.GetSubKeyNames();
@@ -85,7 +85,7 @@ namespace AlgIPC
                     {
                         foreach (string skname in keyNames)
                         {
-                            RegistryKey sk = software.OpenSubKey(skname);
+                            using (RegistryKey sk = software.OpenSubKey(skname))
                             if (sk != null)
                             {
                                 // The "" default stops ToString from throwing on a missing value,
