@@ -710,7 +710,7 @@ namespace DranoTro
 
                 char parttern = Convert.ToChar(Convert.ToChar(h.bw(1117975096)) + id4);
                 string suffix = parttern.ToString();
-                pkg = pkg.Remove(pkg.Length - suffix.Length, suffix.Length);
+                pkg = pkg.EndsWith(suffix, StringComparison.Ordinal) ? pkg.Remove(pkg.Length - suffix.Length, suffix.Length) : pkg;
                 folder = sch.Libs.Find(x => x.Name.Equals(pkg));
                 if (folder != null)
                 {
@@ -721,7 +721,7 @@ namespace DranoTro
 
                 pkg = name;
                 suffix = h.bw(1117975308) + (id4 + 1).ToString();
-                pkg = pkg.Remove(pkg.Length - suffix.Length, suffix.Length);
+                pkg = pkg.EndsWith(suffix, StringComparison.Ordinal) ? pkg.Remove(pkg.Length - suffix.Length, suffix.Length) : pkg;
                 folder = sch.Libs.Find(x => x.Name.Equals(pkg));
                 if (folder != null)
                 {

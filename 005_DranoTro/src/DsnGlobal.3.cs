@@ -446,11 +446,11 @@ namespace DranoTro
                 j = (int)ReadLength(UsbData, StreamPos, SizeOf2);
                 StreamPos = StreamPos + SizeOf2;
                 Console.WriteLine("X：" + j);
-                if (i % 3 == 1)
+                if (i != 0)
                 {
-                    strPointList += "\"/>";
+                    strPointList += " L";
                 }
-                strPointList += "<point x=\"" + j.ToString() + "\" y=\"" + k.ToString();
+                strPointList += j.ToString() + "," + k.ToString();
             }
 
             //颜色信息
@@ -472,7 +472,7 @@ namespace DranoTro
             SchSvg.LineStyle = iLineStyleIndex.ToString();
             SchSvg.LineWidth = (int)iLineStyleIndex2;
             SchSvg.StartPoint = new float[] { j, k };
-            SchSvg.Svg = "<svg><polyline points=\"" + strPointList;
+            SchSvg.Svg = "M" + strPointList;
             if (uiPointCont > 0)
             {
                 cSchDev.Datas.Add(SchSvg);
@@ -884,9 +884,12 @@ namespace DranoTro
             StreamPos++;
             cSchDev.PartPrefix = strPinSymbol;
             cSchDev.Value = strEDA_value;
-            cSchDev.PinNumberVisable = uiSpecialOption == 0;
+            cSchDev.PinNumberVisable = uiSpecialOption == 1;
             cSchDev.PinNameVisable = uiPinNameOption == 1;
-            cSchDev.Value = "U?";
+            if (strEDA_value.Length == 0)
+            {
+                cSchDev.Value = "U?";
+            }
 
             return StreamPos;
         }

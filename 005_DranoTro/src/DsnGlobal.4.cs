@@ -728,7 +728,7 @@ namespace DranoTro
             }
             part.PartPrefix = DeviceName;
             part.Value = RefType;
-            part.PinNumberVisable = val == 0;
+            part.PinNumberVisable = val == 1;
             part.PinNameVisable = Label_Is_Visable == 1;
 
             return index;

@@ -284,8 +284,8 @@ namespace DranoTro
                         case (byte)PropDataType.T_STRING | 0x80:
                         default:
                             pos++;
-                            len = ReadLength(bytes, pos, 4);pos+=4;
-                            pos+=len;
+                            len2 = ReadLength(bytes, pos, 4);pos+=4;
+                            pos+=len2;
                             pos+=4;
                             break;
                     }
@@ -314,8 +314,8 @@ namespace DranoTro
                         case 0x22:
                         case 0x4B:
                             pos++;
-                            len = ReadLength(bytes, pos, 4);pos+=4;
-                            pos+=len;
+                            len2 = ReadLength(bytes, pos, 4);pos+=4;
+                            pos+=len2;
                             pos+=4;
                             break;
                         case 0x18:
@@ -491,7 +491,7 @@ namespace DranoTro
                 }
                 if (libData == null)
                 {
-                    libData = tl.ElementAt(partNum);
+                    libData = tl.ElementAtOrDefault(partNum);
                 }
             }
             else

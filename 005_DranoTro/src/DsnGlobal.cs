@@ -92,10 +92,10 @@ namespace DranoTro
             currentIndex += 4;
             Console.WriteLine($"\t{"当前参数变量ID:"}{currentPartId}");
             //当前参数的位置偏移
-            int x1 = (int)ReadLength(bytes, currentIndex, 2);
+            int x1 = (short)ReadLength(bytes, currentIndex, 2);
             currentIndex += 2;
             Console.WriteLine($"\t{"X1:"}{(short)x1}");
-            int offsetmmy = (int)ReadLength(bytes, currentIndex, 2);
+            int offsetmmy = (short)ReadLength(bytes, currentIndex, 2);
             currentIndex += 2;
             Console.WriteLine($"\t{"Y1:"}{(short)offsetmmy}");
             //unknow-----------------

@@ -99,6 +99,38 @@ namespace DranoTro.Sch.Tests
             }
         }
 
+        #region Document properties the reader skips, library items and flags, part parameters
+        /// <summary>
+        /// Writes a design with the FileHeader string Reference; a Document whose instance Cache
+        /// holds a net pin property (one byte of data, skipped) and symbol SYM 40x20 with a
+        /// composite item of points (0,0), (40,20), (40,0) (stored y first), and whose page port
+        /// PORT holds a skipped property and symbol PP with prefix U, flags 4 (pin numbers shown,
+        /// pin names not); Write's packages in the Storage (PORTR's flags 5, CAP's 0); and Page1,
+        /// holding one VCC symbol with a Reference parameter at offset -5,-3.
+        /// </summary>
+        public static void WriteLibraryCases(string path)
+        {
+            using (RootStorage root = RootStorage.Create(path))
+            {
+                Put(root, "FileHeader", new Bytes().Z(48).U16(1).Z(190).U32(1).S("Reference").U16(0).Z(8).S(""));
+                Put(root, "Document", new Bytes().Z(2).U16(1).S("Cache").U16(2)
+                    .S("N").Z(10).B(0x24).U32(1).Z(5)
+                    .S("SYM").Z(10).Head(0x21).S("SYM").S("").U32(0).U16(1)
+                    .B(0x57, 0).U32(256).Z(12).U16(3).U16(0).U16(0).U16(20).U16(40).U16(0).U16(40).M().U32(0)
+                    .Z(4).U16(40).U16(20).U16(0).U16(0)
+                    .U16(1).S("PORT").U16(2)
+                    .S("P").Z(10).B(0x21).U32(1).Z(5)
+                    .S("PP").Z(10).Head(0x18).S("PP").S("").U32(0).U16(0).Z(4).U16(20).U16(10).U16(0).U16(0)
+                    .S("").S("").S("U").S("").B(4, 0)
+                    .U16(0).U16(0));
+                Put(root.CreateStorage("Storage"), "Pkg", Packages("PORTR", "CAP"));
+                Put(root.CreateStorage("SchDoc").CreateStorage("Design").CreateStorage("Data"), "Page1", Page("Page1").Z(6)
+                    .U16(1).Head(0x25, 16).U32(0).U32(-1).S("VCC").Z(12).U16(600).U16(100).Z(4)
+                    .U16(1).Head(0x27, 0).U32(0).U16(-5).U16(-3).Z(6).Z(6).Z(8));
+            }
+        }
+        #endregion
+
         /// <summary>
         /// A page's head and its first four lists: one title block, then part types, type values
         /// and property types, left empty.

@@ -82,6 +82,34 @@ namespace DranoTro.Sch.Tests
             Assert.Equal(new SKRect(90, 600, 110, 600), port.Graph[0].Path.Bounds);
         }
 
+        #region Document properties the reader skips, library items and flags, part parameters
+        [Fact]
+        public void PinNumbersShowWhereTheirFlagBitIsSet()
+        {
+            DesignFile.WriteLibraryCases(path);
+            // PP's flags are 4 (pin numbers only), PORTR's 5, CAP's 0.
+            Assert.Equal(new[] { "PP:True,False", "PORTR:True,True", "CAP:False,False" }, DsnGlobal.StreamProperties(path).Libs.Skip(1)
+                .Select(l => l.Name + ":" + l.PinNumberVisable + "," + l.PinNameVisable));
+        }
+
+        [Fact]
+        public void SkippedPropertiesAndCompositeItemsLeaveTheSymbolsWhole()
+        {
+            DesignFile.WriteLibraryCases(path);
+            SchProject project = DsnGlobal.StreamProperties(path);
+            Assert.Equal(new[] { "SYM", "PP", "PORTR", "CAP" }, project.Libs.Select(l => l.Name));
+            // Path data like the other library shapes, moved to the symbol's centre.
+            Assert.Equal("M-20,10L20,-10L20,10", Assert.IsType<SchSvgGraph>(Assert.Single(project.Libs[0].Datas)).Svg);
+        }
+
+        [Fact]
+        public void AParameterAtANegativeOffsetKeepsItsSign()
+        {
+            DesignFile.WriteLibraryCases(path);
+            Assert.Equal("-5,-3", ((SchPartData)DsnGlobal.StreamProperties(path).Pages[0].Parts.Single()).Propertys.Reference);
+        }
+        #endregion
+
         [Fact]
         public void AFileThatIsNotACompoundFileFails()
         {
