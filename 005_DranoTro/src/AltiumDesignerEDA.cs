@@ -58,6 +58,20 @@ namespace DranoTro
         static int kc_SchPartIndex = 1;
 
         /// <summary>
+        /// Record 31 names a standard sheet by its style number (0, A4, when absent); this gives
+        /// its width and height in file units: A4, A3, A2, A1, A0, A, B, C, D, E, Letter, Legal,
+        /// Tabloid, then OrCAD A to E.
+        /// </summary>
+        static string Key_SheetStyle = "SHEETSTYLE";
+        static float[,] SheetSizes = { { 1150, 760 }, { 1550, 1110 }, { 2230, 1570 }, { 3150, 2230 }, { 4460, 3150 }, { 950, 750 }, { 1500, 950 }, { 2000, 1500 }, { 3200, 2000 }, { 4200, 3200 },
+            { 1100, 850 }, { 1400, 850 }, { 1700, 1100 }, { 990, 790 }, { 1540, 990 }, { 2060, 1560 }, { 3260, 2060 }, { 4280, 3280 } };
+
+        /// <summary>
+        /// Package name of the cross-sheet connector symbol, followed by its style number.
+        /// </summary>
+        static string Pkg_OffSheetStyle = "OFFSHEETSTYLE";
+
+        /// <summary>
         /// Returns the leading run of letters or digits, stopping at the first switch between the
         /// two. Characters that are not letters or digits are skipped. For example, "R12" gives
         /// "R", "U1A" gives "U", "12AB" gives "12" and "R_5" gives "R".
@@ -162,10 +176,9 @@ namespace DranoTro
                             if (Key.StartsWith(MyCnComment, StringComparison.InvariantCultureIgnoreCase))
                             {
                                 Key = Key.Substring(MyCnComment.Length);
-                                // The value's 1252 bytes are reinterpreted as UTF-8. Upper-casing
-                                // has already been applied to the wrongly decoded text at this
-                                // point.
-                                Value = Encoding.UTF8.GetString(ViaEncoding.GetBytes(Value));
+                                // The value's 1252 bytes are reinterpreted as UTF-8, and the
+                                // decoded text is upper-cased.
+                                Value = Encoding.UTF8.GetString(ViaEncoding.GetBytes(dataArray.Last().TrimEnd(new char[] { '\r', '\n' }))).ToUpperInvariant();
                                 keyContainsCN.Add(Key);
                             }
 
@@ -586,12 +599,12 @@ namespace DranoTro
                         }
                     }
                     // Pads the path so the last curve command gets a full set of three points. The
-                    // padding repeats the point with index locationCount-1. For example, 5 points
-                    // gives (5-1)%3 = 1, so two extra points are added; 4 points gives 0, so none
-                    // are added.
+                    // padding repeats the last point, so the curve still ends there. For example,
+                    // 5 points gives (5-1)%3 = 1, so two extra points are added; 4 points gives 0,
+                    // so none are added.
                     for (int i = (locationCount - 1) % 3; i % 3 != 0; i++)
                     {
-                        string lastIndex = (locationCount - 1).ToString();
+                        string lastIndex = locationCount.ToString();
                         if (SchPrjGlobalParameters != 0)
                         {
                             PartData owner = proj.Pages.Last().Parts.Last();
@@ -755,8 +768,10 @@ namespace DranoTro
                         ellipse.Rotation = Convert.ToInt32(value) * 90;
                     }
                     ellipse.Rotation = FlipRotation(ellipse.Rotation);
-                    // A solid ellipse is colored with its area color. Otherwise Color stays unset
-                    // until the outline below, and that outline is added only inside a symbol.
+                    // The ellipse takes the border color; a solid one takes its area color
+                    // instead.
+                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    ellipse.Color = ToColorString(color);
                     if (dataDictioary[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
                     {
                         color = int.Parse(dataDictioary[DsnGlobal.Key_AreaColor]);
@@ -1104,31 +1119,37 @@ namespace DranoTro
                     proj.Pages.Last().Parts.Add(arc);
                     return proj;
                 }
-                // This line is always placed in the last library symbol relative to the last page
-                // part, with no check on whether a part is open. At least one part and one symbol
-                // must already exist.
                 case 13:
                 {
                     if (IsHiddenRecord(dataDictioary))
                     {
                         return proj;
                     }
-                    PartData owner = proj.Pages.Last().Parts.Last();
                     SchLineGraph line = new SchLineGraph();
                     line.PartType = DsnGlobal.Type_Line;
-                    line.StartPoint = RelativeTo(ReadLocation(dataDictioary), owner);
-                    line.EndPoint = RelativeTo(ReadCorner(dataDictioary), owner);
+                    line.StartPoint = ReadLocation(dataDictioary);
+                    line.EndPoint = ReadCorner(dataDictioary);
                     line.LineWidth = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LineWidth]);
                     if (dataDictioary.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
                     {
                         line.Rotation = Convert.ToInt32(value) * 90;
                     }
                     line.Rotation = FlipRotation(line.Rotation);
-                    line.StartPoint = ToPartCoordinates(line.StartPoint, owner);
-                    line.EndPoint = ToPartCoordinates(line.EndPoint, owner);
                     color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
                     line.Color = ToColorString(color);
-                    proj.Libs.Last().Datas.Add(line);
+                    if (SchPrjGlobalParameters != 0)
+                    {
+                        if (IsOtherPart(proj, dataDictioary))
+                        {
+                            return proj;
+                        }
+                        PartData owner = proj.Pages.Last().Parts.Last();
+                        line.StartPoint = ToPartCoordinates(RelativeTo(line.StartPoint, owner), owner);
+                        line.EndPoint = ToPartCoordinates(RelativeTo(line.EndPoint, owner), owner);
+                        proj.Libs.Last().Datas.Add(line);
+                        return proj;
+                    }
+                    proj.Pages.Last().Parts.Add(line);
                     return proj;
                 }
                 case 14:
@@ -1210,12 +1231,11 @@ namespace DranoTro
                         }
                         PartData owner = proj.Pages.Last().Parts.Last();
                         sheetBox.StartPoint = RelativeTo(sheetBox.StartPoint, owner);
-                        // The end corner is rebuilt from the already shifted start point, and the
-                        // part origin is subtracted a second time.
+                        // The end corner is rebuilt from the already shifted start point.
                         sheetBox.EndPoint = new float[]
                         {
-                            sheetBox.StartPoint[0] + (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_XSize]) * MilsToMms - owner.StartPoint[0],
-                            sheetBox.StartPoint[1] - (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_YSize]) * MilsToMms - owner.StartPoint[1]
+                            sheetBox.StartPoint[0] + (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_XSize]) * MilsToMms,
+                            sheetBox.StartPoint[1] - (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_YSize]) * MilsToMms
                         };
                         sheetBox.StartPoint = ToPartCoordinates(sheetBox.StartPoint, owner);
                         sheetBox.EndPoint = ToPartCoordinates(sheetBox.EndPoint, owner);
@@ -1379,13 +1399,14 @@ namespace DranoTro
                     {
                         flag = string.Empty;
                     }
-                    // A cross-sheet connector is stored as an off-sheet symbol with an empty
-                    // package name. All connectors of one type share a single symbol, built from
-                    // the first one's style and color.
+                    // A cross-sheet connector is stored as an off-sheet symbol whose package names
+                    // its style. All connectors of one style share a single symbol, built from the
+                    // first one's color.
                     if (flag == DsnGlobal.Str_True)
                     {
                         power.PartType = DsnGlobal.Type_OffSheet;
                         powerLib.Type = DsnGlobal.Type_OffSheet;
+                        package = Pkg_OffSheetStyle + style.ToString();
                         switch (style)
                         {
                             case 0:
@@ -1399,8 +1420,6 @@ namespace DranoTro
                                 powerLib.Datas.Add(NewSvg(DsnGlobal.Svg_OffSheetStyle1C, colorText));
                                 break;
                         }
-                        // Here package is still empty, because the style switch that names
-                        // packages comes later.
                         power.Propertys.Package = package;
                         powerLib.PackageName = package;
                         proj.Pages.Last().Parts.Add(power);
@@ -1514,10 +1533,12 @@ namespace DranoTro
                     {
                         height = Convert.ToInt32(value);
                     }
-                    // The package name combines the IO type with the height text. After the
-                    // TryGetValue calls above, value holds the height string, or null when there
-                    // is no height key. Ports of different shape therefore get separate symbols.
-                    port.Propertys.Package = DsnGlobal.Str_PortPackagePrefix + ioType.ToString() + DsnGlobal.Str_PortPackageSeparator + value;
+                    // The package name combines the IO type with the height text, the width and the
+                    // name. After the TryGetValue calls above, value holds the height string, or
+                    // null when there is no height key. Ports of different shape or label
+                    // therefore get separate symbols.
+                    port.Propertys.Package = DsnGlobal.Str_PortPackagePrefix + ioType.ToString() + DsnGlobal.Str_PortPackageSeparator + value
+                        + DsnGlobal.Str_PortPackageSeparator + width.ToString() + DsnGlobal.Str_PortPackageSeparator + dataDictioary[DsnGlobal.Key_Name];
                     port.Propertys.PartSource = string.Empty;
                     port.Propertys.PartIndex = 0;
                     port.StartPoint = ReadLocation(dataDictioary);
@@ -1658,11 +1679,13 @@ namespace DranoTro
                     return proj;
                 }
                 case 31:
-                    dataDictioary.TryGetValue(DsnGlobal.Key_CustomX, out value);
-                    proj.Pages.Last().PageSize.Width = (float)Convert.ToDouble(value);
-                    dataDictioary.TryGetValue(DsnGlobal.Key_CustomY, out value);
-                    proj.Pages.Last().PageSize.Height = (float)Convert.ToDouble(value);
+                {
+                    // Without custom size keys the page takes the size of its standard sheet.
+                    int sheetStyle = dataDictioary.TryGetValue(Key_SheetStyle, out value) ? Convert.ToInt32(value) : 0;
+                    proj.Pages.Last().PageSize.Width = dataDictioary.TryGetValue(DsnGlobal.Key_CustomX, out value) ? (float)Convert.ToDouble(value) : SheetSizes[sheetStyle, 0];
+                    proj.Pages.Last().PageSize.Height = dataDictioary.TryGetValue(DsnGlobal.Key_CustomY, out value) ? (float)Convert.ToDouble(value) : SheetSizes[sheetStyle, 1];
                     return proj;
+                }
                 case 4:
                 case 25:
                 case 32:
@@ -1712,7 +1735,8 @@ namespace DranoTro
                     SchPartData part = (SchPartData)proj.Pages.Last().Parts.Last();
                     part.Propertys.Reference = value;
                     part.Propertys.Part_Reference = value;
-                    proj.Libs.Last().PartPrefix = GetPrefix(value);
+                    // The part's own symbol, which record 1 made or found; it need not be the last.
+                    proj.Libs.Find(lib => lib.PartSource == part.Propertys.PartSource && lib.PackageName == part.Propertys.Package && lib.PartIndex == part.Propertys.PartIndex).PartPrefix = GetPrefix(value);
                     // Single-unit parts keep the plain designator.
                     if (kc_SchPartIndex <= 2)
                     {
@@ -1879,9 +1903,10 @@ namespace DranoTro
 
             // load OLE compound file
             CompoundFile schFile = new CompoundFile(filepath);
-            // Closing the compound file is not done here, so the file handle stays with schFile.
+            // The records are parsed from this copy of the stream, after the file is closed.
             var outStream = schFile.RootStorage.GetStream(DsnGlobal.Key_FileHeader);
             var outStreamBytes = outStream.GetData();
+            schFile.Close();
 
             if (filepath.EndsWith(".SchPrj", StringComparison.OrdinalIgnoreCase))
             {
@@ -1926,6 +1951,7 @@ namespace DranoTro
                     pcbDir.TryGetStream("PcbData", out CFStream pcbStm);
                 }
             }
+            schFile.Close();
             return inputProj;
         }
     }

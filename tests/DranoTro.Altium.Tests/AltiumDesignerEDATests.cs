@@ -114,11 +114,11 @@ namespace DranoTro.Altium.Tests
             SchPartData power = (SchPartData)page.Parts[4];
             Assert.Equal(new object[] { 200f, 400f, 270, "POWERSTYLE2", "VCC" }, new object[] { power.StartPoint[0], power.StartPoint[1], power.Rotation, power.Propertys.Package, power.Propertys.Value });
             SchPartData port = (SchPartData)page.Parts[5];
-            Assert.Equal(new object[] { 50f, 300f, "PORT3_10", "IN" }, new object[] { port.StartPoint[0], port.StartPoint[1], port.Propertys.Package, port.Propertys.Value });
+            Assert.Equal(new object[] { 50f, 300f, "PORT3_10_40_IN", "IN" }, new object[] { port.StartPoint[0], port.StartPoint[1], port.Propertys.Package, port.Propertys.Value });
             SchTextGraph label = (SchTextGraph)page.Parts[6];
             Assert.Equal(new object[] { 150f, 310f, "NET1", "#800000" }, new object[] { label.StartPoint[0], label.StartPoint[1], label.Text, label.Color });
 
-            Assert.Equal(new[] { "RES", "POWERSTYLE2", "PORT3_10" }, project.Libs.Select(lib => lib.PackageName));
+            Assert.Equal(new[] { "RES", "POWERSTYLE2", "PORT3_10_40_IN" }, project.Libs.Select(lib => lib.PackageName));
             SchPartLibData symbol = project.Libs[0];
             Assert.Equal(new object[] { "LIB.SCHLIB", 1, "R", false, true }, new object[] { symbol.PartSource, symbol.PartIndex, symbol.PartPrefix, symbol.PinNameVisable, symbol.PinNumberVisable });
             Assert.Equal(new[] { "Box", "Box", "Pin", "Pin" }, symbol.Datas.Select(shape => shape.PartType));
@@ -132,6 +132,72 @@ namespace DranoTro.Altium.Tests
             Assert.Equal(new[] { "Ground", "Line", "Line" }, new[] { project.Libs[1].Type }.Concat(project.Libs[1].Datas.Select(shape => shape.PartType)));
             Assert.Equal(new[] { "Svg", "Svg", "Text" }, project.Libs[2].Datas.Select(shape => shape.PartType));
             Assert.Equal(new[] { "#FFFF00", "#800000", "#008000" }, project.Libs[2].Datas.Select(shape => shape.Color));
+        }
+
+        [Theory]
+        [InlineData("|RECORD=31|SHEETSTYLE=9", 4200f, 3200f)]
+        [InlineData("|RECORD=31", 1150f, 760f)]
+        public void StreamMyProp_StandardSheetTakesItsSize(string sheet, float width, float height)
+        {
+            SchProject project = AltiumDesignerEDA.StreamMyProp(WriteSheet("|HEADER=Schematic binary file|RECORD=1", sheet), new SchProject());
+
+            Assert.Equal(new[] { width, height }, new[] { project.Pages[0].PageSize.Width, project.Pages[0].PageSize.Height });
+        }
+
+        [Fact]
+        public void StreamMyProp_PrefixedTextIsDecodedThenUpperCased()
+        {
+            // UTF-8 text as it reads when its bytes are taken as code page 1252.
+            string misread = Encoding.GetEncoding(1252).GetString(Encoding.UTF8.GetBytes("net\u4e2d"));
+            string path = WriteSheet("|HEADER=Schematic binary file|RECORD=1", "|RECORD=25|MyComment_TEXT=" + misread + "|LOCATION.X=0|LOCATION.Y=0|COLOR=128");
+
+            SchProject project = AltiumDesignerEDA.StreamMyProp(path, new SchProject());
+
+            Assert.Equal("NET\u4e2d", ((SchTextGraph)Assert.Single(project.Pages[0].Parts)).Text);
+        }
+
+        [Fact]
+        public void StreamMyProp_ShapesGoToTheirOwnPageOrSymbol()
+        {
+            string path = WriteSheet(
+                "|HEADER=Schematic binary file|RECORD=11",
+                "|RECORD=1|LIBREFERENCE=Res|CURRENTPARTID=1|SOURCELIBRARYNAME=Lib.SchLib|LOCATION.X=100|LOCATION.Y=200",
+                "|RECORD=13|OWNERPARTID=1|LOCATION.X=100|LOCATION.Y=200|CORNER.X=120|CORNER.Y=200|LINEWIDTH=1|COLOR=128",
+                "|RECORD=34|OWNERPARTID=-1|NAME=Designator|TEXT=R1",
+                "|RECORD=44",
+                "|RECORD=13|LOCATION.X=10|LOCATION.Y=20|CORNER.X=30|CORNER.Y=20|LINEWIDTH=1|COLOR=128",
+                "|RECORD=1|LIBREFERENCE=Cap|CURRENTPARTID=1|SOURCELIBRARYNAME=Lib.SchLib|LOCATION.X=300|LOCATION.Y=200",
+                "|RECORD=34|OWNERPARTID=-1|NAME=Designator|TEXT=C1",
+                "|RECORD=44",
+                "|RECORD=1|LIBREFERENCE=Res|CURRENTPARTID=1|SOURCELIBRARYNAME=Lib.SchLib|LOCATION.X=500|LOCATION.Y=200",
+                "|RECORD=34|OWNERPARTID=-1|NAME=Designator|TEXT=R2",
+                "|RECORD=44");
+
+            SchProject project = AltiumDesignerEDA.StreamMyProp(path, new SchProject());
+
+            // A line drawn on the page stays there; the one inside the part is in part coordinates.
+            Assert.Equal(new[] { "Part", "Line", "Part", "Part" }, project.Pages[0].Parts.Select(part => part.PartType));
+            Assert.Equal(new[] { 10f, 20f, 30f, 20f }, project.Pages[0].Parts[1].StartPoint.Concat(project.Pages[0].Parts[1].EndPoint));
+            PartData symbolLine = Assert.Single(project.Libs[0].Datas);
+            Assert.Equal(new[] { 0f, 0f, 20f, 0f }, symbolLine.StartPoint.Concat(symbolLine.EndPoint));
+            // The second resistor reuses its symbol and leaves the capacitor's prefix alone.
+            Assert.Equal(new[] { "R", "C" }, project.Libs.Select(lib => lib.PartPrefix));
+        }
+
+        [Fact]
+        public void StreamMyProp_PortsOfOtherWidthOrNameGetTheirOwnSymbol()
+        {
+            string path = WriteSheet(
+                "|HEADER=Schematic binary file|RECORD=3",
+                "|RECORD=18|NAME=In|IOTYPE=1|WIDTH=40|HEIGHT=10|LOCATION.X=0|LOCATION.Y=0|AREACOLOR=65535|COLOR=128|TEXTCOLOR=32768",
+                "|RECORD=18|NAME=Clock|IOTYPE=1|WIDTH=60|HEIGHT=10|LOCATION.X=0|LOCATION.Y=50|AREACOLOR=65535|COLOR=128|TEXTCOLOR=32768",
+                "|RECORD=18|NAME=In|IOTYPE=1|WIDTH=40|HEIGHT=10|LOCATION.X=0|LOCATION.Y=100|AREACOLOR=65535|COLOR=128|TEXTCOLOR=32768");
+
+            SchProject project = AltiumDesignerEDA.StreamMyProp(path, new SchProject());
+
+            Assert.Equal(new[] { "IN", "CLOCK" }, project.Libs.Select(lib => ((SchTextGraph)lib.Datas[2]).Text));
+            Assert.Contains(" L60 ", ((SchSvgGraph)project.Libs[1].Datas[0]).Svg);
+            Assert.Equal(new[] { 0, 1, 0 }, project.Pages[0].Parts.Select(part => project.Libs.FindIndex(lib => lib.PackageName == ((SchPartData)part).Propertys.Package)));
         }
 
         [Fact]
