@@ -86,6 +86,7 @@ namespace DranoTro
 					}
 				}
 			}
+			file.Close();
 			// Pages are read in storage order, so they are sorted by PageIndex here. The
 			// subtraction comparer assumes the indices are small enough that the difference cannot
 			// overflow.
@@ -146,6 +147,8 @@ namespace DranoTro
 					schProject = ParsingSegmentPage(schProject, contents);
 				}			
 			}
+			file.Close();
+			schProject.Pages.Sort(delegate(SchPageData x,SchPageData y ){ return x.PageIndex - y.PageIndex ;} );
 
 			return GetAfterStreamProperties (schProject);
 		}
@@ -299,7 +302,7 @@ namespace DranoTro
 		public static SchProject GetPagesViewData(SchProject schProject)
 		{
 			DsnGlobal.Paint.Typeface = SKTypeface.FromFamilyName ("宋体");
-			schProject.Pages.OrderBy (s => s.Name);
+			schProject.Pages = schProject.Pages.OrderBy (s => s.Name).ToList ();
 			//对模块数据进行处理
 			foreach (SchPartLibData item in schProject.Libs) {
 				//从不同类型的原件中获取原件基本信息

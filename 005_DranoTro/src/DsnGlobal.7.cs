@@ -104,12 +104,12 @@ namespace DranoTro
                     {
                         ellipseNode.Graph.IsFill = true; ;
                     }
-                    // rx and ry take the full span between the corners, not half of it. For
-                    // example, corners at X 0 and 10 give rx 10.
+                    // rx and ry are half the span between the corners. For example, corners at
+                    // X 0 and 10 give rx 5.
                     ellipseNode.Graph.XY = new float[2] { (ellipseNode.StartPoint[0] + ellipseNode.EndPoint[0]) / 2, (ellipseNode.StartPoint[1] + ellipseNode.EndPoint[1]) / 2 };
                     ellipseNode.Graph.Data = "<ellipse " +
-                        "rx=\"" + (ellipseNode.EndPoint[0] - ellipseNode.StartPoint[0]) + "\" " +
-                        "ry=\"" + (ellipseNode.EndPoint[1] - ellipseNode.StartPoint[1]);
+                        "rx=\"" + (ellipseNode.EndPoint[0] - ellipseNode.StartPoint[0]) / 2 + "\" " +
+                        "ry=\"" + (ellipseNode.EndPoint[1] - ellipseNode.StartPoint[1]) / 2;
                     break;
                 case "Pic":
                     SchPicGraph picNode = (SchPicGraph)itemData;
@@ -404,7 +404,7 @@ namespace DranoTro
         /// CreateNetDatas writes each drawing as the opening of an SVG element, while GraphPath
         /// builds its path with GetGraphFromData, which reads PathType strings. This gives the
         /// PathType string for such an element: polyline points as Poly, rect as Rec, ellipse as
-        /// Oval (rx and ry hold the full sizes), the path after "&lt;g&gt;" as Path, image as Pic
+        /// Oval (of twice the radii rx and ry), the path after "&lt;g&gt;" as Path, image as Pic
         /// and any text as left-aligned Text. Other data is returned unchanged.
         /// </summary>
         internal static string GetPathTypeData(string data)
@@ -426,7 +426,7 @@ namespace DranoTro
                 case "rect":
                     return "Rec~" + attributes["width"] + "~" + attributes["height"] + "~" + attributes["rx"] + "~" + attributes["ry"];
                 case "ellipse":
-                    return "Oval~" + attributes["rx"] + "~" + attributes["ry"];
+                    return "Oval~" + float.Parse(attributes["rx"]) * 2 + "~" + float.Parse(attributes["ry"]) * 2;
                 case "image":
                     return "Pic";
                 case "g" when data.StartsWith("<g>"):
@@ -549,11 +549,11 @@ namespace DranoTro
         {
             JObject joson = JObject.Parse(DsnGlobal.data);
             float[] point = new float[2];
-            float maxX = 0;
-            float maxY = 0;
-            // The minimum starts at 99999, so coordinates at or above that never lower it. The
-            // maximum starts at 0, so shapes with only negative coordinates never raise it. Both
-            // cases fall through to the stored BBox below.
+            float maxX = -99999;
+            float maxY = -99999;
+            // The minimum starts at 99999, so coordinates at or above that never lower it, and the
+            // maximum at -99999, so coordinates at or below that never raise it. Both cases fall
+            // through to the stored BBox below.
             float minX = 99999;
             float minY = 99999;
 
@@ -702,13 +702,12 @@ namespace DranoTro
                 }
             }
             // The start values double as "nothing found" markers. 99999 means no shape set a
-            // minimum, and 0 means no shape set a maximum. A part whose real maximum is 0, or lies
-            // wholly at negative coordinates, therefore takes its stored BBox width or height
-            // instead.
+            // minimum, and -99999 means no shape set a maximum; then the stored BBox gives its
+            // left or top, or its right (x plus width) or bottom (y plus height).
             minX = (minX == 99999) ? (float)NodeData.BBox.x : minX;
             minY = (minY == 99999) ? (float)NodeData.BBox.y : minY;
-            maxX = (maxX == 0) ? (float)NodeData.BBox.width : maxX;
-            maxY = (maxY == 0) ? (float)NodeData.BBox.height : maxY;
+            maxX = (maxX == -99999) ? (float)(NodeData.BBox.x + NodeData.BBox.width) : maxX;
+            maxY = (maxY == -99999) ? (float)(NodeData.BBox.y + NodeData.BBox.height) : maxY;
             // The third and fourth arguments are the largest X and Y, not a width and height, so
             // Right and Bottom come out as min plus max. For example, min (10,20) and max (50,60)
             // give Right 60 and Bottom 80. Callers that read Width and Height get 50 and 60.

@@ -343,9 +343,8 @@ namespace DranoTro
                 //conStrs数组
                 string[] conStrs;
                 conStrs = item.Split('~');
-                // This is a substring test on the whole table text, not a key lookup: a tag that
-                // matches only as a fragment makes the table lookup below return null.
-                if (pcbjsonfile.Contains(conStrs[0]))
+                // Tags with no entry in the table are skipped.
+                if (datas[conStrs[0]] != null)
                 {
                     lineInfo = new JObject();
 

@@ -319,9 +319,9 @@ namespace DranoTro
                                         temp.AddPath(paint.GetTextPath(tmp, -paint.MeasureText(tmp), offset_y));
                                         break;
                                 }
-                                // The turn centres on this line's baseline, so each line keeps its
-                                // place as the block turns.
-                                temp.Transform(SKMatrix.CreateRotationDegrees(Rot + 180, 0, offset_y));
+                                // The half turn centres on this line's baseline, so each line keeps
+                                // its place; the whole block is turned by Rot below.
+                                temp.Transform(SKMatrix.CreateRotationDegrees(180, 0, offset_y));
                                 if (bool.Parse(vs[3]))
                                 {
                                     temp.Transform(SKMatrix.CreateScale(-1, 1, 0, offset_y));
@@ -336,8 +336,7 @@ namespace DranoTro
                     break;
             }
 
-            // Rot is applied again here to the whole shape, on top of the per-line turn used for
-            // text.
+            // Rot turns the whole shape, text included, once.
             vData.Transform(SKMatrix.CreateRotationDegrees(Rot));
             vData.Offset(XY);
 
@@ -366,9 +365,10 @@ namespace DranoTro
                 byte[] btBodys = System.Text.Encoding.UTF8.GetBytes(postData);
                 int btLen = btBodys.Length;
                 myHttpWebRequest.ContentLength = btLen;
-                Stream stOut = myHttpWebRequest.GetRequestStream();
-                stOut.Write(btBodys, 0, btLen);
-                stOut.Close();
+                using (Stream stOut = myHttpWebRequest.GetRequestStream())
+                {
+                    stOut.Write(btBodys, 0, btLen);
+                }
 
                 using (StreamReader sr = new StreamReader(((HttpWebResponse)myHttpWebRequest.GetResponse()).GetResponseStream(), Encoding.GetEncoding("UTF-8")))
                 {

@@ -11,16 +11,25 @@ using V3 = Mcdf3::OpenMcdf;
 namespace OpenMcdf
 {
     /// <summary>
-    /// A compound file opened for reading; its root storage is RootStorage.
+    /// A compound file opened for reading; its root storage is RootStorage. Close releases the
+    /// file.
     /// </summary>
     public class CompoundFile
     {
+        private readonly V3.RootStorage root;
+
         public CompoundFile(string fileName)
         {
-            RootStorage = new CFStorage(V3.RootStorage.OpenRead(fileName));
+            root = V3.RootStorage.OpenRead(fileName);
+            RootStorage = new CFStorage(root);
         }
 
         public CFStorage RootStorage { get; }
+
+        public void Close()
+        {
+            root.Dispose();
+        }
     }
 
     /// <summary>

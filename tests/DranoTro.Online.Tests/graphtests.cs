@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using DranoTro.Model;
 using SkiaSharp;
 using Xunit;
 
@@ -29,6 +31,37 @@ namespace DranoTro.Online.Tests
 
             Assert.True(one.Width > 0 && one.Height > 0);
             Assert.True(two.Height > one.Height);
+        }
+
+        [Fact]
+        public void GetGraphFromData_turns_text_by_its_rotation_once()
+        {
+            SKPath upright = DsnGlobal.GetGraphFromData("Text~LEFT~10~false~ABCD", 0, new SKPoint());
+            upright.Transform(SKMatrix.CreateRotationDegrees(90));
+            SKRect expected = upright.Bounds, turned = DsnGlobal.GetGraphFromData("Text~LEFT~10~false~ABCD", 90, new SKPoint()).Bounds;
+
+            Assert.Equal(new[] { expected.Left, expected.Top, expected.Right, expected.Bottom }, new[] { turned.Left, turned.Top, turned.Right, turned.Bottom }, (a, b) => Math.Abs(a - b) < 0.001);
+        }
+
+        [Fact]
+        public void DrawPic_draws_the_picture_and_releases_its_bitmap()
+        {
+            string hex;
+            using (SKBitmap red = new SKBitmap(2, 2))
+            {
+                red.Erase(SKColors.Red);
+                hex = BitConverter.ToString(SKImage.FromBitmap(red).Encode().ToArray()).Replace("-", "");
+            }
+            GraphPath graph = new GraphPath();
+            using (SKBitmap target = new SKBitmap(8, 8))
+            using (SKCanvas canvas = new SKCanvas(target))
+            {
+                graph.DrawPic(canvas, new SchPicGraph { Pic = hex, StartPoint = new float[] { 0, 0 }, EndPoint = new float[] { 4, 4 } });
+                Assert.Equal(SKColors.Red, target.GetPixel(3, 3));
+                Assert.Equal(0, target.GetPixel(5, 5).Alpha);
+            }
+            SKBitmap drawn = (SKBitmap)typeof(GraphPath).GetField("_bitmap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(graph);
+            Assert.Equal(IntPtr.Zero, drawn.Handle);
         }
 
         [Fact]

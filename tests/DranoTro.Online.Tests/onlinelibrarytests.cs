@@ -90,6 +90,15 @@ namespace DranoTro.Online.Tests
         }
 
         [Fact]
+        public void GetLCPCBSymData_skips_a_shape_whose_tag_names_no_table()
+        {
+            LCEDASchAndPCBPackageDatas timer = DsnGlobal.GetComponentsFromId(PartLibraryFixture.Timer);
+            timer.LCPCBPackageData.dataStr.shape.Insert(0, "");
+
+            Assert.Equal(3, DsnGlobal.GetLCPCBSymData(timer).Symbols[0].Pins.Count);
+        }
+
+        [Fact]
         public void GetPcbViewData_puts_pad_shapes_on_their_pins_with_masks_and_pastes()
         {
             PcbData pcb = DsnGlobal.GetLCPCBSymData(DsnGlobal.GetComponentsFromId(PartLibraryFixture.Timer));

@@ -111,5 +111,26 @@ namespace DranoTro.Sch.Tests
             Assert.Equal(DsnGlobal.GetPinTypeString(4), DsnGlobal.GetPinTypeString(99));
             Assert.Equal(0u, DsnGlobal.GetDsnPinType("unknown"));
         }
+
+        [Fact]
+        public void StreamPropertiesLeavesTheFileClosed()
+        {
+            DesignFile.Write(path);
+            DsnGlobal.StreamProperties(path);
+            DsnGlobal.StreamProperties(path, "Page2");
+            File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        }
+
+        [Fact]
+        public void GetPagesViewDataGivesAnEllipseHalfItsCornerSpanAsRadii()
+        {
+            SchProject project = new SchProject();
+            project.Pages.Add(new SchPageData());
+            project.Pages[0].Parts.Add(new SchEllipseGraph { PartType = "Ellipse", StartPoint = new float[] { 0, 0 }, EndPoint = new float[] { 10, 6 } });
+
+            GraphPath graph = DsnGlobal.GetPagesViewData(project).Pages[0].Parts[0].Graph;
+            Assert.Equal("<ellipse rx=\"5\" ry=\"3", graph.Data);
+            Assert.Equal(new SKRect(0, 0, 10, 6), graph.Path.Bounds);
+        }
     }
 }

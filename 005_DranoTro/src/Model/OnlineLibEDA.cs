@@ -95,8 +95,11 @@ namespace DranoTro.Model
             {
                 data[i / 2] = Convert.ToByte(picGraph.Pic.Substring(i, 2), 16);
             }
-            _bitmap = SKBitmap.Decode(data);
-            canvas.DrawBitmap(_bitmap, new SKRect(picGraph.StartPoint[0], picGraph.StartPoint[1], picGraph.EndPoint[0], picGraph.EndPoint[1]));         
+            // The decoded bitmap is released once drawn.
+            using (_bitmap = SKBitmap.Decode(data))
+            {
+                canvas.DrawBitmap(_bitmap, new SKRect(picGraph.StartPoint[0], picGraph.StartPoint[1], picGraph.EndPoint[0], picGraph.EndPoint[1]));
+            }
         }
 
         /// <summary>
