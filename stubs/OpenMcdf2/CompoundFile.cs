@@ -12,9 +12,9 @@ namespace OpenMcdf
 {
     /// <summary>
     /// A compound file opened for reading; its root storage is RootStorage. Close releases the
-    /// file; its storages and streams cannot be read after that.
+    /// file.
     /// </summary>
-    public class CompoundFile : IDisposable
+    public class CompoundFile
     {
         private readonly V3.RootStorage root;
 
@@ -29,11 +29,6 @@ namespace OpenMcdf
         public void Close()
         {
             root.Dispose();
-        }
-
-        public void Dispose()
-        {
-            Close();
         }
     }
 
