@@ -95,7 +95,7 @@ namespace DranoTro
         public const string Str_PinType = "LINE";
 
         /// <summary>
-        /// A port's package is the prefix, its IO type, the separator and its height.
+        /// A port's package is the prefix, its IO type, then its height, width and name, each after the separator.
         /// </summary>
         public const string Str_PortPackagePrefix = "PORT";
         public const string Str_PortPackageSeparator = "_";
