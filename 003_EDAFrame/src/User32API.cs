@@ -15,6 +15,9 @@ public class User32API
 
     [DllImport("kernel32.dll")]
     static extern bool Process32Next(IntPtr hSnapshot, ref PROCESSENTRY32 lppe);
+
+    [DllImport("kernel32.dll")]
+    static extern bool CloseHandle(IntPtr hObject);
     static uint TH32CS_SNAPPROCESS = 0x00000002;
     /// <summary>
     /// Finds this process in a Toolhelp process snapshot and returns its parent. Returns null when
@@ -36,6 +39,7 @@ public class User32API
             procEntry.dwSize = (uint)Marshal.SizeOf(typeof(PROCESSENTRY32));
             if (!Process32First(handleToSnapshot, ref procEntry))
             {
+                CloseHandle(handleToSnapshot);
                 return null;
             }
             // The loop stops at the first entry matching this process id. A parent id of 0 keeps
@@ -47,6 +51,7 @@ public class User32API
                     parentPid = procEntry.th32ParentProcessID;
                 }
             } while (parentPid == 0 && Process32Next(handleToSnapshot, ref procEntry));
+            CloseHandle(handleToSnapshot);
             if (parentPid > 0)
             {
                 return System.Diagnostics.Process.GetProcessById((int)parentPid);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using EDA_Frame.HttpClient;
 using Xunit;
 
@@ -34,6 +35,22 @@ namespace EDAFrame.Http.Tests
             Assert.Equal(Tuple.Create<object, int, string>("{\"Text\":\"héllo\"}", 0, "k6"), service.Reply("Echo"));
             Assert.Equal(Tuple.Create<object, int, string>("{\"Count\":3}", 0, "k3"), service.Reply("StatEcho"));
             Assert.Equal(Tuple.Create<object, int, string>("{\"board\":\"a b\",\"layers\":\"4\"}", 0, "kget"), service.Reply("Query"));
+        }
+
+        [Fact]
+        public void GetRepliesReachTheGivenCallbackAndFailuresTheHandler()
+        {
+            var got = new BlockingCollection<Tuple<string, string, int, string>>();
+            client.SendGetHttp(HttpServiceUrlEnum.apipcbDing, "Query", "layers=2", "kcb", (a, r, c, k) => got.Add(Tuple.Create(a, r, c, k)));
+            Tuple<string, string, int, string> reply;
+            Assert.True(got.TryTake(out reply, 30000));
+            Assert.Equal(Tuple.Create("Query", "{\"layers\":\"2\"}", 0, "kcb"), reply);
+
+            client.usrList[(int)HttpServiceUrlEnum.apipcbDing] = string.Format("http://127.0.0.1:{0}/pcb/", ServiceFixture.FreePort());
+            client.SendGetHttp(HttpServiceUrlEnum.apipcbDing, "Query", null, "kdown");
+            Tuple<object, int, string> failed = service.Reply("Query");
+            Assert.Equal(1, failed.Item2);
+            Assert.Equal("kdown", failed.Item3);
         }
 
         [Fact]

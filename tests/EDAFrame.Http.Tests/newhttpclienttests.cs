@@ -23,19 +23,20 @@ namespace EDAFrame.Http.Tests
         }
 
         [Fact]
-        public void SessionPostAndGetRepliesReachTheHandlerOfTheirKey()
+        public void SessionReplyReachesItsCallbackPostAndGetRepliesTheHandlerOfTheirKey()
         {
             Environment.SetEnvironmentVariable("EDA_NEW_API_ADDRESS", service.Address);
-            service.Listen("InitSession", "Board", "Layers");
+            service.Listen("Board", "Layers");
 
             client.InitSession((actionId, result, code, keyId) => initCodes.Add(code));
             client.SendPostHttp("pcb/", new { Name = "main" }, "Board", null);
             client.SendGetHttp("pcb/Layers", "count=4", "Layers", null);
 
-            Assert.Equal(0, service.Reply("InitSession").Item2);
+            int initCode;
+            Assert.True(initCodes.TryTake(out initCode, 30000));
+            Assert.Equal(0, initCode);
             Assert.Equal(Tuple.Create<object, int, string>("{\"Name\":\"main\"}", 0, "pcb/"), service.Reply("Board"));
             Assert.Equal(Tuple.Create<object, int, string>("{\"count\":\"4\"}", 0, "pcb/Layers"), service.Reply("Layers"));
-            Assert.Empty(initCodes);
         }
 
         [Fact]

@@ -53,6 +53,11 @@ namespace EDAFrame.Tests
             Assert.NotEqual(Md5(content), zipped);
             Assert.False(File.Exists(tempKey));
             Assert.Equal(5000, helper.getFileSize(file));
+            using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+            {
+                Assert.Equal(Md5(content), helper.getFileMd5(file));
+                Assert.Equal(5000, helper.getFileSize(file));
+            }
 
             Assert.False(helper.IsFileInUse(file));
             using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.None))

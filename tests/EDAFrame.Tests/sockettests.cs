@@ -115,6 +115,30 @@ namespace EDAFrame.Tests
         }
 
         [Fact]
+        public void StartRetriesUntilTheServerListensAndReportsTheConnection()
+        {
+            var listener = Listen(0);
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var client = new SocketClients();
+            var started = System.Threading.Tasks.Task.Run(() => client.Start("127.0.0.1", port));
+            Thread.Sleep(2500);
+            listener = Listen(port);
+            try
+            {
+                Assert.True(started.Wait(10000));
+                Assert.True(started.Result);
+                var peer = Accept(listener);
+                client.Close();
+                peer.Close();
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void StartWithoutArgumentsClosesAfterTheFirstReceive()
         {
             var listener = Listen(9610);

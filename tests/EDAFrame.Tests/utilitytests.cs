@@ -75,6 +75,26 @@ namespace EDAFrame.Tests
         }
 
         [Fact]
+        public void AsyncUnzipPastTheSizeCapReportsFailureOnce()
+        {
+            // A megabyte of zeros packs to far less than a tenth of its size.
+            Directory.CreateDirectory(Path.Combine(root, "zeros"));
+            File.WriteAllBytes(Path.Combine(root, "zeros", "z.bin"), new byte[1 << 20]);
+            var zip = Path.Combine(root, "zeros.zip");
+            Assert.True(GZipUtility.CompressFilesInDirectory(Path.Combine(root, "zeros"), zip));
+            var calls = new List<bool>();
+            // On its own thread, as the wait for pending writes may never end.
+            new Thread(() =>
+            {
+                using (var stream = File.OpenRead(zip))
+                    GZipUtility.DecompressFilesFormZipAsync(stream, Path.Combine(root, "out"), ok => { lock (calls) calls.Add(ok); }, 1024);
+            }) { IsBackground = true }.Start();
+            for (int i = 0; i < 100 && calls.Count == 0; i++) Thread.Sleep(100);
+            Thread.Sleep(1000);
+            lock (calls) Assert.Equal(new[] { false }, calls);
+        }
+
+        [Fact]
         public void FileZipsWithPassword()
         {
             var source = Make("plain.txt", "secret text");
@@ -89,6 +109,31 @@ namespace EDAFrame.Tests
             Assert.False(GZipUtility.DecompressFile(zip, wrong, "bad"));
             Assert.False(File.Exists(wrong));
             Assert.Equal("", GZipUtility.DecompressFile(zip, "bad"));
+
+            // The 683rd character spans bytes 2047 to 2049, across the first 2048-byte chunk.
+            var text = "a" + new string('板', 1000);
+            File.WriteAllBytes(source, Encoding.Default.GetBytes(text));
+            Assert.True(GZipUtility.CompressFile(source, zip, ""));
+            Assert.Equal(text, GZipUtility.DecompressFile(zip, ""));
+        }
+
+        [Fact]
+        public void BareFileNamesWriteInTheWorkingDirectory()
+        {
+            var cwd = Environment.CurrentDirectory;
+            Directory.CreateDirectory(root);
+            Environment.CurrentDirectory = root;
+            try
+            {
+                Assert.True(FileUtility.WriteByteArrayToNewFile("bare.txt", Encoding.UTF8.GetBytes("bare")));
+                Assert.True(GZipUtility.CompressFile("bare.txt", "bare.zip", ""));
+                Assert.True(GZipUtility.DecompressFile("bare.zip", "back.txt", ""));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+            Assert.Equal("bare", File.ReadAllText(Path.Combine(root, "back.txt")));
         }
 
         [Fact]

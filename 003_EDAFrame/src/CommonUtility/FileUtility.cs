@@ -156,9 +156,9 @@ namespace CommonUtility
             if (fileData != null)
             {
                 String directory = Path.GetDirectoryName(filePath);
-                // Directory.CreateDirectory creates every missing level; an existing file is
-                // overwritten because of FileMode.Create.
-                if (!Directory.Exists(directory))
+                // Directory.CreateDirectory creates every missing level (a bare file name has none);
+                // an existing file is overwritten because of FileMode.Create.
+                if (directory != "" && !Directory.Exists(directory))
                 {
                     Directory.CreateDirectory(directory);
                 }

@@ -222,7 +222,7 @@ namespace CommonUtility
 
         /// <summary>
         /// Extracts like DecompressFilesFormZip but writes each chunk with BeginWrite; callBack
-        /// gets true once every write has finished, or false after a write error.
+        /// gets true once every write has finished, or false after a write error or the size cap.
         /// </summary>
         public static void DecompressFilesFormZipAsync(Stream zipFileStream, string decompressToDir, Action<bool> callBack, int bufferSize = 1024 * 512, int? maxMultiple = 10)
         {
@@ -277,7 +277,7 @@ namespace CommonUtility
                                 size = s.Read(data, 0, data.Length);
                                 if (size > 0)
                                 {
-                                    asyncNumber++;
+                                    System.Threading.Interlocked.Increment(ref asyncNumber);
                                     writer.BeginWrite(data, 0, size, (ar) =>
                                     {
                                         try
@@ -289,7 +289,7 @@ namespace CommonUtility
                                             APPDebug.Log(ex.Message);
                                             canExecute = false;
                                         }
-                                        asyncNumber--;
+                                        System.Threading.Interlocked.Decrement(ref asyncNumber);
                                         if (!callbackcalled)
                                         {
                                             //收到调用回调---完成解压
@@ -301,10 +301,12 @@ namespace CommonUtility
                                                 {
                                                     if (!canExecute)
                                                     {
+                                                        callbackcalled = true;
                                                         callBack(false);
                                                     }
                                                     else if (!needContinue && asyncNumber == 0)
                                                     {
+                                                        callbackcalled = true;
                                                         callBack(true);
                                                     }
                                                 }
@@ -312,8 +314,8 @@ namespace CommonUtility
 
                                         }
                                     }, null);
-                                    // Going over the size cap only stops the loop; no failure
-                                    // callback is raised for it.
+                                    // Going over the size cap stops the loop; callBack then gets
+                                    // false.
                                     if (canExecute && maxMultiple != null)
                                     {
                                         actualSize += size;
@@ -330,7 +332,7 @@ namespace CommonUtility
                                 }
                             }
                             // The stream is closed below, so its pending writes must end first.
-                            System.Threading.SpinWait.SpinUntil(() => asyncNumber == 0 || !canExecute);
+                            System.Threading.SpinWait.SpinUntil(() => asyncNumber == 0);
 
                         }
                     }
@@ -350,7 +352,8 @@ namespace CommonUtility
                     {
                         if (!callbackcalled)
                         {
-                            callBack(true);
+                            callbackcalled = true;
+                            callBack(canExecute);
                         }
                     }
                 }
@@ -450,7 +453,7 @@ namespace CommonUtility
                     {
                         // Every entry is written to the same targetFile, so with several entries
                         // only the last one's content remains.
-                        if (!Directory.Exists(Path.GetDirectoryName(targetFile)))
+                        if (Path.GetDirectoryName(targetFile) != "" && !Directory.Exists(Path.GetDirectoryName(targetFile)))
                         {
                             Directory.CreateDirectory(Path.GetDirectoryName(targetFile));
                         }
@@ -504,19 +507,20 @@ namespace CommonUtility
                         zipInputStream.Password = key;
                     }
                     ZipEntry zipEntry;
+                    Decoder decoder = Encoding.Default.GetDecoder();
                     while ((zipEntry = zipInputStream.GetNextEntry()) != null)
                     {
                         int num = 2048;
                         byte[] data = new byte[2048];
+                        char[] chars = new char[Encoding.Default.GetMaxCharCount(2048)];
                         while (true)
                         {
                             num = zipInputStream.Read(data, 0, data.Length);
                             if (num > 0)
                             {
-                                // Each 2048-byte chunk is decoded separately with the ANSI code
-                                // page, so a multi-byte character split across chunks can be
-                                // garbled.
-                                text += Encoding.Default.GetString(data, 0, num);
+                                // Decoded with the ANSI code page; the decoder keeps the bytes of a
+                                // character split across chunks until the rest arrives.
+                                text += new string(chars, 0, decoder.GetChars(data, 0, num, chars, 0));
                             }
                             else
                                 break;

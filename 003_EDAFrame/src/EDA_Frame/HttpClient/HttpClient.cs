@@ -167,11 +167,11 @@ namespace EDA_Frame.HttpClient
                         }
 
                         HttpMessage msgGet = new HttpMessage(httpReq, info, _actionId, keyId);
-                        msgGet.ReadMessage(httpReq, processDataCallback);
+                        msgGet.ReadMessage(httpReq, dataCallback);
                     }
                     catch (Exception ex)
                     {
-                        processDataCallback(_actionId, ex.Message, 1, keyId);
+                        dataCallback(_actionId, ex.Message, 1, keyId);
                     }
                 }
 			})); 
@@ -211,7 +211,7 @@ namespace EDA_Frame.HttpClient
 		/// <param name="encryType">请求参数加密方式</param>
 		public void SendGetHttp(HttpServiceUrlEnum urlEnum,string _actionId, string paramString, string keyId, short encryType = 0)
         {
-            SendGetHttp(urlEnum, _actionId, paramString, keyId, processDataCallback, encryType);
+            SendGetHttp(urlEnum, _actionId, paramString, keyId, Singleton<velranor.Manager.IHandlerMgr>.getInstance().SendHttpHandler, encryType);
         }
 		
 		/// <summary>
@@ -276,11 +276,11 @@ namespace EDA_Frame.HttpClient
                             webProxy.Credentials = new NetworkCredential(proxy.userName, proxy.password);
                             httpReq.Proxy = webProxy;
                         }
-                        Stream stream = httpReq.GetRequestStream();
-
-                        
-                        stream.Write(postByte, 0, postByte.Length);
-                        stream.Close();
+                        using (Stream stream = httpReq.GetRequestStream())
+                        {
+                            stream.Write(postByte, 0, postByte.Length);
+                            stream.Close();
+                        }
 
                         msgPost.ReadMessage(httpReq, processDataCallback);
                     }

@@ -73,11 +73,11 @@ namespace EDA_Frame.NewHttpClient
                         httpReq.Method = "GET";
                         httpReq.Timeout = 10000;
                         NewHttpMessage msgGet = new NewHttpMessage(httpReq, info, _classId, keyId);
-                        msgGet.ReadMessage(httpReq, processDataCallback);
+                        msgGet.ReadMessage(httpReq, dataCallback ?? processDataCallback);
                     }
                     catch (Exception ex)
                     {
-                        processDataCallback(_classId, ex.Message, 1, keyId);
+                        (dataCallback ?? processDataCallback)(_classId, ex.Message, 1, keyId);
                     }
                 }
             }));
@@ -128,13 +128,13 @@ namespace EDA_Frame.NewHttpClient
                         httpReq.Timeout = 15000;
 
                         
-                        Stream stream = httpReq.GetRequestStream();
+                        using (Stream stream = httpReq.GetRequestStream())
+                        {
+                            stream.Write(postByte, 0, postByte.Length);
+                            stream.Close();
+                        }
 
-
-                        stream.Write(postByte, 0, postByte.Length);
-                        stream.Close();
-
-                        msgPost.ReadMessage(httpReq, processDataCallback);
+                        msgPost.ReadMessage(httpReq, dataCallback ?? processDataCallback);
                     }
                     catch (Exception ex)
                     {

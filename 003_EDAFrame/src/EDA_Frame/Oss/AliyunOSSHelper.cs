@@ -17,7 +17,7 @@ namespace EDA_Frame.Oss
             string filemd5 = string.Empty;
             if (!FileHelper.IsExistFile(filePath))
                 return string.Empty;
-            using (FileStream fs = File.Open(filePath, FileMode.Open))
+            using (FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 filemd5 = OssUtils.ComputeContentMd5(fs, fs.Length);
             }
@@ -25,7 +25,7 @@ namespace EDA_Frame.Oss
         }
         public long getFileSize(string filePath)
         {
-            using (FileStream fs = File.Open(filePath, FileMode.Open))
+            using (FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 return fs.Length;
             }

@@ -52,7 +52,7 @@ namespace velranor.Servers
 
             while (true)
             {
-                if (startIndex <= 4) return;              //解决分包问题的核心代码
+                if (startIndex < 4) return;              //解决分包问题的核心代码
                 int count = BitConverter.ToInt32(data, 0);     //读取头部四个字节转换为int从而确认本次需要的字符串长度。byte[] => int  在小端机器上正序，大端机器上反序
                 if (count < 0 || count > data.Length - 4)      //长度头超出缓冲区范围，丢弃已缓存的数据
                 {

@@ -38,6 +38,7 @@ namespace velranor.SocketClient
             catch (Exception msg)
             {
                 APPDebug.Log(msg.ToString());
+                Close();
                 return false;
             }
 
@@ -61,11 +62,12 @@ namespace velranor.SocketClient
         {
             _ip = ip;
             _port = port;
+        retry:
             try
             {
                 clientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                // On any connect failure this retries once a second, recursing without limit while
-                // the server stays down, and blocks the calling thread meanwhile.
+                // On any connect failure this retries once a second until it connects, and blocks
+                // the calling thread meanwhile.
                 clientSocket.Connect(new IPEndPoint(IPAddress.Parse(ip), port));
 
                 if (clientSocket == null || !clientSocket.Connected) return false;
@@ -83,9 +85,7 @@ namespace velranor.SocketClient
                 Close();
                 clientSocket = null;
                 Thread.Sleep(1000);
-                Start(_ip, _port);
-
-                return false;
+                goto retry;
             }
 
             return true;
