@@ -32,29 +32,28 @@ namespace AlgIPC
             // Data["params"][0] must name a byte[] property of Resources. An unknown name gives a
             // null PropertyInfo and a NullReferenceException, and any other property type gives an
             // InvalidCastException.
-            byte[] mDataT = (byte[])(typeof(AlgIPC.Properties.Resources).GetProperty(Data["params"][0].Value<string>()).GetValue(null));
+            byte[] resource = (byte[])(typeof(Properties.Resources).GetProperty(Data["params"][0].Value<string>()).GetValue(null));
             // 逐行解密，并用空格合并成一个字符串
-            string[] bytes = System.Text.Encoding.Default.GetString(mDataT).Split('\n');
+            string[] lines = Encoding.Default.GetString(resource).Split('\n');
             // Encoding.Default is the system ANSI code page. Splitting on '\n' leaves a '\r' on
             // each line of a CRLF file, which Convert.FromBase64String ignores as whitespace.
-            List<string> hexList = new List<string>();
-            foreach (var item in bytes)
+            List<string> decrypted = new List<string>();
+            foreach (var line in lines)
             {
                 // Skips blank lines, such as the one after a final newline, which would otherwise
                 // reach the decryptor as empty input.
-                if (item.Length == 0)
+                if (line.Length == 0)
                     continue;
                 string dst = "";
                 // Get3DESData always returns 0, so every decrypted line is kept. A line that fails
                 // to decode throws, and nothing at all is sent.
-                if (User32API.Get3DESData(ref dst, item) == 0)
+                if (User32API.Get3DESData(ref dst, line) == 0)
                 {
-                    hexList.Add(dst);
+                    decrypted.Add(dst);
                 }
             }
             // Lines that decrypt to "a" and "b" are sent as "a b". Order follows the resource.
-            string hexString = string.Join(" ", hexList.ToArray());
-            AllegroTcp.SendToAlg(hexString);
+            AllegroTcp.SendToAlg(string.Join(" ", decrypted));
         }
 
     
@@ -64,38 +63,38 @@ namespace AlgIPC
         public void getCadenceInstallPath()
         {
             var pathArr = new JArray();
-            var reglist = new List<RegistryKey>();
-            reglist.Add(Registry.ClassesRoot);
-            reglist.Add(Registry.CurrentConfig);
-            reglist.Add(Registry.CurrentUser);
-            reglist.Add(Registry.LocalMachine);
-            reglist.Add(Registry.PerformanceData);
-            reglist.Add(Registry.Users);
+            var roots = new List<RegistryKey>();
+            roots.Add(Registry.ClassesRoot);
+            roots.Add(Registry.CurrentConfig);
+            roots.Add(Registry.CurrentUser);
+            roots.Add(Registry.LocalMachine);
+            roots.Add(Registry.PerformanceData);
+            roots.Add(Registry.Users);
             // This path is relative and is opened under each root in turn. Roots that lack it
             // return null and are skipped.
             string subkeyName = @"Software\Microsoft\Windows\CurrentVersion\Uninstall";
             // The same install listed under more than one root is added once per root.
-            foreach (var item in reglist)//所有根注册表下 遍历所有卸载信息
+            foreach (var root in roots)//所有根注册表下 遍历所有卸载信息
             {
-                using (RegistryKey software = item.OpenSubKey(subkeyName))
-                if (software != null)
+                using (RegistryKey uninstall = root.OpenSubKey(subkeyName))
+                if (uninstall != null)
                 {
-                    string[] keyNames = software.GetSubKeyNames();
+                    string[] keyNames = uninstall.GetSubKeyNames();
                     if (keyNames != null)
                     {
-                        foreach (string skname in keyNames)
+                        foreach (string keyName in keyNames)
                         {
-                            using (RegistryKey sk = software.OpenSubKey(skname))
-                            if (sk != null)
+                            using (RegistryKey entry = uninstall.OpenSubKey(keyName))
+                            if (entry != null)
                             {
                                 // The "" default stops ToString from throwing on a missing value,
                                 // and "" never matches either test. Non-string values are compared
                                 // in their ToString form.
-                                string value = sk.GetValue("DisplayName", "").ToString();
-                                string value2 = sk.GetValue("InstallLocation", "").ToString();
-                                if (value.Contains("Cadence") && value2.Contains("SPB_"))
+                                string displayName = entry.GetValue("DisplayName", "").ToString();
+                                string installLocation = entry.GetValue("InstallLocation", "").ToString();
+                                if (displayName.Contains("Cadence") && installLocation.Contains("SPB_"))
                                 {
-                                    pathArr.Add(value2);
+                                    pathArr.Add(installLocation);
                                 }
                             }
                         }
@@ -118,7 +117,7 @@ namespace AlgIPC
                 var arr = new JArray();
                 foreach (var cmd in menus)
                 {
-                    string win_ogcs_cmd = "";
+                    string escaped = "";
                     // Encoding.Default is the system ANSI code page. Chinese labels come out as
                     // GBK bytes only where that code page is 936.
                     byte[] gbk = Encoding.Default.GetBytes(cmd);
@@ -126,30 +125,30 @@ namespace AlgIPC
                     {
                         if (cmdbyte <= 127)////GBK编码与ASCII编码冲突,只有小于127的才是ASCII编码
                         {
-                            win_ogcs_cmd = win_ogcs_cmd + Convert.ToChar(cmdbyte);
+                            escaped = escaped + Convert.ToChar(cmdbyte);
                         }
                         else
                         {
                             // Bytes 128 to 255 are 200 to 377 in octal, so every escape has
                             // exactly three digits with no padding needed, e.g. 229 becomes
                             // "\345".
-                            win_ogcs_cmd = win_ogcs_cmd + "\\" + Convert.ToString(cmdbyte, 8);//八进制
+                            escaped = escaped + "\\" + Convert.ToString(cmdbyte, 8);//八进制
                         }
                     }
                     // Exactly one string is added per menu entry, duplicates included. So even
                     // indexes hold English labels and the following odd index holds their Chinese
                     // label, in the same order as menus.
-                    arr.Add(win_ogcs_cmd);
+                    arr.Add(escaped);
                 }
                 // The whole list replaces Alg_Result["Data"] and is not merged.
-                Alg_Result["Data"] =  arr;
+                Alg_Result["Data"] = arr;
             }
             else
             {
                 var arr = new JArray();
                 foreach (var cmd in menus)
                 {
-                    string win_ogcs_cmd = "";
+                    string escaped = "";
                     // A Chinese character is three UTF-8 bytes, so "关" (E5 85 B3) becomes
                     // "\345\205\263".
                     byte[] utf8 = Encoding.UTF8.GetBytes(cmd);
@@ -157,14 +156,14 @@ namespace AlgIPC
                     {
                         if (cmdbyte <= 127)
                         {
-                            win_ogcs_cmd = win_ogcs_cmd + Convert.ToChar(cmdbyte);
+                            escaped = escaped + Convert.ToChar(cmdbyte);
                         }
                         else
                         {
-                            win_ogcs_cmd = win_ogcs_cmd + "\\" + Convert.ToString(cmdbyte, 8);
+                            escaped = escaped + "\\" + Convert.ToString(cmdbyte, 8);
                         }
                     }
-                    arr.Add(win_ogcs_cmd);
+                    arr.Add(escaped);
                 }
                 Alg_Result["Data"] = arr;
             }
