@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
 using System.IO;
 using Microsoft.Win32;
 
@@ -18,7 +17,7 @@ namespace DelScript
             DeleteScript();
         }
 
-        static List<CadenceInstallInfo> getRegistry(Microsoft.Win32.RegistryKey key)
+        static List<CadenceInstallInfo> ReadCadenceInstalls(RegistryKey key)
         {
             List<CadenceInstallInfo> result = new List<CadenceInstallInfo>();
             // Each subkey is one uninstall entry; only those whose Publisher contains "Cadence",
@@ -28,13 +27,13 @@ namespace DelScript
             {
                 CadenceInstallInfo info = new CadenceInstallInfo();
 
-                Microsoft.Win32.RegistryKey unistallKey = key.OpenSubKey(name);
-                object publisher = unistallKey.GetValue("Publisher");
+                RegistryKey entry = key.OpenSubKey(name);
+                object publisher = entry.GetValue("Publisher");
                 if (publisher != null)
                 {
                     if (publisher.ToString().IndexOf("Cadence") >= 0)
                     {
-                        object installPath = unistallKey.GetValue("InstallLocation");
+                        object installPath = entry.GetValue("InstallLocation");
                         if (installPath != null && installPath.ToString().Length > 0)
                         {
                             string path = installPath.ToString();
@@ -46,13 +45,13 @@ namespace DelScript
                             }
                             info.installPath = path;
 
-                            object displayName = unistallKey.GetValue("DisplayName");
+                            object displayName = entry.GetValue("DisplayName");
                             if (displayName != null)
                             {
                                 if (displayName.ToString().IndexOf("Manage") < 0)
                                 {
                                     //获取版本信息
-                                    object version = unistallKey.GetValue("DisplayVersion");
+                                    object version = entry.GetValue("DisplayVersion");
                                     if (version != null)
                                     {
                                         info.version = version.ToString();
@@ -64,7 +63,7 @@ namespace DelScript
                         }
                     }
                 }
-                unistallKey.Close();
+                entry.Close();
             }
             return result;
         }
@@ -72,57 +71,53 @@ namespace DelScript
 
         static List<CadenceInstallInfo> ReadInstallPath()
         {
-            List<CadenceInstallInfo> installPathes = new List<CadenceInstallInfo>();
+            List<CadenceInstallInfo> installs = new List<CadenceInstallInfo>();
 
-            Microsoft.Win32.RegistryKey unistallKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall");
-            if (unistallKey != null)
+            RegistryKey uninstallKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall");
+            if (uninstallKey != null)
             {
 
-                foreach (CadenceInstallInfo iter in getRegistry(unistallKey))
+                foreach (CadenceInstallInfo install in ReadCadenceInstalls(uninstallKey))
                 {
                     // Comparing full paths drops an install already listed by another entry, so
                     // each folder is cleaned once.
-                    var findInfo = installPathes.Find(r => (Path.GetFullPath(r.installPath) == Path.GetFullPath(iter.installPath)));
+                    var findInfo = installs.Find(r => (Path.GetFullPath(r.installPath) == Path.GetFullPath(install.installPath)));
                     if (findInfo == null)
                     {
-                        installPathes.Add(iter);
+                        installs.Add(install);
                     }
                 }
             }
 
             // Per-user entries are merged after the machine-wide ones, so on a duplicate path the
             // machine entry is kept.
-            Microsoft.Win32.RegistryKey unistallKey86 = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall");
-            if (unistallKey86 != null)
+            RegistryKey userUninstallKey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall");
+            if (userUninstallKey != null)
             {
-                foreach (CadenceInstallInfo iter in getRegistry(unistallKey86))
+                foreach (CadenceInstallInfo install in ReadCadenceInstalls(userUninstallKey))
                 {
-                    var findInfo = installPathes.Find(r => (Path.GetFullPath(r.installPath) == Path.GetFullPath(iter.installPath)));
+                    var findInfo = installs.Find(r => (Path.GetFullPath(r.installPath) == Path.GetFullPath(install.installPath)));
                     if (findInfo == null)
                     {
-                        installPathes.Add(iter);
+                        installs.Add(install);
                     }
                 }
             }
 
             // Ordinal-free string sort, so "10.0" sorts before "9.0"; order only decides which
             // install is processed first.
-            installPathes.Sort((x, y) => x.version.CompareTo(y.version));
+            installs.Sort((x, y) => x.version.CompareTo(y.version));
 
-            return installPathes;
+            return installs;
         }
 
-        static void DeleteFile(string selectPath)
+        static void RemoveScripts(string selectPath)
         {
-            string oldScriptPath = string.Empty; //原始脚本文件的路径
-            string pasteScriptPath = string.Empty; //用来拷贝脚本文件的路径
-
-
-            oldScriptPath = selectPath + @"\tools\capture\tclscripts\capAutoLoad\Gyro.tcl";
-            pasteScriptPath = selectPath + @"\share\pcb\etc\allegro.ilinit";
+            string tclScriptPath = selectPath + @"\tools\capture\tclscripts\capAutoLoad\Gyro.tcl"; //原始脚本文件的路径
+            string ilinitPath = selectPath + @"\share\pcb\etc\allegro.ilinit"; //加载脚本的初始化文件的路径
 
             //在当前路径下读取不到tcl文件和脚本初始化文件（代表当前路径不是想要的路径）
-            if (!File.Exists(oldScriptPath) || !File.Exists(pasteScriptPath))
+            if (!File.Exists(tclScriptPath) || !File.Exists(ilinitPath))
             {
                 //如果用户选择了根路径，那么程序就自动寻找下面有哪些目录，逐个尝试
                 // A folder that no longer exists has no subfolders to try.
@@ -133,11 +128,11 @@ namespace DelScript
                 int i = 0;
                 for (i = 0; i < directoriesCount; ++i)
                 {
-                    oldScriptPath = selectPath + @"\" + directories[i].Name + @"\tools\capture\tclscripts\capAutoLoad\Gyro.tcl";
-                    pasteScriptPath = selectPath + @"\" + directories[i].Name + @"\share\pcb\etc\allegro.ilinit";
+                    tclScriptPath = selectPath + @"\" + directories[i].Name + @"\tools\capture\tclscripts\capAutoLoad\Gyro.tcl";
+                    ilinitPath = selectPath + @"\" + directories[i].Name + @"\share\pcb\etc\allegro.ilinit";
 
                     // Either file alone is enough to accept a subfolder, and the first match wins.
-                    if (File.Exists(oldScriptPath) || File.Exists(pasteScriptPath))
+                    if (File.Exists(tclScriptPath) || File.Exists(ilinitPath))
                     {
                         selectPath = selectPath + @"\" + directories[i].Name;
                         break;
@@ -147,42 +142,42 @@ namespace DelScript
                 // below then skip them.
                 if (i >= directoriesCount)
                 {
-                    oldScriptPath = selectPath + @"\tools\capture\tclscripts\capAutoLoad\Gyro.tcl";
-                    pasteScriptPath = selectPath + @"\share\pcb\etc\allegro.ilinit";
+                    tclScriptPath = selectPath + @"\tools\capture\tclscripts\capAutoLoad\Gyro.tcl";
+                    ilinitPath = selectPath + @"\share\pcb\etc\allegro.ilinit";
                 }
             }
-            if (File.Exists(oldScriptPath))
+            if (File.Exists(tclScriptPath))
             {
-                File.Delete(oldScriptPath);
+                File.Delete(tclScriptPath);
             }
 
             //修改脚本文件
-            if (File.Exists(pasteScriptPath))
+            if (File.Exists(ilinitPath))
             {
-                List<string> pastedScriptLines = new List<string>(File.ReadAllLines(pasteScriptPath));
+                List<string> ilinitLines = new List<string>(File.ReadAllLines(ilinitPath));
 
                 // Only the first line containing "GTAllegro" is removed; the break is required
                 // because removing from a list during foreach would throw on the next step.
-                foreach (string line in pastedScriptLines)
+                foreach (string line in ilinitLines)
                 {
                     if (line.IndexOf("GTAllegro") >= 0)
                     {
-                        pastedScriptLines.Remove(line);
+                        ilinitLines.Remove(line);
                         break;
                     }
                 }
 
                 // The file is rewritten even when no line was removed.
-                File.WriteAllLines(pasteScriptPath, pastedScriptLines.ToArray());
+                File.WriteAllLines(ilinitPath, ilinitLines.ToArray());
             }
         }
 
 
         static void DeleteScript()
         {
-            foreach (CadenceInstallInfo iter in ReadInstallPath())
+            foreach (CadenceInstallInfo install in ReadInstallPath())
             {
-                DeleteFile(Path.GetFullPath(iter.installPath));
+                RemoveScripts(Path.GetFullPath(install.installPath));
             }
 
 
