@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics.Eventing.Reader;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
-using System.Security.Policy;
 using System.Text;
 
 public class User32API
@@ -30,7 +28,7 @@ public class User32API
             uint parentPid = 0;
             int currentPid = System.Diagnostics.Process.GetCurrentProcess().Id;
             IntPtr handleToSnapshot = CreateToolhelp32Snapshot(TH32CS_SNAPPROCESS, 0);
-            if (handleToSnapshot == System.IntPtr.Zero)
+            if (handleToSnapshot == IntPtr.Zero)
             {
                 return null;
             }
@@ -113,14 +111,14 @@ public class User32API
     public static int Get3DESData(ref string dst, string src)
     {
         byte[] binData = Convert.FromBase64String(src);
-        using (TripleDESCryptoServiceProvider tDESalg = new TripleDESCryptoServiceProvider())
+        using (TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider())
         {
-            tDESalg.Key = Encoding.ASCII.GetBytes("REPLACE_WITH_24BYTE_KEY!");
-            tDESalg.IV = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 };
-            tDESalg.Mode = CipherMode.ECB;//定义工作模式
-            tDESalg.Padding = PaddingMode.None;//定义填充模式
-            ICryptoTransform cTransform = tDESalg.CreateDecryptor();
-            dst = Encoding.UTF8.GetString(cTransform.TransformFinalBlock(binData, 0, binData.Length)).Replace("\0", "").Trim();//解密
+            des.Key = Encoding.ASCII.GetBytes("REPLACE_WITH_24BYTE_KEY!");
+            des.IV = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 };
+            des.Mode = CipherMode.ECB;//定义工作模式
+            des.Padding = PaddingMode.None;//定义填充模式
+            ICryptoTransform transform = des.CreateDecryptor();
+            dst = Encoding.UTF8.GetString(transform.TransformFinalBlock(binData, 0, binData.Length)).Replace("\0", "").Trim();//解密
         }
         return 0;
     }

@@ -1,9 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Data;
 using System.IO;
-using System.Security.Cryptography;
 using System.Text;
 using CommonUtility.Extension;
 
@@ -28,10 +25,10 @@ namespace CommonUtility
             ext = ext.Trim(new char[] { '.' });
 
             //下面这段代码只是暂时过滤不想要的扩展名。
-            List<string> extYesList = new List<string> { "jpg", "jpeg", "png", "txt", "json", "zip", "svg" };
+            List<string> allowedExts = new List<string> { "jpg", "jpeg", "png", "txt", "json", "zip", "svg" };
             // Only these extensions can pass; "gif" has a case below but is rejected here first,
             // so that case is never reached.
-            if (!extYesList.Exists(item => item.EqualsIgnoreCase(ext)))
+            if (!allowedExts.Exists(item => item.EqualsIgnoreCase(ext)))
                 return false;
 
             // Joins the first two byte values as decimal text, e.g. bytes 255 and 216 give
@@ -102,7 +99,7 @@ namespace CommonUtility
                     try
                     {
                         //文件太长的话，应该要报错的---.net中 byte[]最大不能超过2GB
-                        if (fs.Length > 2147483647)
+                        if (fs.Length > int.MaxValue)
                             return null;
                         // A missing file returns null, and so does any read error; callers must
                         // treat null as failure.
@@ -245,7 +242,7 @@ namespace CommonUtility
         {
             try
             {
-                System.IO.File.WriteAllText(path, contents, Encoding.UTF8);
+                File.WriteAllText(path, contents, Encoding.UTF8);
                 return true;
             }
             catch
@@ -331,7 +328,7 @@ namespace CommonUtility
             for (int i = 0; i < filePaths.Count; i++)
             {
                 var item = filePaths[i];
-                var isSpeailCopy = false;
+                var isSelected = false;
                 // With no filter every file is copied; otherwise only files whose relative path
                 // starts with one of the prefixes.
                 if (specialPaths != null && specialPaths.Count > 0)
@@ -340,19 +337,19 @@ namespace CommonUtility
                     {
                         if (item.StartsWith(specialPaths[j], StringComparison.OrdinalIgnoreCase))
                         {
-                            isSpeailCopy = true;
+                            isSelected = true;
                             break;
                         }
                     }
                 }
                 else
                 {
-                    isSpeailCopy = true;
+                    isSelected = true;
                 }
-                if (isSpeailCopy)
+                if (isSelected)
                 {
                     var destinationPath = destinationDir + item;
-                    var parentDir = System.IO.Path.GetDirectoryName(destinationPath);
+                    var parentDir = Path.GetDirectoryName(destinationPath);
                     if (!Directory.Exists(parentDir)) Directory.CreateDirectory(parentDir);
                     // Existing destination files are overwritten; any IO error throws, so true
                     // only means every file was copied.
@@ -384,8 +381,7 @@ namespace CommonUtility
                 var content = File.ReadAllText(filePath, Encoding.UTF8);
                 if (!string.IsNullOrEmpty(content))
                 {
-                    var obj = content.ToJsonObject<T>();
-                    return obj;
+                    return content.ToJsonObject<T>();
                 }
             }
             catch (Exception ex)

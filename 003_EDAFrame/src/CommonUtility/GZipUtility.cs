@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
+using System.Threading;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Zip;
 
@@ -39,7 +40,7 @@ namespace CommonUtility
         {
             using (GZipInputStream gzip = new GZipInputStream(new MemoryStream(source)))
             {
-                using (MemoryStream mMemory = new MemoryStream())
+                using (MemoryStream memory = new MemoryStream())
                 {
                     int length;
                     byte[] buffer = new byte[4096];
@@ -47,35 +48,34 @@ namespace CommonUtility
                     {
                         length = gzip.Read(buffer, 0, buffer.Length);
                         if (length > 0)
-                            mMemory.Write(buffer, 0, length);
+                            memory.Write(buffer, 0, length);
                         else
                             break;
 
                         // Above 50 MB of output each further chunk is logged, but decompression
                         // continues.
-                        if (mMemory.Length > 1024 * 1024 * 50)//50M
+                        if (memory.Length > 1024 * 1024 * 50)//50M
                         {
-                            APPDebug.Log("mMemory.Length:" + mMemory.Length + ";sourcelength:" + source.Length + " DeCompress\\");
+                            APPDebug.Log("memory.Length:" + memory.Length + ";sourcelength:" + source.Length + " DeCompress\\");
                         }
 
                         // At 500 MB output stops and the truncated data is returned without any
                         // error signal.
-                        if (mMemory.Length > 1024 * 1024 * 500)//500M
+                        if (memory.Length > 1024 * 1024 * 500)//500M
                         {
-                            APPDebug.Log("mMemory.Length:" + mMemory.Length + ";sourcelength:" + source.Length + " DeCompress\\");
+                            APPDebug.Log("memory.Length:" + memory.Length + ";sourcelength:" + source.Length + " DeCompress\\");
                             break;
                         }
                     }
                     gzip.Close();
-                    return mMemory.ToArray();
+                    return memory.ToArray();
                 }
             }
         }
 
         public static byte[] CompressStringToArray(this string source)
         {
-            byte[] bytestr = Encoding.UTF8.GetBytes(source);
-            return bytestr.Compress();
+            return Encoding.UTF8.GetBytes(source).Compress();
         }
 
         public static bool CompressFilesInDirectory(string directory, string destinationZipFileName)
@@ -95,10 +95,9 @@ namespace CommonUtility
                     specialPaths[i] = specialPaths[i].Replace("/", "\\");
                 }
             }
-            var gbkEndoding = Encoding.GetEncoding("gbk");
             // Entry names are stored in the GBK code page so non-ASCII file names keep their
             // characters; this setting is static and affects every zip operation in the process.
-            ZipStrings.CodePage = gbkEndoding.CodePage;
+            ZipStrings.CodePage = Encoding.GetEncoding("gbk").CodePage;
             using (ZipOutputStream zips = new ZipOutputStream(File.Open(destinationZipFileName, FileMode.Create)))
             {
                 // Zip64 off keeps the archive readable by tools without Zip64 support, but limits
@@ -110,23 +109,23 @@ namespace CommonUtility
                     var item = filePaths[i];
                     // Same prefix filter as FileUtility.CopyFilesInDirectory: no list means every
                     // file.
-                    var isSpeailCopy = false;
+                    var isSelected = false;
                     if (specialPaths != null && specialPaths.Count > 0)
                     {
                         for (int j = 0; j < specialPaths.Count; j++)
                         {
                             if (item.StartsWith(specialPaths[j], StringComparison.OrdinalIgnoreCase))
                             {
-                                isSpeailCopy = true;
+                                isSelected = true;
                                 break;
                             }
                         }
                     }
                     else
                     {
-                        isSpeailCopy = true;
+                        isSelected = true;
                     }
-                    if (isSpeailCopy)
+                    if (isSelected)
                     {
                         zips.PutNextEntry(new ZipEntry(item));
                         byte[] buffer = new byte[1024 * 1024 / 2];
@@ -152,39 +151,38 @@ namespace CommonUtility
         {
             decompressToDir = decompressToDir.Replace("/", "\\");
             if (!decompressToDir.EndsWith("\\")) decompressToDir += "\\";
-            if (!System.IO.Directory.Exists(decompressToDir))
+            if (!Directory.Exists(decompressToDir))
             {
-                System.IO.Directory.CreateDirectory(decompressToDir);
+                Directory.CreateDirectory(decompressToDir);
             }
             // Stream.Length must be supported, so zipFileStream has to be seekable.
             long maxSize = zipFileStream.Length; //预估压缩最大值
             long actualSize = 0; //实际大小
             if (maxMultiple != null) maxSize = maxSize * maxMultiple.Value;
 
-            var gbkEndoding = Encoding.GetEncoding("gbk");
-            ZipStrings.CodePage = gbkEndoding.CodePage;
+            ZipStrings.CodePage = Encoding.GetEncoding("gbk").CodePage;
 
-            using (ZipInputStream s = new ZipInputStream(zipFileStream))
+            using (ZipInputStream zip = new ZipInputStream(zipFileStream))
             {
-                ZipEntry theEntry = null;
+                ZipEntry entry = null;
 
-                while ((theEntry = s.GetNextEntry()) != null)
+                while ((entry = zip.GetNextEntry()) != null)
                 {
-                    string path = decompressToDir + theEntry.Name;
+                    string path = decompressToDir + entry.Name;
                     // Entry names containing ".." or rooted paths are skipped so nothing is
                     // written outside decompressToDir.
                     if (!IsPathInsideDirectory(path, decompressToDir))
                     {
-                        APPDebug.Log("Skip zip entry outside target directory:" + theEntry.Name);
+                        APPDebug.Log("Skip zip entry outside target directory:" + entry.Name);
                         continue;
                     }
                     string directory = Path.GetDirectoryName(path);
-                    if (!System.IO.Directory.Exists(directory))
+                    if (!Directory.Exists(directory))
                     {
-                        System.IO.Directory.CreateDirectory(directory);
+                        Directory.CreateDirectory(directory);
                     }
 
-                    if (theEntry.IsFile)
+                    if (entry.IsFile)
                     {
                         using (FileStream writer = File.Create(path))
                         {
@@ -192,7 +190,7 @@ namespace CommonUtility
                             while (true)
                             {
                                 byte[] data = new byte[bufferSize];
-                                size = s.Read(data, 0, data.Length);
+                                size = zip.Read(data, 0, data.Length);
                                 if (size > 0)
                                 {
                                     writer.Write(data, 0, size);
@@ -228,43 +226,42 @@ namespace CommonUtility
         {
             decompressToDir = decompressToDir.Replace("/", "\\");
             if (!decompressToDir.EndsWith("\\")) decompressToDir += "\\";
-            if (!System.IO.Directory.Exists(decompressToDir))
+            if (!Directory.Exists(decompressToDir))
             {
-                System.IO.Directory.CreateDirectory(decompressToDir);
+                Directory.CreateDirectory(decompressToDir);
             }
             long maxSize = zipFileStream.Length; //预估压缩最大值
             long actualSize = 0; //实际大小
             if (maxMultiple != null) maxSize = maxSize * maxMultiple.Value;
-            object lock_obj = new object();
-            bool callbackcalled = false;
+            object lockObj = new object();
+            bool callbackCalled = false;
             bool canExecute = true;
             // Counts writes still pending; with needContinue it decides when the last completing
             // write may report success.
             var asyncNumber = 0;
             var needContinue = true;
 
-            var gbkEndoding = Encoding.GetEncoding("gbk");   
-            ZipStrings.CodePage = gbkEndoding.CodePage;
+            ZipStrings.CodePage = Encoding.GetEncoding("gbk").CodePage;
 
-            using (ZipInputStream s = new ZipInputStream(zipFileStream))
+            using (ZipInputStream zip = new ZipInputStream(zipFileStream))
             {
-                ZipEntry theEntry = null;
+                ZipEntry entry = null;
 
-                while ((theEntry = s.GetNextEntry()) != null && canExecute)
+                while ((entry = zip.GetNextEntry()) != null && canExecute)
                 {
-                    string path = decompressToDir + theEntry.Name;
+                    string path = decompressToDir + entry.Name;
                     if (!IsPathInsideDirectory(path, decompressToDir))
                     {
-                        APPDebug.Log("Skip zip entry outside target directory:" + theEntry.Name);
+                        APPDebug.Log("Skip zip entry outside target directory:" + entry.Name);
                         continue;
                     }
                     string directory = Path.GetDirectoryName(path);
-                    if (!System.IO.Directory.Exists(directory))
+                    if (!Directory.Exists(directory))
                     {
-                        System.IO.Directory.CreateDirectory(directory);
+                        Directory.CreateDirectory(directory);
                     }
 
-                    if (theEntry.IsFile)
+                    if (entry.IsFile)
                     {
                         using (FileStream writer = File.Create(path, bufferSize, FileOptions.Asynchronous))
                         {
@@ -274,10 +271,10 @@ namespace CommonUtility
                                 // A new buffer per chunk is needed because the previous one may
                                 // still be in use by a pending asynchronous write.
                                 byte[] data = new byte[bufferSize];
-                                size = s.Read(data, 0, data.Length);
+                                size = zip.Read(data, 0, data.Length);
                                 if (size > 0)
                                 {
-                                    System.Threading.Interlocked.Increment(ref asyncNumber);
+                                    Interlocked.Increment(ref asyncNumber);
                                     writer.BeginWrite(data, 0, size, (ar) =>
                                     {
                                         try
@@ -289,24 +286,24 @@ namespace CommonUtility
                                             APPDebug.Log(ex.Message);
                                             canExecute = false;
                                         }
-                                        System.Threading.Interlocked.Decrement(ref asyncNumber);
-                                        if (!callbackcalled)
+                                        Interlocked.Decrement(ref asyncNumber);
+                                        if (!callbackCalled)
                                         {
                                             //收到调用回调---完成解压
-                                            lock (lock_obj)
+                                            lock (lockObj)
                                             {
                                                 // Checked again inside the lock because several
                                                 // write completions can race here.
-                                                if (!callbackcalled)
+                                                if (!callbackCalled)
                                                 {
                                                     if (!canExecute)
                                                     {
-                                                        callbackcalled = true;
+                                                        callbackCalled = true;
                                                         callBack(false);
                                                     }
                                                     else if (!needContinue && asyncNumber == 0)
                                                     {
-                                                        callbackcalled = true;
+                                                        callbackCalled = true;
                                                         callBack(true);
                                                     }
                                                 }
@@ -332,7 +329,7 @@ namespace CommonUtility
                                 }
                             }
                             // The stream is closed below, so its pending writes must end first.
-                            System.Threading.SpinWait.SpinUntil(() => asyncNumber == 0);
+                            SpinWait.SpinUntil(() => asyncNumber == 0);
 
                         }
                     }
@@ -346,13 +343,13 @@ namespace CommonUtility
             if (asyncNumber == 0)
             {
                 //收到调用回调---完成解压
-                if (!callbackcalled)
+                if (!callbackCalled)
                 {
-                    lock (lock_obj)
+                    lock (lockObj)
                     {
-                        if (!callbackcalled)
+                        if (!callbackCalled)
                         {
-                            callbackcalled = true;
+                            callbackCalled = true;
                             callBack(canExecute);
                         }
                     }
@@ -393,8 +390,7 @@ namespace CommonUtility
                     {
                         using (FileStream fileStreamSource = new FileStream(sourceFile, FileMode.Open, FileAccess.Read))
                         {
-                            string dir = Path.GetFileName(sourceFile);
-                            ZipEntry zipEntry = new ZipEntry(dir);
+                            ZipEntry zipEntry = new ZipEntry(Path.GetFileName(sourceFile));
                             // An empty key means no password; a null key throws, which is caught
                             // below and returns false.
                             if (key.Length > 0)
@@ -512,7 +508,7 @@ namespace CommonUtility
                     {
                         int num = 2048;
                         byte[] data = new byte[2048];
-                        char[] chars = new char[Encoding.Default.GetMaxCharCount(2048)];
+                        char[] chars = new char[Encoding.Default.GetMaxCharCount(data.Length)];
                         while (true)
                         {
                             num = zipInputStream.Read(data, 0, data.Length);

@@ -81,8 +81,8 @@ namespace EDA_Frame.HttpClient
             info.protocolVersion = strServiceVer.Trim();
             info.cpu = MachineInfo.cpuId().Trim();
             info.bios = MachineInfo.biosId().Trim();
-            info.sessionId = string.Empty.Trim();
-            info.TerminalId = string.Empty.Trim();
+            info.sessionId = string.Empty;
+            info.TerminalId = string.Empty;
             info.speTripleDesKey = "YOUR_TRIPLE_DES_KEY";
         }
 
@@ -147,7 +147,7 @@ namespace EDA_Frame.HttpClient
                             url = string.Format("{0}{1}", url, _actionId);
                         }
                         APPDebug.Log("Url:"+url);
-                        HttpWebRequest httpReq = System.Net.WebRequest.Create(url) as HttpWebRequest;
+                        HttpWebRequest httpReq = WebRequest.Create(url) as HttpWebRequest;
                         httpReq.ServicePoint.Expect100Continue = false;
                         httpReq.ContentType = "application/octet-stream";
                         httpReq.Method = "GET";
@@ -180,9 +180,9 @@ namespace EDA_Frame.HttpClient
 		}
 
 
-        public System.IO.Stream SendGetHttp(string url)
+        public Stream SendGetHttp(string url)
         {
-            System.Net.WebRequest request = System.Net.WebRequest.Create(url);
+            WebRequest request = WebRequest.Create(url);
             if (proxy.startProxy)
             {
                 request.Credentials = CredentialCache.DefaultCredentials;
@@ -196,9 +196,8 @@ namespace EDA_Frame.HttpClient
                 webProxy.Credentials = new NetworkCredential(proxy.userName, proxy.password);
                 request.Proxy = webProxy;
             }
-            System.Net.WebResponse response = request.GetResponse();
-            System.IO.Stream st = response.GetResponseStream();
-            return st;
+            WebResponse response = request.GetResponse();
+            return response.GetResponseStream();
         }
 
 
@@ -211,7 +210,7 @@ namespace EDA_Frame.HttpClient
 		/// <param name="encryType">请求参数加密方式</param>
 		public void SendGetHttp(HttpServiceUrlEnum urlEnum,string _actionId, string paramString, string keyId, short encryType = 0)
         {
-            SendGetHttp(urlEnum, _actionId, paramString, keyId, Singleton<velranor.Manager.IHandlerMgr>.getInstance().SendHttpHandler, encryType);
+            SendGetHttp(urlEnum, _actionId, paramString, keyId, IHandlerMgr.getInstance().SendHttpHandler, encryType);
         }
 		
 		/// <summary>
@@ -286,23 +285,19 @@ namespace EDA_Frame.HttpClient
                     }
                     catch (Exception ex)
                     {
-                        if (ex != null)
+                        if (_actionId == "InitSession")
                         {
-                            if (_actionId == "InitSession")
-                            {
-                                dataCallback(_actionId, ex.Message, 1, keyId);
-                            }
-                            else
-                            {
-                                processDataCallback(_actionId, ex.Message, 1, keyId);
-                            }
+                            dataCallback(_actionId, ex.Message, 1, keyId);
+                        }
+                        else
+                        {
+                            processDataCallback(_actionId, ex.Message, 1, keyId);
                         }
                     }
                 }
 			})); 
 			th.IsBackground = true;
 			th.Start();
-            return;
         }
         /// <summary>
 		/// 服务端请求，Post方式，异步提交
@@ -318,26 +313,20 @@ namespace EDA_Frame.HttpClient
 
         public void InitSession()
         {
-            object paramObj = new object();
-            paramObj = new {
-            };
+            object paramObj = new { };
             SendHttp(HttpServiceUrlEnum.apiaccount, "InitSession", paramObj, "", 0);
         }
 
         public void InitSession(Action<string, string, int, string>dataCallback)
         {
-            object paramObj = new object();
-            paramObj = new
-            {
-            };
+            object paramObj = new { };
             SendHttp(HttpServiceUrlEnum.apiaccount, "InitSession", paramObj, "", dataCallback,0);
         }
 
         public void SetKey()
         {
             info.tripleDesKey = ServiceBytesPwdHelper.Generate3DesKey();
-            object paramObj = new object();
-            paramObj = new { Key = info.tripleDesKey };
+            object paramObj = new { Key = info.tripleDesKey };
             SendHttp(HttpServiceUrlEnum.apiaccount, "SetKey", paramObj, "", 4);
         }
 
@@ -389,7 +378,7 @@ namespace EDA_Frame.HttpClient
                     SetKey();
                         if (reloginFlag != 0)
                         {
-                            Singleton<velranor.Manager.IHandlerMgr>.getInstance().SendHttpHandler("NeedRelogin", resultStr, resultCode, keyId);
+                            IHandlerMgr.getInstance().SendHttpHandler("NeedRelogin", resultStr, resultCode, keyId);
                         }
                 }
                 else
@@ -427,7 +416,7 @@ namespace EDA_Frame.HttpClient
                 {
                     initCount = 0;
                     reloginFlag = 0;
-                    Singleton<velranor.Manager.IHandlerMgr>.getInstance().SendHttpHandler(actionId, resultStr, resultCode, keyId);
+                    IHandlerMgr.getInstance().SendHttpHandler(actionId, resultStr, resultCode, keyId);
                 }
                 
         }   

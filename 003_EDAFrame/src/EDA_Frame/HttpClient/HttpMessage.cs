@@ -1,12 +1,11 @@
 using CommonUtility.Extension;
 using System;
-using System.Linq;
 using System.Text;
 using System.Net;
 using System.IO;
 using CommonUtility;
-using velranor.Manager;
 using System.Web;
+using System.Security.Cryptography;
 
 namespace EDA_Frame.HttpClient
 {
@@ -77,10 +76,6 @@ namespace EDA_Frame.HttpClient
                     logSb.AppendFormat("请求返回值={1}{0}{1}", resString, Environment.NewLine);
                 }
                 processDataCallback.Invoke(actionId, resString, resultCode,keyId);
-            }
-            catch (Exception ex)
-            {
-                throw ex;
             }
             finally
             {
@@ -164,22 +159,21 @@ namespace EDA_Frame.HttpClient
                     postByte = GZipUtility.Compress(contentByte);
                     break;
                 case 6:
-                    postByte = CryptographyUtility.TripleDesEncrypt(info.tripleDesKey, null, contentByte, Encoding.UTF8, System.Security.Cryptography.CipherMode.ECB);
+                    postByte = CryptographyUtility.TripleDesEncrypt(info.tripleDesKey, null, contentByte, Encoding.UTF8, CipherMode.ECB);
                     break;
                 case 3:
-                    byte[] destr = CryptographyUtility.TripleDesEncrypt(info.tripleDesKey, null, contentByte, Encoding.UTF8, System.Security.Cryptography.CipherMode.ECB);
+                    byte[] destr = CryptographyUtility.TripleDesEncrypt(info.tripleDesKey, null, contentByte, Encoding.UTF8, CipherMode.ECB);
 
-                    byte[] zipData = GZipUtility.Compress(destr);
-                    postByte = zipData;
+                    postByte = GZipUtility.Compress(destr);
                     break;
                 case 4:
                     postByte = CryptographyUtility.RsaEncryptByParameters(paramString, info.Modulus, info.Exponent);
                     break;
                 case 5://TripleDes加密2
-                    postByte = CryptographyUtility.TripleDesEncrypt(info.speTripleDesKey, null, contentByte, Encoding.UTF8, System.Security.Cryptography.CipherMode.ECB);
+                    postByte = CryptographyUtility.TripleDesEncrypt(info.speTripleDesKey, null, contentByte, Encoding.UTF8, CipherMode.ECB);
                     break;
                 case 7://TripleDes加密2后压缩
-                    byte[] destr2 = CryptographyUtility.TripleDesEncrypt(info.speTripleDesKey, null, contentByte, Encoding.UTF8, System.Security.Cryptography.CipherMode.ECB);
+                    byte[] destr2 = CryptographyUtility.TripleDesEncrypt(info.speTripleDesKey, null, contentByte, Encoding.UTF8, CipherMode.ECB);
                     postByte = GZipUtility.Compress(destr2);
                     break;
             }
@@ -206,21 +200,20 @@ namespace EDA_Frame.HttpClient
                     postByte = GZipUtility.Compress(contentByte);
                     break;
                 case 6:
-                    postByte = CryptographyUtility.TripleDesEncrypt(info.tripleDesKey, null, contentByte, Encoding.UTF8, System.Security.Cryptography.CipherMode.ECB);
+                    postByte = CryptographyUtility.TripleDesEncrypt(info.tripleDesKey, null, contentByte, Encoding.UTF8, CipherMode.ECB);
                     break;
                 case 3:
-                    byte[] destr = CryptographyUtility.TripleDesEncrypt(info.tripleDesKey, null, contentByte, Encoding.UTF8, System.Security.Cryptography.CipherMode.ECB);
-                    byte[] zipData = GZipUtility.Compress(destr);
-                    postByte = zipData;
+                    byte[] destr = CryptographyUtility.TripleDesEncrypt(info.tripleDesKey, null, contentByte, Encoding.UTF8, CipherMode.ECB);
+                    postByte = GZipUtility.Compress(destr);
                     break;
                 case 4:
                     postByte = CryptographyUtility.RsaEncryptByParameters(Encoding.UTF8.GetString(paramString), info.Modulus, info.Exponent);
                     break;
                 case 5://TripleDes加密2
-                    postByte = CryptographyUtility.TripleDesEncrypt(info.speTripleDesKey, null, contentByte, Encoding.UTF8, System.Security.Cryptography.CipherMode.ECB);
+                    postByte = CryptographyUtility.TripleDesEncrypt(info.speTripleDesKey, null, contentByte, Encoding.UTF8, CipherMode.ECB);
                     break;
                 case 7://TripleDes加密2后压缩
-                    byte[] destr2 = CryptographyUtility.TripleDesEncrypt(info.speTripleDesKey, null, contentByte, Encoding.UTF8, System.Security.Cryptography.CipherMode.ECB);
+                    byte[] destr2 = CryptographyUtility.TripleDesEncrypt(info.speTripleDesKey, null, contentByte, Encoding.UTF8, CipherMode.ECB);
                     postByte = GZipUtility.Compress(destr2);
                     break;
             }
@@ -228,16 +221,14 @@ namespace EDA_Frame.HttpClient
         }
 
         public static string Generate3DesKey() {
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
-            using (System.Security.Cryptography.RandomNumberGenerator rand = System.Security.Cryptography.RandomNumberGenerator.Create())
+            StringBuilder sb = new StringBuilder();
+            using (RandomNumberGenerator rand = RandomNumberGenerator.Create())
             {
                 byte[] buffer = new byte[4];
                 for (int i = 0; i < 24; i++)
                 {
                     rand.GetBytes(buffer);
-                    int num = 48 + (int)(BitConverter.ToUInt32(buffer, 0) % 79);
-                    char str = (char)num;
-                    sb.Append(str);
+                    sb.Append((char)(48 + (int)(BitConverter.ToUInt32(buffer, 0) % 79)));
                 }
             }
             return sb.ToString().Trim();

@@ -35,10 +35,7 @@ namespace EDA_Frame.NewHttpClient
 
         public void InitSession(Action<string, string, int, string> dataCallback)
         {
-            object paramObj = new object();
-            paramObj = new
-            {
-            };
+            object paramObj = new { };
             SendPostHttp("account/", paramObj, "InitSession", dataCallback, 0);
         }
 
@@ -67,7 +64,7 @@ namespace EDA_Frame.NewHttpClient
                             url = string.Format("{0}{1}", url, _classId);
                         }
                         APPDebug.Log("Url:" + url);
-                        HttpWebRequest httpReq = System.Net.WebRequest.Create(url) as HttpWebRequest;
+                        HttpWebRequest httpReq = WebRequest.Create(url) as HttpWebRequest;
                         httpReq.ServicePoint.Expect100Continue = false;
                         httpReq.ContentType = "application/octet-stream";
                         httpReq.Method = "GET";
@@ -139,30 +136,26 @@ namespace EDA_Frame.NewHttpClient
                     catch (Exception ex)
                     {
                         Console.WriteLine(ex.Message);
-                        if (ex != null)
+                        if (keyId == "InitSession")
                         {
-                            if (keyId == "InitSession")
-                            {
-                                dataCallback(_classId, ex.Message, 1, keyId);
-                            }
-                            else
-                            {
-                                processDataCallback(_classId, ex.Message, 1, keyId);
-                            }
+                            dataCallback(_classId, ex.Message, 1, keyId);
+                        }
+                        else
+                        {
+                            processDataCallback(_classId, ex.Message, 1, keyId);
                         }
                     }
                 }
             }));
             th.IsBackground = true;
             th.Start();
-            return;
         }
 
 
         public void processDataCallback(string actionId, string resultStr, int resultCode, string keyId)
         {
 
-            Singleton<velranor.Manager.IHandlerMgr>.getInstance().SendHttpHandler(keyId, resultStr, resultCode, actionId);
+            IHandlerMgr.getInstance().SendHttpHandler(keyId, resultStr, resultCode, actionId);
 
         }
     }

@@ -1,9 +1,8 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
+using System.Web;
 using CommonUtility.Extension;
 using CommonUtility;
 
@@ -38,10 +37,7 @@ namespace EDA_Frame.NewHttpClient
         public byte[] PackData(string paramString, short encryType = 0)
         {
             // encryType is not read; the body is always plain UTF-8 bytes of paramString.
-            byte[] data = null;
-            var resultBytes = Encoding.UTF8.GetBytes(paramString);
-            data = resultBytes;
-            return data;
+            return Encoding.UTF8.GetBytes(paramString);
         }
 
         /// <summary>
@@ -49,14 +45,14 @@ namespace EDA_Frame.NewHttpClient
         /// </summary>
         public void ReadMessage(HttpWebRequest req, Action<string, string, int,string> processDataCallback)
         {
-            var s_builder = new StringBuilder();
+            var log = new StringBuilder();
 
             HttpWebResponse response = null;
             Stream resStream = null;
             MemoryStream writeMemory = null;
             try
             {
-                s_builder.AppendFormat("请求时间:{0:yyyy-MM-dd HH:mm:ss.fff}{1}", DateTime.Now, Environment.NewLine);
+                log.AppendFormat("请求时间:{0:yyyy-MM-dd HH:mm:ss.fff}{1}", DateTime.Now, Environment.NewLine);
                 // GetResponse throws WebException for non-success HTTP statuses, so the handler is
                 // only called when a response body is actually received.
                 response = (HttpWebResponse)req.GetResponse();
@@ -65,19 +61,15 @@ namespace EDA_Frame.NewHttpClient
 
                 // The result code travels in a response header, not in the body; the handler gets
                 // it as a separate argument.
-                var resultCodeString = response.Headers.Get("ResultCode");
-                var _resultCode = resultCodeString.ToInt32();//错误码
+                var resultCode = response.Headers.Get("ResultCode").ToInt32();//错误码
 
 
-                var bodyEncryptTypeString = response.Headers.Get("BodyEncryptType");
-
-
-                var _bodyEncryptType = bodyEncryptTypeString.ToInt32();
-                s_builder.AppendFormat("请求结束时间:{0:yyyy-MM-dd HH:mm:ss.fff}{1}", DateTime.Now, Environment.NewLine);
-                s_builder.AppendFormat("PackageResultCode={0}{1}", _resultCode, Environment.NewLine);
+                var bodyEncryptType = response.Headers.Get("BodyEncryptType").ToInt32();
+                log.AppendFormat("请求结束时间:{0:yyyy-MM-dd HH:mm:ss.fff}{1}", DateTime.Now, Environment.NewLine);
+                log.AppendFormat("PackageResultCode={0}{1}", resultCode, Environment.NewLine);
                 // ResultMessage is URL-encoded in the header, so it is decoded before logging.
-                s_builder.AppendFormat("ResultMessage={0}{1}", System.Web.HttpUtility.UrlDecode(response.Headers.Get("ResultMessage")), Environment.NewLine);
-                s_builder.AppendFormat("BodyEncryptType={0}{1}", _bodyEncryptType, Environment.NewLine);
+                log.AppendFormat("ResultMessage={0}{1}", HttpUtility.UrlDecode(response.Headers.Get("ResultMessage")), Environment.NewLine);
+                log.AppendFormat("BodyEncryptType={0}{1}", bodyEncryptType, Environment.NewLine);
 
                 writeMemory = new MemoryStream();
                 var data = new byte[255];
@@ -96,15 +88,11 @@ namespace EDA_Frame.NewHttpClient
 
                 var responseString = Encoding.UTF8.GetString(data);
                 Console.WriteLine(responseString);
-                // The handler runs inside the try, so an exception it throws is rethrown here and
-                // the streams are still closed by finally.
-                processDataCallback(actionId, responseString, _resultCode,keyId);
+                // The handler runs inside the try, so the streams are closed by finally even when it
+                // throws.
+                processDataCallback(actionId, responseString, resultCode,keyId);
 
 
-            }
-            catch (Exception ex)
-            {
-                throw ex;
             }
             finally
             {

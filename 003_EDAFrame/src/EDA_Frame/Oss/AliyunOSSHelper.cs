@@ -55,7 +55,7 @@ namespace EDA_Frame.Oss
         public string getFileMd5(string filePath, string key)
         {
             string filemd5 = string.Empty;
-            string tempfile = System.Windows.Forms.Application.StartupPath + "\\Cache\\Temp.key";
+            string tempfile = Application.StartupPath + "\\Cache\\Temp.key";
 
             if (!FileHelper.IsExistFile(filePath))
                 return "";
@@ -65,7 +65,7 @@ namespace EDA_Frame.Oss
             }
             try
             {
-                if (CommonUtility.GZipUtility.CompressFile(filePath, tempfile, key))
+                if (GZipUtility.CompressFile(filePath, tempfile, key))
                 {
                     filemd5 = getFileMd5(tempfile);
                 }
@@ -83,9 +83,9 @@ namespace EDA_Frame.Oss
             string localFilename, string ossFilename, string res_bucketName, string res_demopic, string key, string localMd5)
         {
             OssUploadFileInfo pcbInfo = new OssUploadFileInfo();
-            string uploadrul = "";
+            string uploadUrl = "";
 
-            string tempfile = System.Windows.Forms.Application.StartupPath + "\\Cache\\Temp.key";
+            string tempfile = Application.StartupPath + "\\Cache\\Temp.key";
             if (!Directory.Exists(Path.GetDirectoryName(tempfile)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(tempfile));
@@ -100,10 +100,10 @@ namespace EDA_Frame.Oss
                 string filename = ossFilename;
                 if (key.Length > 0)
                 {
-                    if (!CommonUtility.GZipUtility.CompressFile(localFilename, tempfile, key))
+                    if (!GZipUtility.CompressFile(localFilename, tempfile, key))
                     {
                         pcbInfo.pcbsize = -3;
-                        pcbInfo.pcburl = string.Format("文件压缩失败");
+                        pcbInfo.pcburl = "文件压缩失败";
                         return pcbInfo;
                     }
                     
@@ -114,7 +114,7 @@ namespace EDA_Frame.Oss
                 if (localMd5 == tempMD5)
                 {
                     pcbInfo.pcbsize = -2;
-                    pcbInfo.pcburl = string.Format("文件已上传过,请勿重复上传");
+                    pcbInfo.pcburl = "文件已上传过,请勿重复上传";
                     return pcbInfo;
                 }
 
@@ -125,9 +125,9 @@ namespace EDA_Frame.Oss
                 
 
                 PutObjectResult result = client.PutObject(res_bucketName, filename, tempfile, metadata);
-                if (((Aliyun.OSS.Model.GenericResult)result).HttpStatusCode == HttpStatusCode.OK)
+                if (result.HttpStatusCode == HttpStatusCode.OK)
                 {
-                    uploadrul= string.Format("{0}/{1}", res_demopic, filename);
+                    uploadUrl = string.Format("{0}/{1}", res_demopic, filename);
                 }
                 else
                 {
@@ -136,7 +136,7 @@ namespace EDA_Frame.Oss
                     return pcbInfo;
                 }
                 pcbInfo.pcbmd5 = filemd5;
-                pcbInfo.pcburl = uploadrul;
+                pcbInfo.pcburl = uploadUrl;
                 pcbInfo.filekey = key;
                 pcbInfo.pcbsize = getFileSize(tempfile);
                 if (key.Length > 0)

@@ -15,12 +15,12 @@ namespace velranor.Manager
         {
             // Keys in this list are still delivered but their data is not logged, since mouse
             // events would flood the log.
-            keys.Add("GlobalMouse_Down");
-            keys.Add("GlobalMouse_UP");
+            unloggedKeys.Add("GlobalMouse_Down");
+            unloggedKeys.Add("GlobalMouse_UP");
         }
         private Dictionary<string, List<Action<object[]>>> _ViewDic = new Dictionary<string, List<Action<object[]>>>();
 
-        private List<string> keys = new List<string>();
+        private List<string> unloggedKeys = new List<string>();
         //界面注册监听并打开
         public void AddView(IView view)
         {
@@ -55,7 +55,7 @@ namespace velranor.Manager
             _ViewDic.TryGetValue(key, out List<Action<object[]>> action);
             // A key with no list only has its entry removed.
             if (action == null)
-                RemoveALLListen(key);
+                RemoveAllListen(key);
             else
             {
                 // Removes only the last matching registration, so a callback added twice needs two
@@ -70,7 +70,7 @@ namespace velranor.Manager
                 }
             }
         }
-        private void RemoveALLListen(string key)
+        private void RemoveAllListen(string key)
         {
             if (_ViewDic.TryGetValue(key, out List<Action<object[]>> action))
             {
@@ -131,14 +131,13 @@ namespace velranor.Manager
                     {
                         APPDebug.Log("发送到" + containerControl.Name + "界面:" + key + ",data:无数据");
                     }
-                    // When keys is null the callback is skipped entirely, not just the logging.
-                    if (keys == null)
+                    // When unloggedKeys is null the callback is skipped entirely, not just the logging.
+                    if (unloggedKeys == null)
                     {
                         continue;
                     }
 
-                    var b = keys.Contains(key);
-                    if (!b)
+                    if (!unloggedKeys.Contains(key))
                     {
                         APPDebug.Log("发送到" + containerControl.Name + "界面:" + key + ",data:" + dataStr);
                     }
@@ -151,11 +150,11 @@ namespace velranor.Manager
                     if (args == null || args.Length == 0)
                     {
                         // With no arguments the callback receives null, not an empty array.
-                        var result = containerControl.Invoke(action, new object[] { null });
+                        containerControl.Invoke(action, new object[] { null });
                     }
                     else if (args.Length > 0)
                     {
-                        var result = containerControl.Invoke(action, new object[] { args });
+                        containerControl.Invoke(action, new object[] { args });
                     }
                 }
             }

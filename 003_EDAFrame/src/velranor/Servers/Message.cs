@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Data.Common;
-using System.Net.Sockets;
 using System.Text;
 
 namespace velranor.Servers
@@ -62,9 +60,9 @@ namespace velranor.Servers
                 if ((startIndex - 4) < count) break;       //解决粘包问题的核心代码
 
                 // A header of 4 followed by "4142" yields "AB".
-                string s = System.Text.Encoding.UTF8.GetString(data, 4, count);
+                string hex = Encoding.UTF8.GetString(data, 4, count);
                 string dst = "";
-                User32API.GetRequest(ref dst, s);//将十六进制字符串解码为文本
+                User32API.GetRequest(ref dst, hex);//将十六进制字符串解码为文本
                 processDataCallback(dst);       //将解码后的数据交给回调处理
 
                 // Moves the unread bytes to offset 0 so the next header is read from the start.
@@ -80,8 +78,8 @@ namespace velranor.Servers
         {
             string dst = "";
             User32API.FormatResponse(ref dst, data);
-            byte[] b = System.Text.Encoding.ASCII.GetBytes(dst);
-            return BitConverter.GetBytes(b.Length).Concat(b).ToArray();//在数据前拼接四个字节的长度头,BitConverter.GetBytes(int)返回该int的byte数组;
+            byte[] hex = Encoding.ASCII.GetBytes(dst);
+            return BitConverter.GetBytes(hex.Length).Concat(hex).ToArray();//在数据前拼接四个字节的长度头,BitConverter.GetBytes(int)返回该int的byte数组;
         }
     }
 }

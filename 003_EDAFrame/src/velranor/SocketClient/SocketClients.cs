@@ -33,11 +33,11 @@ namespace velranor.SocketClient
 
 
 
-                var d = clientSocket.BeginReceive(msg.Data, msg.StartIndex, msg.RemainSize, 0, ReceiveCallback, null);
+                clientSocket.BeginReceive(msg.Data, msg.StartIndex, msg.RemainSize, 0, ReceiveCallback, null);
             }
-            catch (Exception msg)
+            catch (Exception e)
             {
-                APPDebug.Log(msg.ToString());
+                APPDebug.Log(e.ToString());
                 Close();
                 return false;
             }
@@ -118,7 +118,7 @@ namespace velranor.SocketClient
                 clientSocket.BeginReceive(msg.Data, msg.StartIndex, msg.RemainSize, 0,
                     AlgReceiveCallback, null);
             }
-            catch (Exception E)
+            catch (Exception)
             {
                 Close();
                 clientSocket = null;
@@ -140,21 +140,21 @@ namespace velranor.SocketClient
 
             // The prefix is the byte length in the system default code page, not the character
             // count, e.g. "5_hello" for ASCII "hello".
-            string ConvertDatas = Encoding.Default.GetByteCount(datas).ToString() + "_" + datas;
+            string convertedDatas = Encoding.Default.GetByteCount(datas).ToString() + "_" + datas;
 
 
             // Writes in 4000-character chunks: 9000 characters give chunks of 4000, 4000 and 1000.
             // When the length is an exact multiple, the last pass writes an empty line.
-            for (int i = 0; i <= ConvertDatas.Length / sendLength; i++)
+            for (int i = 0; i <= convertedDatas.Length / sendLength; i++)
             {
-                string sendData = ConvertDatas.Substring(i * sendLength);
+                string sendData = convertedDatas.Substring(i * sendLength);
                 if (sendData.Length > sendLength)
                 {
-                    Console.WriteLine("{0}", ConvertDatas.Substring(i * sendLength, sendLength));
+                    Console.WriteLine("{0}", convertedDatas.Substring(i * sendLength, sendLength));
                 }
                 else
                 {
-                    Console.WriteLine("{0}", ConvertDatas.Substring(i * sendLength));
+                    Console.WriteLine("{0}", convertedDatas.Substring(i * sendLength));
                 }
                 // The pause paces the console reader between chunks.
                 Thread.Sleep(50);
