@@ -17,7 +17,7 @@ namespace GetCadencePath
     {
         static void Main(string[] args)
         {
-            JArray _output = new JArray();
+            JArray output = new JArray();
             // uninstallから探す
             try
             {
@@ -32,47 +32,46 @@ namespace GetCadencePath
                     Registry.Users
                 };
                 // The second path holds the entries of 32-bit programs on 64-bit Windows.
-                var path = new List<string>()
+                var uninstallPaths = new List<string>()
                 {
                     @"Software\Microsoft\Windows\CurrentVersion\Uninstall",
                     @"Software\Wow6432node\Microsoft\Windows\CurrentVersion\Uninstall"
                 };
                 foreach (var registry in registries)
                 {
-                    foreach (var _path in path)
+                    foreach (var uninstallPath in uninstallPaths)
                     {
-                        using (var currentRegistry = registry.OpenSubKey(_path))
-                        if (currentRegistry != null)
+                        using (var uninstall = registry.OpenSubKey(uninstallPath))
+                        if (uninstall != null)
                         {
-                            var subNames = currentRegistry.GetSubKeyNames();
+                            var subNames = uninstall.GetSubKeyNames();
                             if (subNames != null)
                             {
                                 foreach (var subname in subNames)
                                 {
-                                    using (var subCurrentRegistry = currentRegistry.OpenSubKey(subname))
-                                    if (subCurrentRegistry != null)
+                                    using (var entry = uninstall.OpenSubKey(subname))
+                                    if (entry != null)
                                     {
-                                        var value = subCurrentRegistry.GetValue("DisplayName", "").ToString();
                                         // The path is lowercased with forward slashes so that
                                         // registry and process results compare equal when removing
                                         // duplicates.
-                                        var InstallLocation = subCurrentRegistry.GetValue("InstallLocation", "").ToString().ToLower();
-                                        InstallLocation = InstallLocation.Replace(@"\", "/");
+                                        var installLocation = entry.GetValue("InstallLocation", "").ToString().ToLower();
+                                        installLocation = installLocation.Replace(@"\", "/");
                                         // An entry counts only if allegro.exe sits in one of the
                                         // two known layouts, so unrelated uninstall entries are
                                         // ignored.
-                                        if (System.IO.File.Exists(InstallLocation + @"\tools\pcb\bin\allegro.exe") ||
-                                            System.IO.File.Exists(InstallLocation + @"\tools\bin\allegro.exe"))
+                                        if (File.Exists(installLocation + @"\tools\pcb\bin\allegro.exe") ||
+                                            File.Exists(installLocation + @"\tools\bin\allegro.exe"))
                                         {
                                             // Stored paths are already normalized, so the same
                                             // folder found in both hives or both views is added
                                             // once.
-                                            if (_output.FirstOrDefault(x => x.Value<string>("installPath").ToLower() == InstallLocation) == null)
+                                            if (output.FirstOrDefault(x => x.Value<string>("installPath").ToLower() == installLocation) == null)
                                             {
-                                                var joObject = new JObject();
-                                                joObject["installPath"] = InstallLocation;
-                                                joObject["version"] = subCurrentRegistry.GetValue("DisplayVersion", "").ToString();
-                                                _output.Add(joObject);
+                                                var install = new JObject();
+                                                install["installPath"] = installLocation;
+                                                install["version"] = entry.GetValue("DisplayVersion", "").ToString();
+                                                output.Add(install);
                                             }
                                         }
                                     }
@@ -82,7 +81,7 @@ namespace GetCadencePath
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             // プロセスから探す
@@ -108,22 +107,22 @@ namespace GetCadencePath
                 }
                 // Stripping the executable's known relative path leaves the install root, e.g.
                 // c:\cad\tools\bin\allegro.exe gives c:/cad.
-                var InstallLocation = process.MainModule.FileName.ToLower().Replace(@"\tools\pcb\bin\allegro.exe", "").Replace(@"\tools\bin\allegro.exe", "");
-                InstallLocation = InstallLocation.Replace(@"\tools\capture\capture.exe", "").Replace(@"\tools\bin\capture.exe", "");
-                InstallLocation = InstallLocation.Replace(@"\", "/");
+                var installLocation = process.MainModule.FileName.ToLower().Replace(@"\tools\pcb\bin\allegro.exe", "").Replace(@"\tools\bin\allegro.exe", "");
+                installLocation = installLocation.Replace(@"\tools\capture\capture.exe", "").Replace(@"\tools\bin\capture.exe", "");
+                installLocation = installLocation.Replace(@"\", "/");
                 // A folder already found in the registry keeps its DisplayVersion and is not added
                 // again.
-                if (_output.FirstOrDefault(x => x.Value<string>("installPath").ToLower() == InstallLocation) == null)
+                if (output.FirstOrDefault(x => x.Value<string>("installPath").ToLower() == installLocation) == null)
                 {
-                    var joObject = new JObject();
-                    joObject["installPath"] = InstallLocation;
-                    joObject["version"] = info.FileVersion;
-                    _output.Add(joObject);
+                    var install = new JObject();
+                    install["installPath"] = installLocation;
+                    install["version"] = info.FileVersion;
+                    output.Add(install);
                 }
             }
             // Versions are ordered as strings, so "17.4" sorts before "9.0".
-            _output = new JArray(_output.OrderBy(x=>(string)x["version"]));
-            Console.WriteLine(JsonConvert.SerializeObject(_output));
+            output = new JArray(output.OrderBy(x=>(string)x["version"]));
+            Console.WriteLine(JsonConvert.SerializeObject(output));
         }
     }
 }
