@@ -1,12 +1,9 @@
 using System;
 using System.IO;
-using System.Windows.Forms;
-using SkiaSharp;
 using System.Collections.Generic;
 using System.Text;
 using OpenMcdf;
 using System.Linq;
-using Newtonsoft.Json;
 using System.Text.RegularExpressions;
 using DranoTro.Model;
 
@@ -23,8 +20,8 @@ namespace DranoTro
         /// Corners of the most recent sheet symbol (record 15). A sheet entry (record 16) is placed
         /// against these, so it depends on a record 15 having come before it.
         /// </summary>
-        static float[] FiledataStartPoint;
-        static float[] FiledataEndPoint;
+        static float[] SheetSymbolStartPoint;
+        static float[] SheetSymbolEndPoint;
         /// <summary>
         /// Every coordinate read from a record is multiplied by this factor. At 1, file units pass
         /// through unchanged.
@@ -35,27 +32,27 @@ namespace DranoTro
         /// A key with this prefix holds text whose bytes were read as code page 1252 but are really
         /// UTF-8. GetDictionary strips the prefix and re-decodes the value.
         /// </summary>
-        static string MyCnComment = "MyComment_";
+        static string Utf8KeyPrefix = "MyComment_";
 
         /// <summary>
         /// Nonzero while the records belong to a part opened by record 1. While it is set, shapes
         /// go into the last library symbol in part-local coordinates instead of onto the page.
         /// Record 44 clears it.
         /// </summary>
-        static int SchPrjGlobalParameters = 0;
+        static int PartOpen = 0;
         /// <summary>
         /// Set when the part just opened already has a matching library symbol. IsHiddenRecord then
         /// drops every shape until record 44, so the shared symbol is drawn only once.
         /// </summary>
-        static int SchPrjSheetParameters = 0;
+        static int PartSymbolExists = 0;
 
-        static Encoding ViaEncoding = Encoding.GetEncoding(1252);
+        static Encoding Cp1252Encoding = Encoding.GetEncoding(1252);
 
         /// <summary>
         /// Part count of the current component, taken from record 1. Record 34 adds a unit letter
         /// to the reference only when this is above 2.
         /// </summary>
-        static int kc_SchPartIndex = 1;
+        static int PartCount = 1;
 
         /// <summary>
         /// Record 31 names a standard sheet by its style number (0, A4, when absent); this gives
@@ -76,30 +73,30 @@ namespace DranoTro
         /// two. Characters that are not letters or digits are skipped. For example, "R12" gives
         /// "R", "U1A" gives "U", "12AB" gives "12" and "R_5" gives "R".
         /// </summary>
-        static string GetPrefix(string x)
+        static string GetPrefix(string text)
         {
-            MatchCollection y = Regex.Matches(x, @"[A-Za-z0-9]");
-            char mc = '\0';
-            string ac = string.Empty;
+            MatchCollection matches = Regex.Matches(text, @"[A-Za-z0-9]");
+            char previous = '\0';
+            string prefix = string.Empty;
 
-            foreach (object z in y)
+            foreach (object match in matches)
             {
-                char ma = ((Match)z).Value[0];
-                if (char.IsDigit(mc) && char.IsLetter(ma))
+                char current = ((Match)match).Value[0];
+                if (char.IsDigit(previous) && char.IsLetter(current))
                 {
                     break;
                 }
-                else if (char.IsLetter(mc) && char.IsDigit(ma))
+                else if (char.IsLetter(previous) && char.IsDigit(current))
                 {
                     break;
                 }
                 else
                 {
-                    ac += ma.ToString();
-                    mc = ma;
+                    prefix += current.ToString();
+                    previous = current;
                 }
             }
-            return ac;
+            return prefix;
         }
 
         /// <summary>
@@ -124,19 +121,19 @@ namespace DranoTro
                     // The split is limited to two pieces, so only the first '=' divides key from
                     // value: "A=B=C" gives key "A" and value "B=C". Because empty pieces are
                     // removed, "key=" and "=x" each give one piece and are skipped.
-                    var kvp = line.Split(new[] { '=' }, 2, StringSplitOptions.RemoveEmptyEntries);
-                    if (kvp.Length == 2)
+                    var pair = line.Split(new[] { '=' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                    if (pair.Length == 2)
                     {
-                        var id = kvp[0].Trim();
-                        var value = kvp[1].Trim();
-                        sections[currentSection][id] = value;
+                        var key = pair[0].Trim();
+                        var value = pair[1].Trim();
+                        sections[currentSection][key] = value;
                     }
                 }
             }
             return sections;
         }
 
-        static DranoTro.Model.SchProject ParseFiledata(DranoTro.Model.SchProject proj, Byte[] outStreamBytes)
+        static SchProject ParseFiledata(SchProject proj, Byte[] outStreamBytes)
         {
             return proj;
         }
@@ -145,53 +142,53 @@ namespace DranoTro
         /// Splits a record such as "|RECORD=1|NAME=X" into a dictionary. Keys are upper-cased and
         /// values are upper-cased too. When a key repeats, the first occurrence wins.
         /// </summary>
-        static Dictionary<string, string> GetDictionary(string logText)
+        static Dictionary<string, string> GetDictionary(string recordText)
         {
-            var logData = new Dictionary<string, string>();
+            var fields = new Dictionary<string, string>();
 
-            HashSet<string> keyContainsCN = new HashSet<string>();
+            HashSet<string> decodedKeys = new HashSet<string>();
 
-            string[] dataArray;
-            char[] chrSplit = new char[] { '=' };
-            string Key,Value;
+            string[] parts;
+            char[] separator = new char[] { '=' };
+            string key,value;
 
-            foreach (string logStr in logText.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string field in recordText.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 // One-character pieces, such as the empty text between "||" after trimming, cannot
                 // hold a key/value pair and are skipped.
-                if (logStr.Length > 1)
+                if (field.Length > 1)
                 {
-                    dataArray = logStr.Split(chrSplit);
-                    if (dataArray.Length >= 2)
+                    parts = field.Split(separator);
+                    if (parts.Length >= 2)
                     {
-                        Key = dataArray[0];
+                        key = parts[0];
                         // The value is the piece after the last '=', so "A=B=C" stores "C" under
                         // "A". Trailing CR/LF from the stream is removed before upper-casing.
-                        Value = dataArray.Last().TrimEnd(new char[] { '\r', '\n' }).ToUpperInvariant();
+                        value = parts.Last().TrimEnd(new char[] { '\r', '\n' }).ToUpperInvariant();
 
                         // Once a key has been taken from its prefixed form, later plain copies of
                         // the same key are ignored. This keeps the decoded text.
-                        if (keyContainsCN.Contains(Key) == false)
+                        if (decodedKeys.Contains(key) == false)
                         {
-                            if (Key.StartsWith(MyCnComment, StringComparison.InvariantCultureIgnoreCase))
+                            if (key.StartsWith(Utf8KeyPrefix, StringComparison.InvariantCultureIgnoreCase))
                             {
-                                Key = Key.Substring(MyCnComment.Length);
+                                key = key.Substring(Utf8KeyPrefix.Length);
                                 // The value's 1252 bytes are reinterpreted as UTF-8, and the
                                 // decoded text is upper-cased.
-                                Value = Encoding.UTF8.GetString(ViaEncoding.GetBytes(dataArray.Last().TrimEnd(new char[] { '\r', '\n' }))).ToUpperInvariant();
-                                keyContainsCN.Add(Key);
+                                value = Encoding.UTF8.GetString(Cp1252Encoding.GetBytes(parts.Last().TrimEnd(new char[] { '\r', '\n' }))).ToUpperInvariant();
+                                decodedKeys.Add(key);
                             }
 
-                            if (logData.ContainsKey(Key.ToUpperInvariant()) == false)
+                            if (fields.ContainsKey(key.ToUpperInvariant()) == false)
                             {
-                                logData.Add(Key.ToUpperInvariant(), Value);
+                                fields.Add(key.ToUpperInvariant(), value);
                             }
                         }
                     }
                 }
             }
 
-            return logData;
+            return fields;
         }
 
         /// <summary>
@@ -223,13 +220,13 @@ namespace DranoTro
 
         /// <summary>
         /// A record is skipped either while a repeated part is being read (see
-        /// SchPrjSheetParameters) or when it belongs to a non-zero display mode. A mode value that
+        /// PartSymbolExists) or when it belongs to a non-zero display mode. A mode value that
         /// is not numeric throws.
         /// </summary>
         static bool IsHiddenRecord(Dictionary<string, string> data)
         {
             string value;
-            return SchPrjSheetParameters != 0 || (data.TryGetValue(DsnGlobal.Key_OwnerPartDisplayMode, out value) && Convert.ToInt32(value) != 0);
+            return PartSymbolExists != 0 || (data.TryGetValue(DsnGlobal.Key_OwnerPartDisplayMode, out value) && Convert.ToInt32(value) != 0);
         }
 
         /// <summary>
@@ -361,13 +358,13 @@ namespace DranoTro
         /// Geometry is attached to the last part on the last page, so records must arrive in file
         /// order.
         /// </summary>
-        static DranoTro.Model.SchProject ParseFiledata(DranoTro.Model.SchProject proj, Dictionary<string, string> dataDictioary, Byte[] outStreamBytes, uint rarg)//FieldData Streams
+        static SchProject ParseFiledata(SchProject proj, Dictionary<string, string> data, Byte[] outStreamBytes, uint offset)//FieldData Streams
         {
             string recordType = string.Empty;
             string value = string.Empty;
             int color;
 
-            dataDictioary.TryGetValue(DsnGlobal.Key_Record, out recordType);
+            data.TryGetValue(DsnGlobal.Key_Record, out recordType);
             // An absent RECORD key gives a null string, which Convert.ToInt32 turns into 0. That
             // falls through to the unknown-record message.
             int record = Convert.ToInt32(recordType);
@@ -378,33 +375,33 @@ namespace DranoTro
                 {
                     SchPartData part = new SchPartData();
                     part.PartType = DsnGlobal.Type_Part;
-                    part.Propertys.Package = dataDictioary[DsnGlobal.Key_LibReference];
+                    part.Propertys.Package = data[DsnGlobal.Key_LibReference];
                     // Reset before reading so that a component with no part count behaves as
                     // single-unit.
-                    kc_SchPartIndex = 1;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_PartCount, out value))
+                    PartCount = 1;
+                    if (data.TryGetValue(DsnGlobal.Key_PartCount, out value))
                     {
-                        kc_SchPartIndex = Convert.ToInt32(value);
+                        PartCount = Convert.ToInt32(value);
                     }
-                    part.StartPoint = ReadLocation(dataDictioary);
+                    part.StartPoint = ReadLocation(data);
                     // The current unit number is also used in the library lookup below, so each
                     // unit of a multi-unit part gets its own symbol.
-                    part.Propertys.PartIndex = Convert.ToInt32(dataDictioary[DsnGlobal.Key_CurrentPartId]);
-                    part.Propertys.PartSource = dataDictioary[DsnGlobal.Key_SourceLibraryName];
+                    part.Propertys.PartIndex = Convert.ToInt32(data[DsnGlobal.Key_CurrentPartId]);
+                    part.Propertys.PartSource = data[DsnGlobal.Key_SourceLibraryName];
                     // An empty source or the placeholder source name falls back to the library
                     // path, when one is given.
                     if (part.Propertys.PartSource.Length == 0 || part.Propertys.PartSource == DsnGlobal.Str_NoSourceLibrary)
                     {
-                        if (dataDictioary.TryGetValue(DsnGlobal.Key_LibraryPath, out value) && value.Length > 0)
+                        if (data.TryGetValue(DsnGlobal.Key_LibraryPath, out value) && value.Length > 0)
                         {
                             part.Propertys.PartSource = value;
                         }
                     }
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_IsMirrored, out value) && value == DsnGlobal.Str_True)
+                    if (data.TryGetValue(DsnGlobal.Key_IsMirrored, out value) && value == DsnGlobal.Str_True)
                     {
                         part.Mirror = true;
                     }
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
+                    if (data.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
                     {
                         // Orientation counts quarter turns. For example, 1 gives 90, which
                         // FlipRotation then turns into 270.
@@ -415,21 +412,21 @@ namespace DranoTro
 
                     // From here until record 44, the shapes that follow describe this part's
                     // symbol.
-                    SchPrjGlobalParameters = 1;
+                    PartOpen = 1;
                     // A symbol with the same source, package and unit already exists. Its shapes
                     // are suppressed through IsHiddenRecord and the page part reuses the existing
                     // symbol.
                     if (proj.Libs.Find(lib => lib.PartSource == part.Propertys.PartSource && lib.PackageName == part.Propertys.Package && lib.PartIndex == part.Propertys.PartIndex) != null)
                     {
-                        SchPrjSheetParameters = 1;
+                        PartSymbolExists = 1;
                         return proj;
                     }
 
                     SchPartLibData partLib = new SchPartLibData();
                     partLib.Type = DsnGlobal.Type_Part;
                     partLib.PartSource = part.Propertys.PartSource;
-                    partLib.PackageName = dataDictioary[DsnGlobal.Key_LibReference];
-                    partLib.PartIndex = Convert.ToInt32(dataDictioary[DsnGlobal.Key_CurrentPartId]);
+                    partLib.PackageName = data[DsnGlobal.Key_LibReference];
+                    partLib.PartIndex = Convert.ToInt32(data[DsnGlobal.Key_CurrentPartId]);
                     partLib.PinNameVisable = true;
                     partLib.PinNumberVisable = true;
                     partLib.ValueVisable = true;
@@ -438,18 +435,18 @@ namespace DranoTro
                 }
                 case 2:
                 {
-                    if (IsHiddenRecord(dataDictioary) || IsOtherPart(proj, dataDictioary))
+                    if (IsHiddenRecord(data) || IsOtherPart(proj, data))
                     {
                         return proj;
                     }
 
                     SchLibPinGraph pin = new SchLibPinGraph();
                     pin.PartType = DsnGlobal.Type_Pin;
-                    if (!dataDictioary.TryGetValue(DsnGlobal.Key_Name, out pin.PinName))
+                    if (!data.TryGetValue(DsnGlobal.Key_Name, out pin.PinName))
                     {
                         pin.PinName = string.Empty;
                     }
-                    if (!dataDictioary.TryGetValue(DsnGlobal.Key_Designator, out pin.PinNum))
+                    if (!data.TryGetValue(DsnGlobal.Key_Designator, out pin.PinNum))
                     {
                         pin.PinNum = string.Empty;
                     }
@@ -466,11 +463,11 @@ namespace DranoTro
                     }
 
                     pin.PinType = DsnGlobal.Str_DefaultPinType;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_Electrical, out value))
+                    if (data.TryGetValue(DsnGlobal.Key_Electrical, out value))
                     {
                         // The electrical type must be an unsigned integer. A negative or
                         // non-numeric value throws.
-                        pin.PinType = DsnGlobal.GetPinTypeString(Convert.ToUInt32(dataDictioary[DsnGlobal.Key_Electrical]));
+                        pin.PinType = DsnGlobal.GetPinTypeString(Convert.ToUInt32(data[DsnGlobal.Key_Electrical]));
                     }
 
                     PartData owner = proj.Pages.Last().Parts.Last();
@@ -478,21 +475,21 @@ namespace DranoTro
                     // turns. The pin is stored relative to the part, so the part's rotation is
                     // subtracted and the result is wrapped into 0..359. For example, pin 0 with
                     // the part at 90 gives 270.
-                    pin.Rotation = FlipRotation((Convert.ToInt32(dataDictioary[DsnGlobal.Key_PinConglomerate]) & 3) * 90);
+                    pin.Rotation = FlipRotation((Convert.ToInt32(data[DsnGlobal.Key_PinConglomerate]) & 3) * 90);
                     pin.Rotation = pin.Rotation - owner.Rotation;
                     if (pin.Rotation < 0)
                     {
                         pin.Rotation += 360;
                     }
                     // Pin length in file units. It is applied below without MilsToMms scaling.
-                    int pinLength = Convert.ToInt32(dataDictioary[DsnGlobal.Key_PinLength]);
+                    int pinLength = Convert.ToInt32(data[DsnGlobal.Key_PinLength]);
                     // The type read from the electrical key above is overwritten here. Every pin
                     // ends up with Str_PinType.
                     pin.PinType = DsnGlobal.Str_PinType;
 
                     // The pin's hot end is taken relative to the part origin. X and Y are parsed
                     // as integers, so fractional locations throw.
-                    pin.EndPoint = new float[] { Convert.ToInt32(dataDictioary[DsnGlobal.Key_LocationX]) - owner.StartPoint[0], Convert.ToInt32(dataDictioary[DsnGlobal.Key_LocationY]) - owner.StartPoint[1] };
+                    pin.EndPoint = new float[] { Convert.ToInt32(data[DsnGlobal.Key_LocationX]) - owner.StartPoint[0], Convert.ToInt32(data[DsnGlobal.Key_LocationY]) - owner.StartPoint[1] };
                     if (owner.Mirror)
                     {
                         pin.EndPoint[0] = -pin.EndPoint[0];
@@ -543,11 +540,11 @@ namespace DranoTro
                     // Bit 8 of the conglomerate value shows the pin name and bit 16 shows the pin
                     // number. A single pin with either bit clear hides names or numbers for the
                     // whole symbol. Nothing here turns them back on.
-                    if ((Convert.ToInt32(dataDictioary[DsnGlobal.Key_PinConglomerate]) & 8) == 0)
+                    if ((Convert.ToInt32(data[DsnGlobal.Key_PinConglomerate]) & 8) == 0)
                     {
                         proj.Libs.Last().PinNameVisable = false;
                     }
-                    if ((Convert.ToInt32(dataDictioary[DsnGlobal.Key_PinConglomerate]) & 16) == 0)
+                    if ((Convert.ToInt32(data[DsnGlobal.Key_PinConglomerate]) & 16) == 0)
                     {
                         proj.Libs.Last().PinNumberVisable = false;
                     }
@@ -559,18 +556,18 @@ namespace DranoTro
                     return proj;
                 case 5:
                 {
-                    if (IsHiddenRecord(dataDictioary))
+                    if (IsHiddenRecord(data))
                     {
                         return proj;
                     }
                     // Bezier: the points form runs of start, control, control, end, with a curve
                     // command placed before point 2, 5, 8 and so on. For example, with 4 points
                     // the path is "M p1 C p2 p3 p4".
-                    int locationCount = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LocationCount]);
+                    int locationCount = Convert.ToInt32(data[DsnGlobal.Key_LocationCount]);
                     SchSvgGraph bezier = new SchSvgGraph();
                     bezier.PartType = DsnGlobal.Type_Svg;
-                    bezier.LineWidth = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LineWidth]);
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    bezier.LineWidth = Convert.ToInt32(data[DsnGlobal.Key_LineWidth]);
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     bezier.Color = ToColorString(color);
 
                     string path = string.Empty;
@@ -582,20 +579,20 @@ namespace DranoTro
                         }
                         // Inside a part, each point is made relative to the part and un-rotated
                         // and un-mirrored. On the page it is used as read.
-                        if (SchPrjGlobalParameters != 0)
+                        if (PartOpen != 0)
                         {
                             PartData owner = proj.Pages.Last().Parts.Last();
                             float[] point = ToPartCoordinates(new float[]
                             {
-                                (float)(Convert.ToDouble(dataDictioary[DsnGlobal.Key_X + i.ToString()]) * MilsToMms - owner.StartPoint[0]),
-                                (float)(Convert.ToDouble(dataDictioary[DsnGlobal.Key_Y + i.ToString()]) * MilsToMms - owner.StartPoint[1])
+                                (float)(Convert.ToDouble(data[DsnGlobal.Key_X + i.ToString()]) * MilsToMms - owner.StartPoint[0]),
+                                (float)(Convert.ToDouble(data[DsnGlobal.Key_Y + i.ToString()]) * MilsToMms - owner.StartPoint[1])
                             }, owner);
                             path = path + DsnGlobal.Svg_Space + point[0].ToString() + DsnGlobal.Svg_Space + point[1].ToString();
                         }
                         else
                         {
-                            path = path + DsnGlobal.Svg_Space + ((float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_X + i.ToString()]) * MilsToMms).ToString()
-                                + DsnGlobal.Svg_Space + ((float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_Y + i.ToString()]) * MilsToMms).ToString();
+                            path = path + DsnGlobal.Svg_Space + ((float)Convert.ToDouble(data[DsnGlobal.Key_X + i.ToString()]) * MilsToMms).ToString()
+                                + DsnGlobal.Svg_Space + ((float)Convert.ToDouble(data[DsnGlobal.Key_Y + i.ToString()]) * MilsToMms).ToString();
                         }
                     }
                     // Pads the path so the last curve command gets a full set of three points. The
@@ -605,29 +602,29 @@ namespace DranoTro
                     for (int i = (locationCount - 1) % 3; i % 3 != 0; i++)
                     {
                         string lastIndex = locationCount.ToString();
-                        if (SchPrjGlobalParameters != 0)
+                        if (PartOpen != 0)
                         {
                             PartData owner = proj.Pages.Last().Parts.Last();
                             float[] point = ToPartCoordinates(new float[]
                             {
-                                (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_X + lastIndex]) * MilsToMms - owner.StartPoint[0],
-                                (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_Y + lastIndex]) * MilsToMms - owner.StartPoint[1]
+                                (float)Convert.ToDouble(data[DsnGlobal.Key_X + lastIndex]) * MilsToMms - owner.StartPoint[0],
+                                (float)Convert.ToDouble(data[DsnGlobal.Key_Y + lastIndex]) * MilsToMms - owner.StartPoint[1]
                             }, owner);
                             path = path + DsnGlobal.Svg_Space + point[0].ToString() + DsnGlobal.Svg_Space + point[1].ToString();
                         }
                         else
                         {
-                            path = path + DsnGlobal.Svg_Space + ((float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_X + lastIndex]) * MilsToMms).ToString()
-                                + DsnGlobal.Svg_Space + ((float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_Y + lastIndex]) * MilsToMms).ToString();
+                            path = path + DsnGlobal.Svg_Space + ((float)Convert.ToDouble(data[DsnGlobal.Key_X + lastIndex]) * MilsToMms).ToString()
+                                + DsnGlobal.Svg_Space + ((float)Convert.ToDouble(data[DsnGlobal.Key_Y + lastIndex]) * MilsToMms).ToString();
                         }
                     }
                     bezier.Svg = DsnGlobal.Svg_Move + path;
 
                     // The other-part check comes after the path is built, so the unit filter
                     // applies only to symbol shapes. Page shapes are always added.
-                    if (SchPrjGlobalParameters != 0)
+                    if (PartOpen != 0)
                     {
-                        if (IsOtherPart(proj, dataDictioary))
+                        if (IsOtherPart(proj, data))
                         {
                             return proj;
                         }
@@ -639,29 +636,29 @@ namespace DranoTro
                 }
                 case 6:
                 {
-                    if (IsHiddenRecord(dataDictioary))
+                    if (IsHiddenRecord(data))
                     {
                         return proj;
                     }
                     // A polyline of n points becomes n-1 separate line objects, from point i to
                     // point i+1. A count of 0 or 1 produces nothing.
-                    int locationCount = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LocationCount]);
+                    int locationCount = Convert.ToInt32(data[DsnGlobal.Key_LocationCount]);
                     for (int i = 1; i < locationCount; i++)
                     {
                         SchLineGraph line = new SchLineGraph();
                         line.PartType = DsnGlobal.Type_Line;
-                        line.StartPoint = new float[] { (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_X + i.ToString()]) * MilsToMms, (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_Y + i.ToString()]) * MilsToMms };
-                        line.EndPoint = new float[] { (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_X + (i + 1).ToString()]) * MilsToMms, (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_Y + (i + 1).ToString()]) * MilsToMms };
-                        line.LineWidth = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LineWidth]);
+                        line.StartPoint = new float[] { (float)Convert.ToDouble(data[DsnGlobal.Key_X + i.ToString()]) * MilsToMms, (float)Convert.ToDouble(data[DsnGlobal.Key_Y + i.ToString()]) * MilsToMms };
+                        line.EndPoint = new float[] { (float)Convert.ToDouble(data[DsnGlobal.Key_X + (i + 1).ToString()]) * MilsToMms, (float)Convert.ToDouble(data[DsnGlobal.Key_Y + (i + 1).ToString()]) * MilsToMms };
+                        line.LineWidth = Convert.ToInt32(data[DsnGlobal.Key_LineWidth]);
                         // Polylines always take the default color. The record's color key is not
                         // read here.
                         line.Color = DsnGlobal.Str_DefaultColor;
 
-                        if (SchPrjGlobalParameters != 0)
+                        if (PartOpen != 0)
                         {
                             // The check happens inside the loop, so a polyline from another unit
                             // stops at its first segment with nothing added.
-                            if (IsOtherPart(proj, dataDictioary))
+                            if (IsOtherPart(proj, data))
                             {
                                 return proj;
                             }
@@ -679,15 +676,15 @@ namespace DranoTro
                 }
                 case 7:
                 {
-                    if (IsHiddenRecord(dataDictioary))
+                    if (IsHiddenRecord(data))
                     {
                         return proj;
                     }
-                    int locationCount = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LocationCount]);
+                    int locationCount = Convert.ToInt32(data[DsnGlobal.Key_LocationCount]);
                     SchSvgGraph polygon = new SchSvgGraph();
                     polygon.PartType = DsnGlobal.Type_Svg;
-                    polygon.LineWidth = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LineWidth]);
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    polygon.LineWidth = Convert.ToInt32(data[DsnGlobal.Key_LineWidth]);
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     polygon.Color = ToColorString(color);
 
                     // Polygon path: a move to the first point, then line commands to each later
@@ -699,46 +696,46 @@ namespace DranoTro
                         {
                             path += DsnGlobal.Svg_LineTo;
                         }
-                        if (SchPrjGlobalParameters != 0)
+                        if (PartOpen != 0)
                         {
                             PartData owner = proj.Pages.Last().Parts.Last();
                             float[] point = ToPartCoordinates(new float[]
                             {
-                                (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_X + i.ToString()]) * MilsToMms - owner.StartPoint[0],
-                                (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_Y + i.ToString()]) * MilsToMms - owner.StartPoint[1]
+                                (float)Convert.ToDouble(data[DsnGlobal.Key_X + i.ToString()]) * MilsToMms - owner.StartPoint[0],
+                                (float)Convert.ToDouble(data[DsnGlobal.Key_Y + i.ToString()]) * MilsToMms - owner.StartPoint[1]
                             }, owner);
                             path = path + DsnGlobal.Svg_Space + point[0].ToString() + DsnGlobal.Svg_Space + point[1].ToString();
                         }
                         else
                         {
-                            path = path + DsnGlobal.Svg_Space + ((float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_X + i.ToString()]) * MilsToMms).ToString()
-                                + DsnGlobal.Svg_Space + ((float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_Y + i.ToString()]) * MilsToMms).ToString();
+                            path = path + DsnGlobal.Svg_Space + ((float)Convert.ToDouble(data[DsnGlobal.Key_X + i.ToString()]) * MilsToMms).ToString()
+                                + DsnGlobal.Svg_Space + ((float)Convert.ToDouble(data[DsnGlobal.Key_Y + i.ToString()]) * MilsToMms).ToString();
                         }
                     }
                     // A solid polygon takes its area color for the filled shape. Inside a symbol,
                     // a second unfilled copy in the border color is added so the outline keeps its
                     // own color.
-                    if (dataDictioary[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
+                    if (data[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
                     {
-                        color = int.Parse(dataDictioary[DsnGlobal.Key_AreaColor]);
+                        color = int.Parse(data[DsnGlobal.Key_AreaColor]);
                         polygon.FillStyle = DsnGlobal.Str_FillSolid;
                         polygon.Color = ToColorString(color);
                     }
                     polygon.Svg = DsnGlobal.Svg_Move + path + DsnGlobal.Svg_Close;
 
-                    if (SchPrjGlobalParameters != 0)
+                    if (PartOpen != 0)
                     {
-                        if (IsOtherPart(proj, dataDictioary))
+                        if (IsOtherPart(proj, data))
                         {
                             return proj;
                         }
                         proj.Libs.Last().Datas.Add(polygon);
-                        if (dataDictioary[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
+                        if (data[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
                         {
                             SchSvgGraph outline = new SchSvgGraph();
                             outline.PartType = DsnGlobal.Type_Svg;
-                            color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
-                            outline.LineWidth = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LineWidth]);
+                            color = int.Parse(data[DsnGlobal.Key_Color]);
+                            outline.LineWidth = Convert.ToInt32(data[DsnGlobal.Key_LineWidth]);
                             outline.Color = ToColorString(color);
                             outline.Svg = polygon.Svg;
                             proj.Libs.Last().Datas.Add(outline);
@@ -750,7 +747,7 @@ namespace DranoTro
                 }
                 case 8:
                 {
-                    if (IsHiddenRecord(dataDictioary))
+                    if (IsHiddenRecord(data))
                     {
                         return proj;
                     }
@@ -759,29 +756,29 @@ namespace DranoTro
                     // Radii are not scaled by MilsToMms. The bounding box runs from top-left to
                     // bottom-right. For example, center (100,200) with radii 20 and 10 gives
                     // (80,210) to (120,190).
-                    float radiusX = (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_Radius]);
-                    float radiusY = (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_SecondaryRadius]);
-                    ellipse.StartPoint = new float[] { (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_LocationX]) * MilsToMms - radiusX, (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_LocationY]) * MilsToMms + radiusY };
-                    ellipse.EndPoint = new float[] { (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_LocationX]) * MilsToMms + radiusX, (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_LocationY]) * MilsToMms - radiusY };
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
+                    float radiusX = (float)Convert.ToDouble(data[DsnGlobal.Key_Radius]);
+                    float radiusY = (float)Convert.ToDouble(data[DsnGlobal.Key_SecondaryRadius]);
+                    ellipse.StartPoint = new float[] { (float)Convert.ToDouble(data[DsnGlobal.Key_LocationX]) * MilsToMms - radiusX, (float)Convert.ToDouble(data[DsnGlobal.Key_LocationY]) * MilsToMms + radiusY };
+                    ellipse.EndPoint = new float[] { (float)Convert.ToDouble(data[DsnGlobal.Key_LocationX]) * MilsToMms + radiusX, (float)Convert.ToDouble(data[DsnGlobal.Key_LocationY]) * MilsToMms - radiusY };
+                    if (data.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
                     {
                         ellipse.Rotation = Convert.ToInt32(value) * 90;
                     }
                     ellipse.Rotation = FlipRotation(ellipse.Rotation);
                     // The ellipse takes the border color; a solid one takes its area color
                     // instead.
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     ellipse.Color = ToColorString(color);
-                    if (dataDictioary[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
+                    if (data[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
                     {
-                        color = int.Parse(dataDictioary[DsnGlobal.Key_AreaColor]);
+                        color = int.Parse(data[DsnGlobal.Key_AreaColor]);
                         ellipse.FillStyle = DsnGlobal.Str_FillSolid;
                         ellipse.Color = ToColorString(color);
                     }
 
-                    if (SchPrjGlobalParameters != 0)
+                    if (PartOpen != 0)
                     {
-                        if (IsOtherPart(proj, dataDictioary))
+                        if (IsOtherPart(proj, data))
                         {
                             return proj;
                         }
@@ -797,7 +794,7 @@ namespace DranoTro
                         outline.StartPoint = ellipse.StartPoint;
                         outline.EndPoint = ellipse.EndPoint;
                         outline.Rotation = ellipse.Rotation;
-                        color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                        color = int.Parse(data[DsnGlobal.Key_Color]);
                         outline.Color = ToColorString(color);
                         proj.Libs.Last().Datas.Add(outline);
                         return proj;
@@ -807,7 +804,7 @@ namespace DranoTro
                 }
                 case 10:
                 {
-                    if (IsHiddenRecord(dataDictioary))
+                    if (IsHiddenRecord(data))
                     {
                         return proj;
                     }
@@ -815,28 +812,28 @@ namespace DranoTro
                     // corner radii taken unscaled.
                     SchEllipseGraph roundBox = new SchEllipseGraph();
                     roundBox.PartType = DsnGlobal.Type_Box;
-                    roundBox.RadiusX = (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_CornerXRadius]);
-                    roundBox.RadiusY = (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_CornerYRadius]);
-                    roundBox.StartPoint = ReadLocation(dataDictioary);
-                    roundBox.EndPoint = ReadCorner(dataDictioary);
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    roundBox.RadiusX = (float)Convert.ToDouble(data[DsnGlobal.Key_CornerXRadius]);
+                    roundBox.RadiusY = (float)Convert.ToDouble(data[DsnGlobal.Key_CornerYRadius]);
+                    roundBox.StartPoint = ReadLocation(data);
+                    roundBox.EndPoint = ReadCorner(data);
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     roundBox.Color = ToColorString(color);
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
+                    if (data.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
                     {
                         roundBox.Rotation = Convert.ToInt32(value) * 90;
                     }
                     roundBox.Rotation = FlipRotation(roundBox.Rotation);
-                    if (dataDictioary[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
+                    if (data[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
                     {
-                        color = int.Parse(dataDictioary[DsnGlobal.Key_AreaColor]);
+                        color = int.Parse(data[DsnGlobal.Key_AreaColor]);
                         roundBox.FillStyle = DsnGlobal.Str_FillSolid;
                         roundBox.Color = ToColorString(color);
                     }
 
                     // The filled body is added before its outline so the border is drawn on top.
-                    if (SchPrjGlobalParameters != 0)
+                    if (PartOpen != 0)
                     {
-                        if (IsOtherPart(proj, dataDictioary))
+                        if (IsOtherPart(proj, data))
                         {
                             return proj;
                         }
@@ -851,7 +848,7 @@ namespace DranoTro
                         outline.StartPoint = roundBox.StartPoint;
                         outline.EndPoint = roundBox.EndPoint;
                         outline.Rotation = roundBox.Rotation;
-                        color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                        color = int.Parse(data[DsnGlobal.Key_Color]);
                         outline.Color = ToColorString(color);
                         proj.Libs.Last().Datas.Add(roundBox);
                         proj.Libs.Last().Datas.Add(outline);
@@ -862,35 +859,35 @@ namespace DranoTro
                 }
                 case 11:
                 {
-                    if (IsHiddenRecord(dataDictioary))
+                    if (IsHiddenRecord(data))
                     {
                         return proj;
                     }
                     SchSvgGraph arc = new SchSvgGraph();
                     arc.PartType = DsnGlobal.Type_Svg;
-                    arc.LineWidth = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LineWidth]);
-                    arc.StartPoint = ReadLocation(dataDictioary);
+                    arc.LineWidth = Convert.ToInt32(data[DsnGlobal.Key_LineWidth]);
+                    arc.StartPoint = ReadLocation(data);
                     arc.Rotation = 0;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
+                    if (data.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
                     {
                         arc.Rotation = Convert.ToInt32(value) * 90;
                     }
                     arc.Rotation = FlipRotation(arc.Rotation);
 
                     float startAngle = 0f;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_StartAngle, out value))
+                    if (data.TryGetValue(DsnGlobal.Key_StartAngle, out value))
                     {
-                        startAngle = (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_StartAngle]);
+                        startAngle = (float)Convert.ToDouble(data[DsnGlobal.Key_StartAngle]);
                     }
                     float endAngle = 0f;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_EndAngle, out value))
+                    if (data.TryGetValue(DsnGlobal.Key_EndAngle, out value))
                     {
-                        endAngle = (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_EndAngle]);
+                        endAngle = (float)Convert.ToDouble(data[DsnGlobal.Key_EndAngle]);
                     }
                     // Elliptical arc with separate X and Y radii. Its end points are found on the
                     // ellipse from the start and end angles, which are in degrees.
-                    float radiusX = (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_Radius]);
-                    float radiusY = (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_SecondaryRadius]);
+                    float radiusX = (float)Convert.ToDouble(data[DsnGlobal.Key_Radius]);
+                    float radiusY = (float)Convert.ToDouble(data[DsnGlobal.Key_SecondaryRadius]);
                     int largeArc = 0;
                     // The large-arc flag is set when the sweep from the start angle to the end
                     // angle is over 180 degrees. A negative difference wraps by 360. For example,
@@ -906,12 +903,12 @@ namespace DranoTro
                     double startY = arc.StartPoint[1] + radiusY * Math.Sin(startRadians);
                     double endX = arc.StartPoint[0] + radiusX * Math.Cos(endRadians);
                     double endY = arc.StartPoint[1] + radiusY * Math.Sin(endRadians);
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     arc.Color = ToColorString(color);
 
-                    if (SchPrjGlobalParameters != 0)
+                    if (PartOpen != 0)
                     {
-                        if (IsOtherPart(proj, dataDictioary))
+                        if (IsOtherPart(proj, data))
                         {
                             return proj;
                         }
@@ -985,33 +982,33 @@ namespace DranoTro
                 }
                 case 12:
                 {
-                    if (IsHiddenRecord(dataDictioary))
+                    if (IsHiddenRecord(data))
                     {
                         return proj;
                     }
                     SchSvgGraph arc = new SchSvgGraph();
                     arc.PartType = DsnGlobal.Type_Svg;
-                    arc.LineWidth = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LineWidth]);
-                    arc.StartPoint = ReadLocation(dataDictioary);
+                    arc.LineWidth = Convert.ToInt32(data[DsnGlobal.Key_LineWidth]);
+                    arc.StartPoint = ReadLocation(data);
                     arc.Rotation = 0;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
+                    if (data.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
                     {
                         arc.Rotation = Convert.ToInt32(value) * 90;
                     }
                     arc.Rotation = FlipRotation(arc.Rotation);
 
                     float startAngle = 0f;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_StartAngle, out value))
+                    if (data.TryGetValue(DsnGlobal.Key_StartAngle, out value))
                     {
-                        startAngle = (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_StartAngle]);
+                        startAngle = (float)Convert.ToDouble(data[DsnGlobal.Key_StartAngle]);
                     }
                     float endAngle = 0f;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_EndAngle, out value))
+                    if (data.TryGetValue(DsnGlobal.Key_EndAngle, out value))
                     {
-                        endAngle = (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_EndAngle]);
+                        endAngle = (float)Convert.ToDouble(data[DsnGlobal.Key_EndAngle]);
                     }
                     // Circular arc: a single radius, used unscaled.
-                    float radius = (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_Radius]);
+                    float radius = (float)Convert.ToDouble(data[DsnGlobal.Key_Radius]);
 
                     // An end angle of exactly 360 is treated as a full circle and emitted as an
                     // ellipse. The start angle is not checked in that case.
@@ -1023,11 +1020,11 @@ namespace DranoTro
                         circle.EndPoint = new float[] { arc.StartPoint[0] + radius, arc.StartPoint[1] - radius };
                         circle.LineWidth = arc.LineWidth;
                         circle.Rotation = 0;
-                        color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                        color = int.Parse(data[DsnGlobal.Key_Color]);
                         circle.Color = ToColorString(color);
-                        if (SchPrjGlobalParameters != 0)
+                        if (PartOpen != 0)
                         {
-                            if (IsOtherPart(proj, dataDictioary))
+                            if (IsOtherPart(proj, data))
                             {
                                 return proj;
                             }
@@ -1052,12 +1049,12 @@ namespace DranoTro
                     double startY = arc.StartPoint[1] + radius * Math.Sin(startRadians);
                     double endX = arc.StartPoint[0] + radius * Math.Cos(endRadians);
                     double endY = arc.StartPoint[1] + radius * Math.Sin(endRadians);
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     arc.Color = ToColorString(color);
 
-                    if (SchPrjGlobalParameters != 0)
+                    if (PartOpen != 0)
                     {
-                        if (IsOtherPart(proj, dataDictioary))
+                        if (IsOtherPart(proj, data))
                         {
                             return proj;
                         }
@@ -1109,37 +1106,37 @@ namespace DranoTro
                         }
                         // The radius is written as the raw record text, so any number format in
                         // the file is passed straight into the path.
-                        arc.Svg = DsnGlobal.Svg_Move + startX.ToString() + DsnGlobal.Svg_Space + startY.ToString() + DsnGlobal.Svg_Arc + dataDictioary[DsnGlobal.Key_Radius] + DsnGlobal.Svg_Space + dataDictioary[DsnGlobal.Key_Radius]
+                        arc.Svg = DsnGlobal.Svg_Move + startX.ToString() + DsnGlobal.Svg_Space + startY.ToString() + DsnGlobal.Svg_Arc + data[DsnGlobal.Key_Radius] + DsnGlobal.Svg_Space + data[DsnGlobal.Key_Radius]
                             + DsnGlobal.Svg_ArcFlags + largeArc.ToString() + DsnGlobal.Svg_ArcSweep + endX.ToString() + DsnGlobal.Svg_Space + endY.ToString();
                         proj.Libs.Last().Datas.Add(arc);
                         return proj;
                     }
-                    arc.Svg = DsnGlobal.Svg_Move + startX.ToString() + DsnGlobal.Svg_Space + startY.ToString() + DsnGlobal.Svg_Arc + dataDictioary[DsnGlobal.Key_Radius] + DsnGlobal.Svg_Space + dataDictioary[DsnGlobal.Key_Radius]
+                    arc.Svg = DsnGlobal.Svg_Move + startX.ToString() + DsnGlobal.Svg_Space + startY.ToString() + DsnGlobal.Svg_Arc + data[DsnGlobal.Key_Radius] + DsnGlobal.Svg_Space + data[DsnGlobal.Key_Radius]
                         + DsnGlobal.Svg_ArcFlags + largeArc.ToString() + DsnGlobal.Svg_ArcSweep + endX.ToString() + DsnGlobal.Svg_Space + endY.ToString();
                     proj.Pages.Last().Parts.Add(arc);
                     return proj;
                 }
                 case 13:
                 {
-                    if (IsHiddenRecord(dataDictioary))
+                    if (IsHiddenRecord(data))
                     {
                         return proj;
                     }
                     SchLineGraph line = new SchLineGraph();
                     line.PartType = DsnGlobal.Type_Line;
-                    line.StartPoint = ReadLocation(dataDictioary);
-                    line.EndPoint = ReadCorner(dataDictioary);
-                    line.LineWidth = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LineWidth]);
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
+                    line.StartPoint = ReadLocation(data);
+                    line.EndPoint = ReadCorner(data);
+                    line.LineWidth = Convert.ToInt32(data[DsnGlobal.Key_LineWidth]);
+                    if (data.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
                     {
                         line.Rotation = Convert.ToInt32(value) * 90;
                     }
                     line.Rotation = FlipRotation(line.Rotation);
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     line.Color = ToColorString(color);
-                    if (SchPrjGlobalParameters != 0)
+                    if (PartOpen != 0)
                     {
-                        if (IsOtherPart(proj, dataDictioary))
+                        if (IsOtherPart(proj, data))
                         {
                             return proj;
                         }
@@ -1154,28 +1151,28 @@ namespace DranoTro
                 }
                 case 14:
                 {
-                    if (IsHiddenRecord(dataDictioary))
+                    if (IsHiddenRecord(data))
                     {
                         return proj;
                     }
                     SchBoxGraph box = new SchBoxGraph();
                     box.PartType = DsnGlobal.Type_Box;
-                    box.StartPoint = ReadLocation(dataDictioary);
-                    box.EndPoint = ReadCorner(dataDictioary);
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    box.StartPoint = ReadLocation(data);
+                    box.EndPoint = ReadCorner(data);
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     box.Color = ToColorString(color);
-                    if (dataDictioary[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
+                    if (data[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
                     {
-                        color = int.Parse(dataDictioary[DsnGlobal.Key_AreaColor]);
+                        color = int.Parse(data[DsnGlobal.Key_AreaColor]);
                         box.FillStyle = DsnGlobal.Str_FillSolid;
                         box.Color = ToColorString(color);
                     }
 
                     // Unlike the other shapes, this tests for exactly 1. That is the only value
                     // record 1 assigns.
-                    if (SchPrjGlobalParameters == 1)
+                    if (PartOpen == 1)
                     {
-                        if (IsOtherPart(proj, dataDictioary))
+                        if (IsOtherPart(proj, data))
                         {
                             return proj;
                         }
@@ -1183,11 +1180,11 @@ namespace DranoTro
                         box.StartPoint = ToPartCoordinates(RelativeTo(box.StartPoint, owner), owner);
                         box.EndPoint = ToPartCoordinates(RelativeTo(box.EndPoint, owner), owner);
                         proj.Libs.Last().Datas.Add(box);
-                        if (dataDictioary[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
+                        if (data[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
                         {
                             SchBoxGraph outline = new SchBoxGraph();
                             outline.PartType = DsnGlobal.Type_Box;
-                            color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                            color = int.Parse(data[DsnGlobal.Key_Color]);
                             outline.StartPoint = box.StartPoint;
                             outline.EndPoint = box.EndPoint;
                             outline.Color = ToColorString(color);
@@ -1200,32 +1197,32 @@ namespace DranoTro
                 }
                 case 15:
                 {
-                    if (IsHiddenRecord(dataDictioary))
+                    if (IsHiddenRecord(data))
                     {
                         return proj;
                     }
                     SchBoxGraph sheetBox = new SchBoxGraph();
                     sheetBox.PartType = DsnGlobal.Type_Box;
-                    sheetBox.StartPoint = ReadLocation(dataDictioary);
+                    sheetBox.StartPoint = ReadLocation(data);
                     // The sheet symbol grows right by XSize and down by YSize from its top-left
                     // location. For example, (100,500) with sizes 80 and 40 ends at (180,460).
-                    sheetBox.EndPoint = new float[] { sheetBox.StartPoint[0] + (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_XSize]) * MilsToMms, sheetBox.StartPoint[1] - (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_YSize]) * MilsToMms };
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    sheetBox.EndPoint = new float[] { sheetBox.StartPoint[0] + (float)Convert.ToDouble(data[DsnGlobal.Key_XSize]) * MilsToMms, sheetBox.StartPoint[1] - (float)Convert.ToDouble(data[DsnGlobal.Key_YSize]) * MilsToMms };
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     sheetBox.Color = ToColorString(color);
-                    if (dataDictioary[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
+                    if (data[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
                     {
-                        color = int.Parse(dataDictioary[DsnGlobal.Key_AreaColor]);
+                        color = int.Parse(data[DsnGlobal.Key_AreaColor]);
                         sheetBox.FillStyle = DsnGlobal.Str_FillSolid;
                         sheetBox.Color = ToColorString(color);
                     }
                     // Remembered before any part-local conversion, so later sheet entries are
                     // placed in page coordinates.
-                    FiledataStartPoint = sheetBox.StartPoint;
-                    FiledataEndPoint = sheetBox.EndPoint;
+                    SheetSymbolStartPoint = sheetBox.StartPoint;
+                    SheetSymbolEndPoint = sheetBox.EndPoint;
 
-                    if (SchPrjGlobalParameters != 0)
+                    if (PartOpen != 0)
                     {
-                        if (IsOtherPart(proj, dataDictioary))
+                        if (IsOtherPart(proj, data))
                         {
                             return proj;
                         }
@@ -1234,17 +1231,17 @@ namespace DranoTro
                         // The end corner is rebuilt from the already shifted start point.
                         sheetBox.EndPoint = new float[]
                         {
-                            sheetBox.StartPoint[0] + (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_XSize]) * MilsToMms,
-                            sheetBox.StartPoint[1] - (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_YSize]) * MilsToMms
+                            sheetBox.StartPoint[0] + (float)Convert.ToDouble(data[DsnGlobal.Key_XSize]) * MilsToMms,
+                            sheetBox.StartPoint[1] - (float)Convert.ToDouble(data[DsnGlobal.Key_YSize]) * MilsToMms
                         };
                         sheetBox.StartPoint = ToPartCoordinates(sheetBox.StartPoint, owner);
                         sheetBox.EndPoint = ToPartCoordinates(sheetBox.EndPoint, owner);
                         proj.Libs.Last().Datas.Add(sheetBox);
-                        if (dataDictioary[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
+                        if (data[DsnGlobal.Key_IsSolid] == DsnGlobal.Str_True)
                         {
                             SchBoxGraph outline = new SchBoxGraph();
                             outline.PartType = DsnGlobal.Type_Box;
-                            color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                            color = int.Parse(data[DsnGlobal.Key_Color]);
                             outline.StartPoint = sheetBox.StartPoint;
                             outline.EndPoint = sheetBox.EndPoint;
                             outline.Color = ToColorString(color);
@@ -1262,11 +1259,11 @@ namespace DranoTro
                     // Side of the sheet symbol, held in Rotation for the moment and converted by
                     // the switch below. 0 or absent is the left edge, 1 is the right, 2 is the top
                     // and 3 is the bottom.
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_Style, out value) && value.Length > 0)
+                    if (data.TryGetValue(DsnGlobal.Key_Style, out value) && value.Length > 0)
                     {
                         entry.Rotation = Convert.ToInt32(value);
                     }
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_IOType, out value))
+                    if (data.TryGetValue(DsnGlobal.Key_IOType, out value))
                     {
                         // The IO type is parsed only to validate it. A non-numeric value throws,
                         // and the result is not used.
@@ -1276,7 +1273,7 @@ namespace DranoTro
                     entry.Propertys.PartSource = string.Empty;
                     entry.Propertys.PartIndex = 0;
                     int distance = 10;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_DistanceFromTop, out value))
+                    if (data.TryGetValue(DsnGlobal.Key_DistanceFromTop, out value))
                     {
                         // Distance from the sheet's top edge (or left edge for top/bottom
                         // entries), in tens of units. For example, 3 gives 30.
@@ -1286,23 +1283,23 @@ namespace DranoTro
                     {
                         case 1:
                             entry.Rotation = 180;
-                            entry.StartPoint = new float[] { FiledataEndPoint[0] * MilsToMms, (FiledataStartPoint[1] - distance) * MilsToMms };
+                            entry.StartPoint = new float[] { SheetSymbolEndPoint[0] * MilsToMms, (SheetSymbolStartPoint[1] - distance) * MilsToMms };
                             break;
                         case 2:
                             entry.Rotation = 90;
-                            entry.StartPoint = new float[] { (FiledataStartPoint[0] + distance) * MilsToMms, FiledataStartPoint[1] * MilsToMms };
+                            entry.StartPoint = new float[] { (SheetSymbolStartPoint[0] + distance) * MilsToMms, SheetSymbolStartPoint[1] * MilsToMms };
                             break;
                         case 3:
-                            entry.StartPoint = new float[] { (FiledataStartPoint[0] + distance) * MilsToMms, FiledataEndPoint[1] * MilsToMms };
+                            entry.StartPoint = new float[] { (SheetSymbolStartPoint[0] + distance) * MilsToMms, SheetSymbolEndPoint[1] * MilsToMms };
                             entry.Rotation = 270;
                             break;
                         default:
-                            entry.StartPoint = new float[] { FiledataStartPoint[0] * MilsToMms, (FiledataStartPoint[1] - distance) * MilsToMms };
+                            entry.StartPoint = new float[] { SheetSymbolStartPoint[0] * MilsToMms, (SheetSymbolStartPoint[1] - distance) * MilsToMms };
                             break;
                     }
                     entry.Propertys.PartIndex = 0;
                     entry.Propertys.PartSource = string.Empty;
-                    entry.Propertys.Value = dataDictioary[DsnGlobal.Key_Name];
+                    entry.Propertys.Value = data[DsnGlobal.Key_Name];
                     entry.Propertys.DispValue = true;
                     entry.Propertys.DispReference = true;
                     proj.Pages.Last().Parts.Add(entry);
@@ -1324,14 +1321,14 @@ namespace DranoTro
                     fill.PartType = DsnGlobal.Type_Svg;
                     fill.LineWidth = 1;
                     fill.FillStyle = DsnGlobal.Str_FillSolid;
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_AreaColor]);
+                    color = int.Parse(data[DsnGlobal.Key_AreaColor]);
                     fill.Color = ToColorString(color);
                     fill.Svg = DsnGlobal.Svg_SheetEntry;
 
                     SchSvgGraph outline = new SchSvgGraph();
                     outline.PartType = DsnGlobal.Type_Svg;
                     outline.LineWidth = 1;
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     outline.Color = ToColorString(color);
                     outline.Svg = DsnGlobal.Svg_SheetEntry;
                     entryLib.Datas.Add(fill);
@@ -1342,7 +1339,7 @@ namespace DranoTro
                     label.Text = string.Empty;
                     label.StartPoint = new float[] { 25 * MilsToMms, 5 * MilsToMms };
                     label.FillStyle = DsnGlobal.Str_FillSolid;
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_TextColor]);
+                    color = int.Parse(data[DsnGlobal.Key_TextColor]);
                     label.Color = ToColorString(color);
                     entryLib.Datas.Add(label);
 
@@ -1361,33 +1358,33 @@ namespace DranoTro
                 {
                     SchPartData power = new SchPartData();
                     power.PartType = DsnGlobal.Type_Power;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
+                    if (data.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
                     {
                         power.Rotation = Convert.ToInt32(value) * 90;
                     }
                     power.Rotation = FlipRotation(power.Rotation);
-                    power.StartPoint = ReadLocation(dataDictioary);
+                    power.StartPoint = ReadLocation(data);
                     // The power style picks the symbol drawing. Styles outside the handled range
                     // produce a symbol with no shapes.
                     int style = 0;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_PowerStyle, out value))
+                    if (data.TryGetValue(DsnGlobal.Key_PowerStyle, out value))
                     {
                         style = Convert.ToInt32(value);
                     }
                     power.Propertys.PartIndex = 0;
                     power.Propertys.PartSource = string.Empty;
-                    power.Propertys.Value = dataDictioary[DsnGlobal.Key_Text];
+                    power.Propertys.Value = data[DsnGlobal.Key_Text];
 
                     SchPartLibData powerLib = new SchPartLibData();
                     powerLib.Type = DsnGlobal.Type_Power;
                     powerLib.PartSource = string.Empty;
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     string colorText = ToColorString(color);
                     string package = string.Empty;
                     powerLib.ValueVisable = true;
 
                     string flag;
-                    if (!dataDictioary.TryGetValue(DsnGlobal.Key_ShowNetName, out flag))
+                    if (!data.TryGetValue(DsnGlobal.Key_ShowNetName, out flag))
                     {
                         flag = string.Empty;
                     }
@@ -1395,7 +1392,7 @@ namespace DranoTro
                     // When the flag is absent it is hidden.
                     powerLib.ValueVisable = flag == DsnGlobal.Str_True;
 
-                    if (!dataDictioary.TryGetValue(DsnGlobal.Key_IsCrossSheetConnector, out flag))
+                    if (!data.TryGetValue(DsnGlobal.Key_IsCrossSheetConnector, out flag))
                     {
                         flag = string.Empty;
                     }
@@ -1513,23 +1510,23 @@ namespace DranoTro
                 {
                     SchPartData port = new SchPartData();
                     port.PartType = DsnGlobal.Type_Port;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
+                    if (data.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
                     {
                         port.Rotation = Convert.ToInt32(value) * 90;
                     }
                     port.Rotation = FlipRotation(port.Rotation);
                     int ioType = 0;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_IOType, out value))
+                    if (data.TryGetValue(DsnGlobal.Key_IOType, out value))
                     {
                         ioType = Convert.ToInt32(value);
                     }
                     int width = 30;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_Width, out value))
+                    if (data.TryGetValue(DsnGlobal.Key_Width, out value))
                     {
                         width = Convert.ToInt32(value);
                     }
                     int height = 10;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_Height, out value))
+                    if (data.TryGetValue(DsnGlobal.Key_Height, out value))
                     {
                         height = Convert.ToInt32(value);
                     }
@@ -1538,11 +1535,11 @@ namespace DranoTro
                     // null when there is no height key. Ports of different shape or label
                     // therefore get separate symbols.
                     port.Propertys.Package = DsnGlobal.Str_PortPackagePrefix + ioType.ToString() + DsnGlobal.Str_PortPackageSeparator + value
-                        + DsnGlobal.Str_PortPackageSeparator + width.ToString() + DsnGlobal.Str_PortPackageSeparator + dataDictioary[DsnGlobal.Key_Name];
+                        + DsnGlobal.Str_PortPackageSeparator + width.ToString() + DsnGlobal.Str_PortPackageSeparator + data[DsnGlobal.Key_Name];
                     port.Propertys.PartSource = string.Empty;
                     port.Propertys.PartIndex = 0;
-                    port.StartPoint = ReadLocation(dataDictioary);
-                    port.Propertys.Value = dataDictioary[DsnGlobal.Key_Name];
+                    port.StartPoint = ReadLocation(data);
+                    port.Propertys.Value = data[DsnGlobal.Key_Name];
                     port.Propertys.DispValue = true;
                     port.Propertys.DispReference = true;
                     proj.Pages.Last().Parts.Add(port);
@@ -1562,13 +1559,13 @@ namespace DranoTro
                     fill.PartType = DsnGlobal.Type_Svg;
                     fill.LineWidth = 1;
                     fill.FillStyle = DsnGlobal.Str_FillSolid;
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_AreaColor]);
+                    color = int.Parse(data[DsnGlobal.Key_AreaColor]);
                     fill.Color = ToColorString(color);
 
                     SchSvgGraph outline = new SchSvgGraph();
                     outline.PartType = DsnGlobal.Type_Svg;
                     outline.LineWidth = 1;
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     outline.Color = ToColorString(color);
 
                     // IO type 2 fills with a different closing edge than its outline. Types above
@@ -1594,10 +1591,10 @@ namespace DranoTro
 
                     SchTextGraph label = new SchTextGraph();
                     label.PartType = DsnGlobal.Type_Text;
-                    label.Text = dataDictioary[DsnGlobal.Key_Name];
+                    label.Text = data[DsnGlobal.Key_Name];
                     label.StartPoint = new float[] { 10 * MilsToMms, 5 * MilsToMms };
                     label.FillStyle = DsnGlobal.Str_FillSolid;
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_TextColor]);
+                    color = int.Parse(data[DsnGlobal.Key_TextColor]);
                     label.Color = ToColorString(color);
                     portLib.Datas.Add(label);
                     proj.Libs.Add(portLib);
@@ -1606,21 +1603,21 @@ namespace DranoTro
                 case 26:
                 case 27:
                 {
-                    int locationCount = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LocationCount]);
+                    int locationCount = Convert.ToInt32(data[DsnGlobal.Key_LocationCount]);
                     for (int i = 1; i < locationCount; i++)
                     {
                         SchLineGraph wire = new SchLineGraph();
                         wire.PartType = DsnGlobal.Type_Wire;
-                        wire.StartPoint = new float[] { (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_X + i.ToString()]) * MilsToMms, (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_Y + i.ToString()]) * MilsToMms };
-                        wire.EndPoint = new float[] { (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_X + (i + 1).ToString()]) * MilsToMms, (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_Y + (i + 1).ToString()]) * MilsToMms };
-                        wire.LineWidth = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LineWidth]);
+                        wire.StartPoint = new float[] { (float)Convert.ToDouble(data[DsnGlobal.Key_X + i.ToString()]) * MilsToMms, (float)Convert.ToDouble(data[DsnGlobal.Key_Y + i.ToString()]) * MilsToMms };
+                        wire.EndPoint = new float[] { (float)Convert.ToDouble(data[DsnGlobal.Key_X + (i + 1).ToString()]) * MilsToMms, (float)Convert.ToDouble(data[DsnGlobal.Key_Y + (i + 1).ToString()]) * MilsToMms };
+                        wire.LineWidth = Convert.ToInt32(data[DsnGlobal.Key_LineWidth]);
                         // Record 26 scales the width as 2w+2 (a width of 1 becomes 4) so it stands
                         // out from the ordinary wires of record 27.
                         if (record == 26)
                         {
-                            wire.LineWidth = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LineWidth]) * 2 + 2;
+                            wire.LineWidth = Convert.ToInt32(data[DsnGlobal.Key_LineWidth]) * 2 + 2;
                         }
-                        color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                        color = int.Parse(data[DsnGlobal.Key_Color]);
                         wire.Color = ToColorString(color);
                         proj.Pages.Last().Parts.Add(wire);
                     }
@@ -1630,10 +1627,10 @@ namespace DranoTro
                 {
                     SchJunctionGraph junction = new SchJunctionGraph();
                     junction.PartType = DsnGlobal.Type_Junction;
-                    junction.StartPoint = ReadLocation(dataDictioary);
+                    junction.StartPoint = ReadLocation(data);
                     junction.Rotation = 0;
                     junction.Mirror = false;
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     junction.Color = ToColorString(color);
                     proj.Pages.Last().Parts.Add(junction);
                     return proj;
@@ -1641,19 +1638,19 @@ namespace DranoTro
                 case 28:
                 case 209:
                 {
-                    if (IsHiddenRecord(dataDictioary))
+                    if (IsHiddenRecord(data))
                     {
                         return proj;
                     }
                     SchTextGraph frame = new SchTextGraph();
                     frame.PartType = DsnGlobal.Type_Text;
-                    frame.Text = dataDictioary[DsnGlobal.Key_Text];
+                    frame.Text = data[DsnGlobal.Key_Text];
                     // Text is placed 10 units above its stored location.
-                    frame.StartPoint = new float[] { (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_LocationX]) * MilsToMms, ((float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_LocationY]) + 10f) * MilsToMms };
-                    frame.EndPoint = new float[] { (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_CornerX]) * MilsToMms, ((float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_CornerY]) + 10f) * MilsToMms };
-                    if (SchPrjGlobalParameters != 0)
+                    frame.StartPoint = new float[] { (float)Convert.ToDouble(data[DsnGlobal.Key_LocationX]) * MilsToMms, ((float)Convert.ToDouble(data[DsnGlobal.Key_LocationY]) + 10f) * MilsToMms };
+                    frame.EndPoint = new float[] { (float)Convert.ToDouble(data[DsnGlobal.Key_CornerX]) * MilsToMms, ((float)Convert.ToDouble(data[DsnGlobal.Key_CornerY]) + 10f) * MilsToMms };
+                    if (PartOpen != 0)
                     {
-                        if (IsOtherPart(proj, dataDictioary))
+                        if (IsOtherPart(proj, data))
                         {
                             return proj;
                         }
@@ -1670,10 +1667,10 @@ namespace DranoTro
                 {
                     SchLineGraph busEntry = new SchLineGraph();
                     busEntry.PartType = DsnGlobal.Type_Wire;
-                    busEntry.StartPoint = ReadLocation(dataDictioary);
-                    busEntry.EndPoint = ReadCorner(dataDictioary);
-                    busEntry.LineWidth = Convert.ToInt32(dataDictioary[DsnGlobal.Key_LineWidth]);
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    busEntry.StartPoint = ReadLocation(data);
+                    busEntry.EndPoint = ReadCorner(data);
+                    busEntry.LineWidth = Convert.ToInt32(data[DsnGlobal.Key_LineWidth]);
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     busEntry.Color = ToColorString(color);
                     proj.Pages.Last().Parts.Add(busEntry);
                     return proj;
@@ -1681,9 +1678,9 @@ namespace DranoTro
                 case 31:
                 {
                     // Without custom size keys the page takes the size of its standard sheet.
-                    int sheetStyle = dataDictioary.TryGetValue(Key_SheetStyle, out value) ? Convert.ToInt32(value) : 0;
-                    proj.Pages.Last().PageSize.Width = dataDictioary.TryGetValue(DsnGlobal.Key_CustomX, out value) ? (float)Convert.ToDouble(value) : SheetSizes[sheetStyle, 0];
-                    proj.Pages.Last().PageSize.Height = dataDictioary.TryGetValue(DsnGlobal.Key_CustomY, out value) ? (float)Convert.ToDouble(value) : SheetSizes[sheetStyle, 1];
+                    int sheetStyle = data.TryGetValue(Key_SheetStyle, out value) ? Convert.ToInt32(value) : 0;
+                    proj.Pages.Last().PageSize.Width = data.TryGetValue(DsnGlobal.Key_CustomX, out value) ? (float)Convert.ToDouble(value) : SheetSizes[sheetStyle, 0];
+                    proj.Pages.Last().PageSize.Height = data.TryGetValue(DsnGlobal.Key_CustomY, out value) ? (float)Convert.ToDouble(value) : SheetSizes[sheetStyle, 1];
                     return proj;
                 }
                 case 4:
@@ -1691,24 +1688,24 @@ namespace DranoTro
                 case 32:
                 case 33:
                 {
-                    if (IsHiddenRecord(dataDictioary))
+                    if (IsHiddenRecord(data))
                     {
                         return proj;
                     }
                     SchTextGraph text = new SchTextGraph();
                     text.PartType = DsnGlobal.Type_Text;
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
+                    if (data.TryGetValue(DsnGlobal.Key_Orientation, out value) && value.Length > 0)
                     {
                         text.Rotation = Convert.ToInt32(value) * 90;
                     }
                     text.Rotation = FlipRotation(text.Rotation);
-                    text.Text = dataDictioary[DsnGlobal.Key_Text];
-                    text.StartPoint = new float[] { (float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_LocationX]) * MilsToMms, ((float)Convert.ToDouble(dataDictioary[DsnGlobal.Key_LocationY]) + 10f) * MilsToMms };
-                    color = int.Parse(dataDictioary[DsnGlobal.Key_Color]);
+                    text.Text = data[DsnGlobal.Key_Text];
+                    text.StartPoint = new float[] { (float)Convert.ToDouble(data[DsnGlobal.Key_LocationX]) * MilsToMms, ((float)Convert.ToDouble(data[DsnGlobal.Key_LocationY]) + 10f) * MilsToMms };
+                    color = int.Parse(data[DsnGlobal.Key_Color]);
                     text.Color = ToColorString(color);
-                    if (SchPrjGlobalParameters != 0)
+                    if (PartOpen != 0)
                     {
-                        if (IsOtherPart(proj, dataDictioary))
+                        if (IsOtherPart(proj, data))
                         {
                             return proj;
                         }
@@ -1722,14 +1719,14 @@ namespace DranoTro
                 }
                 case 34:
                 {
-                    dataDictioary.TryGetValue(DsnGlobal.Key_Name, out value);
+                    data.TryGetValue(DsnGlobal.Key_Name, out value);
                     // Only the designator parameter is used. Any other name leaves the part
                     // unchanged.
                     if (value != DsnGlobal.Key_Designator)
                     {
                         return proj;
                     }
-                    dataDictioary.TryGetValue(DsnGlobal.Key_Text, out value);
+                    data.TryGetValue(DsnGlobal.Key_Text, out value);
                     // The last page item must be a part. A cast of any other kind throws
                     // InvalidCastException.
                     SchPartData part = (SchPartData)proj.Pages.Last().Parts.Last();
@@ -1738,7 +1735,7 @@ namespace DranoTro
                     // The part's own symbol, which record 1 made or found; it need not be the last.
                     proj.Libs.Find(lib => lib.PartSource == part.Propertys.PartSource && lib.PackageName == part.Propertys.Package && lib.PartIndex == part.Propertys.PartIndex).PartPrefix = GetPrefix(value);
                     // Single-unit parts keep the plain designator.
-                    if (kc_SchPartIndex <= 2)
+                    if (PartCount <= 2)
                     {
                         return proj;
                     }
@@ -1751,8 +1748,8 @@ namespace DranoTro
                 case 41:
                 {
                     string parameterText;
-                    dataDictioary.TryGetValue(DsnGlobal.Key_Name, out value);
-                    dataDictioary.TryGetValue(DsnGlobal.Key_Text, out parameterText);
+                    data.TryGetValue(DsnGlobal.Key_Name, out value);
+                    data.TryGetValue(DsnGlobal.Key_Text, out parameterText);
                     if (value == DsnGlobal.Key_Designator)
                     {
                         ((SchPartData)proj.Pages.Last().Parts.Last()).Propertys.Part_Reference = parameterText;
@@ -1782,8 +1779,8 @@ namespace DranoTro
                 // go to the page again.
                 case 44:
                 {
-                    SchPrjGlobalParameters = 0;
-                    SchPrjSheetParameters = 0;
+                    PartOpen = 0;
+                    PartSymbolExists = 0;
                     PartData owner = proj.Pages.Last().Parts.Last();
                     // A mirrored part reverses its turn direction, so 90 and 270 are swapped back
                     // for the page object once its symbol is complete.
@@ -1801,7 +1798,7 @@ namespace DranoTro
                     return proj;
                 }
                 case 45:
-                    if (dataDictioary.TryGetValue(DsnGlobal.Key_ModelName, out value))
+                    if (data.TryGetValue(DsnGlobal.Key_ModelName, out value))
                     {
                         ((SchPartData)proj.Pages.Last().Parts.Last()).Propertys.PCB_Footprint = value;
                     }
@@ -1839,50 +1836,50 @@ namespace DranoTro
         /// the byte length and the top byte gives the kind. The first block is a header whose
         /// RECORD entry gives how many blocks follow.
         /// </summary>
-        static DranoTro.Model.SchProject Filedata(DranoTro.Model.SchProject schP, Byte[] outStreamBytes)//Filedata/WideStrings
+        static SchProject Filedata(SchProject proj, Byte[] outStreamBytes)//Filedata/WideStrings
         {
             UInt32 offset = 0;
-            UInt32 logM = DsnGlobal.ReadLength(outStreamBytes, offset, 4);  logM = logM & 0x00FFFFFF; offset = offset + 4;
+            UInt32 length = DsnGlobal.ReadLength(outStreamBytes, offset, 4);  length = length & 0x00FFFFFF; offset = offset + 4;
             // The last byte of each text block is a terminator and is left out of the decoded
             // text.
-            var logText = System.Text.Encoding.UTF8.GetString(outStreamBytes, (int)offset, (int)logM-1);
-            offset += logM;
+            var headerText = Encoding.UTF8.GetString(outStreamBytes, (int)offset, (int)length-1);
+            offset += length;
 
-            Dictionary<string, string> logData = GetDictionary(logText);
+            Dictionary<string, string> fields = GetDictionary(headerText);
 
-            string rec;
-            if (!logData.TryGetValue(DsnGlobal.Key_RECORD, out rec))
+            string recordCount;
+            if (!fields.TryGetValue(DsnGlobal.Key_RECORD, out recordCount))
             {
-                return schP;
+                return proj;
             }
 
-            for (int i = 0; i < Convert.ToInt32(rec); i++)//WideStrings
+            for (int i = 0; i < Convert.ToInt32(recordCount); i++)//WideStrings
             {
-                logM = DsnGlobal.ReadLength(outStreamBytes, offset, 4); offset += 4;
-                UInt32 bit32MType = (logM & 0xFF000000) >> 24;
-                logM = logM & 0x00FFFFFF;
+                length = DsnGlobal.ReadLength(outStreamBytes, offset, 4); offset += 4;
+                UInt32 blockKind = (length & 0xFF000000) >> 24;
+                length = length & 0x00FFFFFF;
 
                 // Blocks with a non-zero kind byte are binary. They are skipped by their length
                 // without parsing.
-                if (bit32MType != 0)//Binary
+                if (blockKind != 0)//Binary
                 {
                     Console.WriteLine("Not Found At Offset" + offset.ToString());
-                    offset += logM & 0x00FFFFFF;
+                    offset += length & 0x00FFFFFF;
                 }
                 else
                 {
-                    string fieldLog = System.Text.Encoding.UTF8.GetString(outStreamBytes, (int)offset, (int)logM-1);
-                    offset += logM;
-                    logData = GetDictionary(fieldLog);
+                    string recordText = Encoding.UTF8.GetString(outStreamBytes, (int)offset, (int)length-1);
+                    offset += length;
+                    fields = GetDictionary(recordText);
 
-                    schP = ParseFiledata(schP, logData, outStreamBytes, offset);
+                    proj = ParseFiledata(proj, fields, outStreamBytes, offset);
                 }
                 
             }
-            return schP;
+            return proj;
         }
 
-        static public DranoTro.Model.SchProject StreamMyProp(string filepath, DranoTro.Model.SchProject inputProj)
+        static public SchProject StreamMyProp(string filepath, SchProject inputProj)
         {
             string fileName = Path.GetFileNameWithoutExtension(filepath);
 
@@ -1895,46 +1892,45 @@ namespace DranoTro
 
             // Each document becomes a new page named after the file. All record handlers write to
             // the last page.
-            DranoTro.Model.SchPageData page = new DranoTro.Model.SchPageData
+            SchPageData page = new SchPageData
             {
                 PageName = fileName
             };
             inputProj.Pages.Add(page);
 
             // load OLE compound file
-            CompoundFile schFile = new CompoundFile(filepath);
+            CompoundFile compoundFile = new CompoundFile(filepath);
             // The records are parsed from this copy of the stream, after the file is closed.
-            var outStream = schFile.RootStorage.GetStream(DsnGlobal.Key_FileHeader);
-            var outStreamBytes = outStream.GetData();
-            schFile.Close();
+            var bytes = compoundFile.RootStorage.GetStream(DsnGlobal.Key_FileHeader).GetData();
+            compoundFile.Close();
 
             if (filepath.EndsWith(".SchPrj", StringComparison.OrdinalIgnoreCase))
             {
-                inputProj = Filedata(inputProj, outStreamBytes);
+                inputProj = Filedata(inputProj, bytes);
             }
             else if (filepath.EndsWith(".SchLib", StringComparison.OrdinalIgnoreCase))
             {
-                inputProj = ParseFiledata(inputProj, outStreamBytes);
+                inputProj = ParseFiledata(inputProj, bytes);
             }
 
             return inputProj;
         }
 
-        static public DranoTro.Model.PcbData StreamDataProp(string filepath, DranoTro.Model.PcbData inputProj)//PcbStream
+        static public PcbData StreamDataProp(string filepath, PcbData pcbData)//PcbStream
         {
             if ((filepath.EndsWith(".PcbLib", StringComparison.OrdinalIgnoreCase) == false) && (filepath.EndsWith(".PcbDoc", StringComparison.OrdinalIgnoreCase) == false))
             {
-                return inputProj;
+                return pcbData;
             }
 
             List<string> subDirNames = new List<string>();
 
             // load OLE compound file (*.PcbLib)
-            CompoundFile schFile = new CompoundFile(filepath);
+            CompoundFile compoundFile = new CompoundFile(filepath);
 
             // Only the top-level storages are listed, because the false argument stops recursion
             // into sub-storages.
-            schFile.RootStorage.VisitEntries(
+            compoundFile.RootStorage.VisitEntries(
                 delegate (CFItem item)
                 {
                     if (item.IsStorage == true)
@@ -1944,15 +1940,15 @@ namespace DranoTro
                 }, false
                 );
 
-            foreach (string _dirName in subDirNames)
+            foreach (string dirName in subDirNames)
             {
-                if (schFile.RootStorage.TryGetStorage(_dirName, out CFStorage pcbDir))
+                if (compoundFile.RootStorage.TryGetStorage(dirName, out CFStorage pcbDir))
                 {
-                    pcbDir.TryGetStream("PcbData", out CFStream pcbStm);
+                    pcbDir.TryGetStream("PcbData", out CFStream pcbStream);
                 }
             }
-            schFile.Close();
-            return inputProj;
+            compoundFile.Close();
+            return pcbData;
         }
     }
 }

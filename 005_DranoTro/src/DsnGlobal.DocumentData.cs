@@ -1,6 +1,5 @@
 using DranoTro.Model;
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
@@ -62,14 +61,14 @@ namespace DranoTro
             uint pos = 0;
             BinaryArchitect mode = BinaryArchitect.Orcad;
             pos = 0;
-            string str = System.Text.Encoding.Default.GetString(bytes, (int)pos, 32); pos += 32;
-            Console.WriteLine(h.bw(1117973958) + str);
-            if (str.StartsWith(h.bw(1117973810)))
+            string headerText = Encoding.Default.GetString(bytes, (int)pos, 32); pos += 32;
+            Console.WriteLine(h.bw(1117973958) + headerText);
+            if (headerText.StartsWith(h.bw(1117973810)))
             {
                 mode = BinaryArchitect.Capture;
             }
-            uint nTagStrLen, partNameLen;
-            string tag;
+            uint nameLen, propNameLen;
+            string propName;
             long locX, locY;
             uint nLines, lineLen, nStrLen, nPages;
             string modName,  libName, pcbName;
@@ -163,22 +162,22 @@ namespace DranoTro
             Console.WriteLine(h.bw(1117974251) + nLines.ToString());
             for (uint n = 0; n < nLines; n++)
             {
-                partNameLen = ReadLength(bytes, pos, 2); pos += 2;
-                tag = Encoding.Default.GetString(bytes, (int)pos, (int)partNameLen); pos += partNameLen;
-                Console.WriteLine(h.bw(1117974234) + n.ToString(h.bw(1117972773)) + h.bw(1117974220) + tag);
+                propNameLen = ReadLength(bytes, pos, 2); pos += 2;
+                propName = Encoding.Default.GetString(bytes, (int)pos, (int)propNameLen); pos += propNameLen;
+                Console.WriteLine(h.bw(1117974234) + n.ToString(h.bw(1117972773)) + h.bw(1117974220) + propName);
                 pos++;
-                schProject.PropertyDict.Add(n, tag);
+                schProject.PropertyDict.Add(n, propName);
             }
             var nLibraries = ReadLength(bytes, pos, 2); pos += 2;
             Console.WriteLine(h.bw(1117974066) + nLibraries.ToString());
             for (int n = 0; n < nLibraries; n++)
             {
-                nTagStrLen = ReadLength(bytes, pos, 2);pos+=2;
-                modName = Encoding.Default.GetString(bytes, (int)pos, (int)nTagStrLen);pos+=nTagStrLen;
+                nameLen = ReadLength(bytes, pos, 2);pos+=2;
+                modName = Encoding.Default.GetString(bytes, (int)pos, (int)nameLen);pos+=nameLen;
                 Console.WriteLine(h.bw(1117974063) + n.ToString(h.bw(1117972773)) + h.bw(1117974220) + modName);
                 pos++;
-                nTagStrLen = ReadLength(bytes, pos, 2);pos+=2;
-                libName = Encoding.Default.GetString(bytes, (int)pos, (int)nTagStrLen);pos+=nTagStrLen;
+                nameLen = ReadLength(bytes, pos, 2);pos+=2;
+                libName = Encoding.Default.GetString(bytes, (int)pos, (int)nameLen);pos+=nameLen;
                 Console.WriteLine(h.bw(1117974034) + n.ToString(h.bw(1117972773)) + h.bw(1117974220) + libName);
                 pos++;
             }
@@ -245,13 +244,13 @@ namespace DranoTro
         {
             uint pos = 0;
             pos += 2;
-            var nCnt1 = ReadLength(bytes, pos, 2);
+            var nInstances = ReadLength(bytes, pos, 2);
             pos += 2;
             uint len;
-            for (int i = 0; i < nCnt1; i++)
+            for (int i = 0; i < nInstances; i++)
             {
                 len = ReadLength(bytes, pos, 2);pos+=2;
-                var instanceName = System.Text.Encoding.Default.GetString(bytes, (int)pos, (int)len);pos+=len;
+                var instanceName = Encoding.Default.GetString(bytes, (int)pos, (int)len);pos+=len;
                 Console.WriteLine(h.bw(1117974410)+instanceName);
                 pos++;
 
@@ -259,7 +258,7 @@ namespace DranoTro
                 for(int j = 0; j < len; j++)
                 {
                     var len2 = ReadLength(bytes, pos, 2);pos+=2;
-                    var tag = System.Text.Encoding.Default.GetString(bytes, (int)pos, (int)len2);pos+=len2;
+                    var tag = Encoding.Default.GetString(bytes, (int)pos, (int)len2);pos+=len2;
                     Console.WriteLine(h.bw(1117974503) + tag);
                     pos++;
 
@@ -384,16 +383,16 @@ namespace DranoTro
             len = ReadLength(bytes, pos, 2);
             pos += 2;
 
-            var PackagePartName = Encoding.Default.GetString(bytes, (int)pos, (int)len);
+            var packagePartName = Encoding.Default.GetString(bytes, (int)pos, (int)len);
             pos += len;
             pos++;
-            Console.WriteLine(h.bw(1117974920) + PackagePartName);
+            Console.WriteLine(h.bw(1117974920) + packagePartName);
             SchPartLibData libData = null;
             if (libData == null)
             {
                 libData = new SchPartLibData();
-                libData.PackageName = PackagePartName.Replace(h.bw(1117975884), string.Empty);
-                libData.PartLibId = PackagePartName;
+                libData.PackageName = packagePartName.Replace(h.bw(1117975884), string.Empty);
+                libData.PartLibId = packagePartName;
                 libData.PartIndex = 0;
                 libData.Type = h.bw(1117976802);
                 schProject.Libs.Add(libData);
@@ -406,9 +405,9 @@ namespace DranoTro
             pos++;
 
             pos += 4;
-            var lines = ReadLength(bytes, pos, 2);
+            var nEmbeddedItems = ReadLength(bytes, pos, 2);
             pos += 2;
-            for (int n = 0; n < lines; n++)
+            for (int n = 0; n < nEmbeddedItems; n++)
             {
                 pos = ParseSEmbeddedItemStruct(bytes, pos, schProject);
             }
@@ -453,84 +452,84 @@ namespace DranoTro
             pos+=4;
             pos += len;
             len = ReadLength(bytes, pos, 2);pos+=2;
-            string a = Encoding.Default.GetString(bytes, (int)pos, (int)len); pos += len;
+            string partSuffix = Encoding.Default.GetString(bytes, (int)pos, (int)len); pos += len;
             pos++;
-            Console.WriteLine(h.bw(1117974352) + a);
+            Console.WriteLine(h.bw(1117974352) + partSuffix);
 
             int partNum = 0;
-            if (a.Length > 0)
+            if (partSuffix.Length > 0)
             {
-                if (a.ElementAt(0) == '-')
+                if (partSuffix.ElementAt(0) == '-')
                 {
-                    partNum = Convert.ToInt32(a.Remove(0, 1)) - 1;
+                    partNum = Convert.ToInt32(partSuffix.Remove(0, 1)) - 1;
                 }
                 else
                 {
-                    foreach (var c in a.ToCharArray())
+                    foreach (var c in partSuffix.ToCharArray())
                     {
-                        partNum += (int)(c - 'A');
+                        partNum += c - 'A';
                     }
                 }
             }
             len = ReadLength(bytes, pos, 2); pos += 2;
-            var SchematicPartName = Encoding.Default.GetString(bytes, (int)pos, (int)len); pos += len;
+            var schematicPartName = Encoding.Default.GetString(bytes, (int)pos, (int)len); pos += len;
             pos++;
-            Console.WriteLine(h.bw(1117972860) + SchematicPartName);
-            var inst = SchematicPartName.Replace(h.bw(1117975884), string.Empty);
-            var tl = from k in schProject.Libs where k.Type == h.bw(1117975884) select k;
+            Console.WriteLine(h.bw(1117972860) + schematicPartName);
+            var partName = schematicPartName.Replace(h.bw(1117975884), string.Empty);
+            var typeLibs = from k in schProject.Libs where k.Type == h.bw(1117975884) select k;
             SchPartLibData libData = null;
-            if (tl.Count() > 1)
+            if (typeLibs.Count() > 1)
             {
-                foreach (var l in tl)
+                foreach (var lib in typeLibs)
                 {
-                    if (l.PartIndex == partNum)
+                    if (lib.PartIndex == partNum)
                     {
-                        libData = l;
+                        libData = lib;
                         break;
                     }
                 }
                 if (libData == null)
                 {
-                    libData = tl.ElementAtOrDefault(partNum);
+                    libData = typeLibs.ElementAtOrDefault(partNum);
                 }
             }
             else
             {
                 // Null when no library has this type; its pins are then read and not numbered.
-                libData = tl.ElementAtOrDefault(0);
+                libData = typeLibs.ElementAtOrDefault(0);
             }
             if (libData != null)
             {
-                if (inst != newName)
+                if (partName != newName)
                 {
-                    libData.PackageName = inst.Remove(inst.Length - a.Length, a.Length);
+                    libData.PackageName = partName.Remove(partName.Length - partSuffix.Length, partSuffix.Length);
                 }
                 libData.PartIndex = partNum;
             }
             len = ReadLength(bytes, pos, 2);pos+=2;
-            int npinNum;
+            int pinNumLen;
             for(int n = 0; n < len; n++)
             {
-                npinNum = (int)ReadLength(bytes, pos, 2);pos+=2;
-                if(npinNum != -1 && npinNum != UInt16.MaxValue)
+                pinNumLen = (int)ReadLength(bytes, pos, 2);pos+=2;
+                if(pinNumLen != -1 && pinNumLen != UInt16.MaxValue)
                 {
-                    var pinNum = Encoding.Default.GetString(bytes, (int)pos, npinNum); pos += (uint)npinNum;
+                    var pinNum = Encoding.Default.GetString(bytes, (int)pos, pinNumLen); pos += (uint)pinNumLen;
                     pos++;
                     Console.WriteLine(h.bw(1117974337) + pinNum);
-                    var cbytes = bytes[pos++];
-                    cbytes &= 127;
-                    if (cbytes != 127)
+                    var pinFlags = bytes[pos++];
+                    pinFlags &= 127;
+                    if (pinFlags != 127)
                     {
-                        cbytes.ToString();
+                        pinFlags.ToString();
                     }
                     for (int i = 0; libData != null && i < libData.Datas.Count; i++)
                     {
-                        var tps = libData.Datas[i] as SchLibPinGraph;
-                        if (tps != null)
+                        var pin = libData.Datas[i] as SchLibPinGraph;
+                        if (pin != null)
                         {
-                            if (tps.PartType == h.bw(1117977083) && tps.PinNum == string.Empty)
+                            if (pin.PartType == h.bw(1117977083) && pin.PinNum == string.Empty)
                             {
-                                tps.PinNum = pinNum;
+                                pin.PinNum = pinNum;
                                 break;
                             }
                         }
@@ -565,29 +564,29 @@ namespace DranoTro
             Console.WriteLine(h.bw(1117974503) + dummy);
             pos++;
             len = ReadLength(bytes, pos, 2);pos+=2;
-            var nLogicLen = Encoding.Default.GetString(bytes, (int)pos, (int)len);pos+=len;
-            Console.WriteLine(h.bw(1117972860) + nLogicLen);
+            var logicName = Encoding.Default.GetString(bytes, (int)pos, (int)len);pos+=len;
+            Console.WriteLine(h.bw(1117972860) + logicName);
             pos++;
             len = ReadLength(bytes, pos, 2);pos+=2;
-            var BusName = Encoding.Default.GetString(bytes, (int)pos, (int)len);pos+=len;
-            Console.WriteLine(h.bw(1117970573) + BusName);
+            var busName = Encoding.Default.GetString(bytes, (int)pos, (int)len);pos+=len;
+            Console.WriteLine(h.bw(1117970573) + busName);
             pos++;
             len = ReadLength(bytes, pos, 2);pos+=2;
-            var MemberName = Encoding.Default.GetString(bytes, (int)pos, (int)len);pos+=len;
-            Console.WriteLine(h.bw(1117970682) + MemberName);
+            var memberName = Encoding.Default.GetString(bytes, (int)pos, (int)len);pos+=len;
+            Console.WriteLine(h.bw(1117970682) + memberName);
             pos++;
             var cnt = ReadLength(bytes, pos, 2);            pos += 2;
-            var libData = schProject.Libs.Where(k => k.Type == h.bw(1117977619)).ToList();
-            while (libData != null && libData.Count > 0 && libData.Count < cnt)
+            var busLibs = schProject.Libs.Where(k => k.Type == h.bw(1117977619)).ToList();
+            while (busLibs != null && busLibs.Count > 0 && busLibs.Count < cnt)
             {
-                var tK = libData[0].ShallowCopy();
-                tK.PartIndex = 0;
-                if (libData.Count != 0)
+                var libCopy = busLibs[0].ShallowCopy();
+                libCopy.PartIndex = 0;
+                if (busLibs.Count != 0)
                 {
-                    tK.PartIndex = libData.Count;
+                    libCopy.PartIndex = busLibs.Count;
                 }
-                schProject.Libs.Add(tK);
-                libData = schProject.Libs.Where(k => k.Type == h.bw(1117977619)).ToList();
+                schProject.Libs.Add(libCopy);
+                busLibs = schProject.Libs.Where(k => k.Type == h.bw(1117977619)).ToList();
             }
             for (int n = 0; n < cnt; n++)
             {
@@ -642,9 +641,9 @@ namespace DranoTro
                 Console.WriteLine(h.bw(1117974429) + checker);
                 pos++;
             }
-            var lines = ReadLength(bytes, pos, 2);
+            var nGblProps = ReadLength(bytes, pos, 2);
             pos += 2;
-            for (int n = 0; n < lines; n++)
+            for (int n = 0; n < nGblProps; n++)
             {
                 pos = getGblPropData(bytes, pos, schProject);
             }

@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using OpenMcdf;
-using SkiaSharp;
-using Newtonsoft.Json;
-using RTree;
 using DranoTro.Model;
 
 namespace DranoTro
@@ -14,31 +10,31 @@ namespace DranoTro
     {
         private static UInt32 ReadSvg(byte[] content, UInt32 Index, SchProject sch)
         {
-            string strSvg = string.Empty;
+            string svg = string.Empty;
             int status = 16;
-            uint strLen = ReadLength(content, Index, 4);
+            uint length = ReadLength(content, Index, 4);
             Index += 4;
-            Console.WriteLine("svg length:" + strLen.ToString());
+            Console.WriteLine("svg length:" + length.ToString());
             Index = Index + 4;
-            uint type = 0;
-            uint width = 0;
+            uint lineStyle = 0;
+            uint lineWidth = 0;
             if (status >= 1)
             {
-                type = ReadLength(content, Index, 4);
+                lineStyle = ReadLength(content, Index, 4);
                 Index += 4;
-                Console.WriteLine("svg  Type: " + type.ToString());
-                width = ReadLength(content, Index, 4);
+                Console.WriteLine("svg  Type: " + lineStyle.ToString());
+                lineWidth = ReadLength(content, Index, 4);
                 Index += 4;
-                Console.WriteLine("svg  Width: " + width.ToString());
+                Console.WriteLine("svg  Width: " + lineWidth.ToString());
             }
-            uint cntPoint = ReadLength(content, Index, 2);
+            uint pointCount = ReadLength(content, Index, 2);
             Index += 2;
-            Console.WriteLine("cntPoint:" + cntPoint.ToString());
-            SchSvgGraph part = new SchSvgGraph();
-            sch.Pages.Last().Parts.Add(part);
-            int index = 0;
+            Console.WriteLine("cntPoint:" + pointCount.ToString());
+            SchSvgGraph graph = new SchSvgGraph();
+            sch.Pages.Last().Parts.Add(graph);
+            int i = 0;
             int ptX = 0, ptY = 0;
-            for (index = 0; index < cntPoint; index++)
+            for (i = 0; i < pointCount; i++)
             {
                 ptX = (int)ReadLength(content, Index, 2);
                 Index += 2;
@@ -47,28 +43,28 @@ namespace DranoTro
                 Index += 2;
                 Console.WriteLine("PtY: " + ptY.ToString());
 
-                strSvg += "L" + ptY.ToString() + " " + ptX.ToString();
+                svg += "L" + ptY.ToString() + " " + ptX.ToString();
             }
 
-            part.PartType = h.bw(1117976914);
+            graph.PartType = h.bw(1117976914);
 
-            part.LineStyle = type.ToString();
-            part.LineWidth = (int)width;
-            part.Rotation = 0;
-            part.Mirror = false;
-            part.Svg = h.bw(1117975088) + strSvg;
+            graph.LineStyle = lineStyle.ToString();
+            graph.LineWidth = (int)lineWidth;
+            graph.Rotation = 0;
+            graph.Mirror = false;
+            graph.Svg = h.bw(1117975088) + svg;
 
-            Index = FindStartEndByte(content, Index, strLen);
+            Index = FindStartEndByte(content, Index, length);
             Index += 4;
 
-            strLen = ReadLength(content, Index, 4);
+            length = ReadLength(content, Index, 4);
             Index += 4;
-            Index += strLen;
+            Index += length;
             Index += 8;
             return Index;
         }
 
-        private static UInt32 skipGraph(byte[] content, UInt32 Index, SchProject sch)
+        private static UInt32 ReadGraph(byte[] content, UInt32 Index, SchProject sch)
         {
             if (content[Index] != 0x57)
             {
@@ -81,7 +77,7 @@ namespace DranoTro
             byte tag = content[Index];
             Index++;
             Index++;
-            uint strLen = 0;
+            uint length = 0;
             switch (tag)
             {
                 case 0x28:
@@ -120,10 +116,10 @@ namespace DranoTro
                     break;
 
                 default:
-                    strLen = ReadLength(content, Index, 4);
+                    length = ReadLength(content, Index, 4);
                     Index += 4;
-                    Index += strLen;
-                    Index = FindStartEndByte(content, Index, strLen);
+                    Index += length;
+                    Index = FindStartEndByte(content, Index, length);
                     Index += 4;
                     Index += 8;
                     break;
@@ -173,12 +169,12 @@ namespace DranoTro
             Index += 4;
             Console.WriteLine("sz:" + sz.ToString());
 
-            uint unk = ReadLength(content, Index, 2);
+            uint graphCount = ReadLength(content, Index, 2);
             Index += 2;
             int i = 0;
-            for (i = 0; i < unk; i++)
+            for (i = 0; i < graphCount; i++)
             {
-                Index = skipGraph(content, Index, sch);
+                Index = ReadGraph(content, Index, sch);
             }
 
             return Index;
@@ -201,7 +197,7 @@ namespace DranoTro
             return Index;
         }
 
-        private static UInt32 skipDisplayProperty(byte[] content, UInt32 Index, SchProject sch)
+        private static UInt32 SkipDisplayProperty(byte[] content, UInt32 Index, SchProject sch)
         {
             return FindParameters(content, Index, null);
         }
@@ -314,16 +310,16 @@ namespace DranoTro
             Index += 4;
             Console.WriteLine("y2:" + y2.ToString());
 
-            SchLineGraph part = new SchLineGraph();
-            sch.Pages.Last().Parts.Add(part);
-            part.StartPoint = new float[2] { x1, y1 };
-            part.EndPoint = new float[2] { x2, y2 };
-            part.PartType = h.bw(1117978535);
+            SchLineGraph wire = new SchLineGraph();
+            sch.Pages.Last().Parts.Add(wire);
+            wire.StartPoint = new float[2] { x1, y1 };
+            wire.EndPoint = new float[2] { x2, y2 };
+            wire.PartType = h.bw(1117978535);
 
-            part.NetName = h.bw(1117975637) + netIndex.ToString();
-            part.Rotation = 0;
-            part.Mirror = false;
-            part.LineWidth = 0;
+            wire.NetName = h.bw(1117975637) + netIndex.ToString();
+            wire.Rotation = 0;
+            wire.Mirror = false;
+            wire.LineWidth = 0;
             junctionPos = content[Index++];
             Console.WriteLine("junctionPos:" + junctionPos.ToString());
             if (junctionPos != 0)
@@ -342,20 +338,20 @@ namespace DranoTro
                 sch.Pages.Last().Parts.Add(junction);
             }
 
-            uint subNetLen = ReadLength(content, Index, 2);
+            uint textCount = ReadLength(content, Index, 2);
             Index += 2;
             int j = 0;
-            for (j = 0; j < subNetLen; j++)
+            for (j = 0; j < textCount; j++)
             {
                 Index = FindText(content, Index, sch);
             }
 
-            uint ptCount = ReadLength(content, Index, 2);
+            uint displayPropCount = ReadLength(content, Index, 2);
             Index += 2;
             int k = 0;
-            for (k = 0; k < ptCount; k++)
+            for (k = 0; k < displayPropCount; k++)
             {
-                Index = skipDisplayProperty(content, Index, sch);
+                Index = SkipDisplayProperty(content, Index, sch);
             }
 
             uint penStyle = ReadLength(content, Index, 4);
@@ -364,7 +360,7 @@ namespace DranoTro
 
             if (tag == 0x15)
             {
-                part.LineWidth = 3;
+                wire.LineWidth = 3;
             }
 
             uint color = ReadLength(content, Index, 4);
@@ -413,12 +409,12 @@ namespace DranoTro
 
             Index += 4;
 
-            uint subPropLen = ReadLength(content, Index, 2);
+            uint displayPropCount = ReadLength(content, Index, 2);
             Index += 2;
             int j = 0;
-            for (j = 0; j < subPropLen; j++)
+            for (j = 0; j < displayPropCount; j++)
             {
-                Index = skipDisplayProperty(content, Index, sch);
+                Index = SkipDisplayProperty(content, Index, sch);
             }
 
             return Index;
@@ -484,12 +480,12 @@ namespace DranoTro
 
             Index += 4;
 
-            uint cntGraph = ReadLength(content, Index, 2);
+            uint displayPropCount = ReadLength(content, Index, 2);
             Index += 2;
             int k;
-            for (k = 0; k < cntGraph; k++)
+            for (k = 0; k < displayPropCount; k++)
             {
-                Index = skipDisplayProperty(content, Index, sch);
+                Index = SkipDisplayProperty(content, Index, sch);
             }
 
             Index++;
@@ -520,8 +516,7 @@ namespace DranoTro
 
             if (tag == 0x0C)
             {
-                Index = ParseMorphism(content, Index, sch);
-                return Index;
+                return ParseMorphism(content, Index, sch);
             }
 
             Index++;
@@ -549,10 +544,10 @@ namespace DranoTro
                 Index += 4;
                 val = ReadLength(content, Index, 4);
                 Index += 4;
-                string sk, sv;
-                sch.PropertyDict.TryGetValue(key, out sk);
-                sch.PropertyDict.TryGetValue(val, out sv);
-                part.UserPropertys.Add(sk, sv);
+                string propName, propValue;
+                sch.PropertyDict.TryGetValue(key, out propName);
+                sch.PropertyDict.TryGetValue(val, out propValue);
+                part.UserPropertys.Add(propName, propValue);
             }
 
             // The end marker is looked for within the record's length.
@@ -648,9 +643,7 @@ namespace DranoTro
 
             strLen = ReadLength(content, Index, 2);
             Index += 2;
-            string id;
-
-            id = Encoding.Default.GetString(content, (int)Index, (int)strLen);
+            string id = Encoding.Default.GetString(content, (int)Index, (int)strLen);
             Index += strLen;
 
             Index++;
@@ -661,8 +654,8 @@ namespace DranoTro
 
             partIdIndex = ReadLength(content, Index, 4);
             Index += 4;
-            string partId = string.Empty;
-            sch.PropertyDict.TryGetValue(partIdIndex, out partId);
+            string partValue = string.Empty;
+            sch.PropertyDict.TryGetValue(partIdIndex, out partValue);
 
             Index += 10;
 
@@ -679,40 +672,40 @@ namespace DranoTro
             string unnamed = Encoding.Default.GetString(content, (int)Index, (int)strLen);
             Index += strLen;
             Index++;
-            Console.WriteLine("partId:" + partId);
-            part.Propertys.Value = partId;
+            Console.WriteLine("partId:" + partValue);
+            part.Propertys.Value = partValue;
 
-            int id4 = content[Index++];
-            part.Propertys.PartIndex = id4;
+            int partIndex = content[Index++];
+            part.Propertys.PartIndex = partIndex;
             Index++;
 
-            List<SchPartLibData> folders = sch.Libs.Where(x => x.Name.Equals(partSource)).ToList();
-            if (folders != null && folders.Count > 1)
+            List<SchPartLibData> libs = sch.Libs.Where(x => x.Name.Equals(partSource)).ToList();
+            if (libs != null && libs.Count > 1)
             {
-                int cnt = folders.Count;
-                int folderIndex = folders[0].PartIndex;
-                folders = sch.Libs.Where(x => x.Name.Equals(partSource) && x.PartIndex.Equals(folderIndex)).ToList();
-                if (folders.Count == cnt)
+                int libCount = libs.Count;
+                int libPartIndex = libs[0].PartIndex;
+                libs = sch.Libs.Where(x => x.Name.Equals(partSource) && x.PartIndex.Equals(libPartIndex)).ToList();
+                if (libs.Count == libCount)
                 {
                     return Index;
                 }
 
-                char parttern = Convert.ToChar(Convert.ToChar(h.bw(1117975096)) + id4);
-                string sid = parttern.ToString();
-                part.Propertys.Part_Reference += sid;
+                char letter = Convert.ToChar(Convert.ToChar(h.bw(1117975096)) + partIndex);
+                string suffix = letter.ToString();
+                part.Propertys.Part_Reference += suffix;
                 return Index;
             }
 
-            SchPartLibData folder = sch.Libs.Find(x => x.Name.Equals(name));
-            if (folder == null)
+            SchPartLibData lib = sch.Libs.Find(x => x.Name.Equals(name));
+            if (lib == null)
             {
                 string pkg = name;
 
-                char parttern = Convert.ToChar(Convert.ToChar(h.bw(1117975096)) + id4);
-                string suffix = parttern.ToString();
+                char letter = Convert.ToChar(Convert.ToChar(h.bw(1117975096)) + partIndex);
+                string suffix = letter.ToString();
                 pkg = pkg.EndsWith(suffix, StringComparison.Ordinal) ? pkg.Remove(pkg.Length - suffix.Length, suffix.Length) : pkg;
-                folder = sch.Libs.Find(x => x.Name.Equals(pkg));
-                if (folder != null)
+                lib = sch.Libs.Find(x => x.Name.Equals(pkg));
+                if (lib != null)
                 {
                     part.Propertys.Package = pkg;
                     part.Propertys.Part_Reference += suffix;
@@ -720,10 +713,10 @@ namespace DranoTro
                 }
 
                 pkg = name;
-                suffix = h.bw(1117975308) + (id4 + 1).ToString();
+                suffix = h.bw(1117975308) + (partIndex + 1).ToString();
                 pkg = pkg.EndsWith(suffix, StringComparison.Ordinal) ? pkg.Remove(pkg.Length - suffix.Length, suffix.Length) : pkg;
-                folder = sch.Libs.Find(x => x.Name.Equals(pkg));
-                if (folder != null)
+                lib = sch.Libs.Find(x => x.Name.Equals(pkg));
+                if (lib != null)
                 {
                     part.Propertys.Package = pkg;
                     part.Propertys.Part_Reference += suffix;
@@ -740,7 +733,7 @@ namespace DranoTro
             Index += 4;
             Console.WriteLine("strLen:" + strLen.ToString());
 
-            uint id4 = Index + strLen + 4;
+            uint endIndex = Index + strLen + 4;
             Index += 4;
 
             int posX = (int)ReadLength(content, Index, 4);
@@ -788,12 +781,12 @@ namespace DranoTro
 
             Index += len;
 
-            if (Index > id4)
+            if (Index > endIndex)
             {
-                Index = id4;
+                Index = endIndex;
             }
 
-            SchPartLibData page = sch.Libs.Last();
+            SchPartLibData lib = sch.Libs.Last();
             SchTextGraph text = new SchTextGraph();
             text.PartType = h.bw(1117977427);
             text.Text = modelName;
@@ -801,7 +794,7 @@ namespace DranoTro
             text.EndPoint = new float[2] { sizeX, sizeY };
             text.Rotation = 0;
             text.Mirror = false;
-            page.Datas.Add(text);
+            lib.Datas.Add(text);
             return Index;
         }
 
@@ -809,7 +802,7 @@ namespace DranoTro
         {
             uint strLen = ReadLength(content, Index, 4);
             Index += 4;
-            uint id4 = Index + strLen + 4;
+            uint endIndex = Index + strLen + 4;
             Console.WriteLine("strLen:" + strLen.ToString());
             Index += 4;
             int posX = (int)ReadLength(content, Index, 4);
@@ -836,14 +829,14 @@ namespace DranoTro
             strLen = ReadLength(content, Index, 4);
             Index += 4;
             Index += strLen;
-            if (Index > id4)
+            if (Index > endIndex)
             {
-                Index = id4;
+                Index = endIndex;
             }
 
-            SchPartLibData page = sch.Libs.Last();
+            SchPartLibData lib = sch.Libs.Last();
             SchLineGraph line = new SchLineGraph();
-            page.Datas.Add(line);
+            lib.Datas.Add(line);
             line.PartType = h.bw(1117974850);
             line.StartPoint = new float[2] { posX, posY };
             line.EndPoint = new float[2] { endX, endY };
@@ -858,7 +851,7 @@ namespace DranoTro
         {
             uint strLen = ReadLength(content, Index, 4);
             Index += 4;
-            uint id4 = Index + strLen + 4;
+            uint endIndex = Index + strLen + 4;
             Console.WriteLine("strLen:" + strLen.ToString());
             Index += 4;
             int posX = (int)ReadLength(content, Index, 4);
@@ -891,9 +884,9 @@ namespace DranoTro
             strLen = ReadLength(content, Index, 4);
             Index += 4;
             Index += strLen;
-            if (Index > id4)
+            if (Index > endIndex)
             {
-                Index = id4;
+                Index = endIndex;
             }
 
             SchBoxGraph box = new SchBoxGraph();
@@ -906,8 +899,8 @@ namespace DranoTro
             box.HatchStyle = fillcolor.ToString();
             box.Rotation = 0;
             box.Mirror = false;
-            SchPartLibData page = sch.Libs.Last();
-            page.Datas.Add(box);
+            SchPartLibData lib = sch.Libs.Last();
+            lib.Datas.Add(box);
             return Index;
         }
 
@@ -915,7 +908,7 @@ namespace DranoTro
         {
             uint strLen = ReadLength(content, Index, 4);
             Index += 4;
-            uint id4 = Index + strLen + 4;
+            uint endIndex = Index + strLen + 4;
             Console.WriteLine("strLen:" + strLen.ToString());
             Index += 4;
             int posX = (int)ReadLength(content, Index, 4);
@@ -954,9 +947,9 @@ namespace DranoTro
             strLen = ReadLength(content, Index, 4);
             Index += 4;
             Index += strLen;
-            if (Index > id4)
+            if (Index > endIndex)
             {
-                Index = id4;
+                Index = endIndex;
             }
 
             int centerX = (posX + extX) / 2;
@@ -964,14 +957,14 @@ namespace DranoTro
             int radX = (posX > extX) ? (posX - extX) / 2 : (extX - posX) / 2;
             int radY = (posY > extY) ? (posY - extY) / 2 : (extY - posY) / 2;
             uint sweep = 0;
-            var xRadio = Math.Atan2(endY - centerY, endX - centerX) - Math.Atan2(startY - centerY, startX - centerX);
-            xRadio = (float)(xRadio * 180 / Math.PI);
-            if (Math.Abs(xRadio) > 180)
+            var angle = Math.Atan2(endY - centerY, endX - centerX) - Math.Atan2(startY - centerY, startX - centerX);
+            angle = (float)(angle * 180 / Math.PI);
+            if (Math.Abs(angle) > 180)
             {
                 sweep = 1;
             }
 
-            SchPartLibData page = sch.Libs.Last();
+            SchPartLibData lib = sch.Libs.Last();
             SchSvgGraph arc = new SchSvgGraph();
             arc.PartType = h.bw(1117976914);
             arc.StartPoint = new float[2] { posX, posY };
@@ -984,7 +977,7 @@ namespace DranoTro
                 + startY.ToString() + h.bw(1117975096) + radX.ToString() + h.bw(1117977230) + radY.ToString()
                 + h.bw(1117977487) + sweep.ToString() + h.bw(1117977487)
                 + endX.ToString() + h.bw(1117977230) + endY.ToString();
-            page.Datas.Add(arc);
+            lib.Datas.Add(arc);
             return Index;
         }
     }

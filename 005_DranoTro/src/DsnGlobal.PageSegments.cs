@@ -1,9 +1,5 @@
-using Newtonsoft.Json;
-using OpenMcdf;
-using RTree;
+using DranoTro.Model;
 using System;
-using System.Drawing;
-using System.IO.Compression;
 using System.Linq;
 using System.Text;
 
@@ -11,7 +7,7 @@ namespace DranoTro
 {
     public static partial class DsnGlobal
     {
-        static UInt32 ParsingSegmentPin(byte[] bytes, uint index, DranoTro.Model.SchProject project)
+        static UInt32 ParsingSegmentPin(byte[] bytes, uint index, SchProject project)
         {
             if (bytes[index] != 0x17) { return index; }
 
@@ -19,20 +15,20 @@ namespace DranoTro
 
             var tmpBytes = bytes;
             uint tmpIndex = index;
-            uint tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            uint blockLength = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            Console.WriteLine("Pin长度" + tmpSkipLength);
+            Console.WriteLine("Pin长度" + blockLength);
             tmpIndex += 4;
             tmpIndex += 19;
-            DranoTro.Model.SchPartData newPart = new DranoTro.Model.SchPartData();
+            SchPartData newPart = new SchPartData();
             // A port is a placed part.
             newPart.PartType = "Port";
-            var pageSize = project.Pages.Last().Parts;
-            pageSize.Add(newPart);
-            uint ReferenceLibCount = ReadLength(tmpBytes, tmpIndex, 2);
+            var parts = project.Pages.Last().Parts;
+            parts.Add(newPart);
+            uint userPropertyCount = ReadLength(tmpBytes, tmpIndex, 2);
 
             tmpIndex += 2;
-            for (int ReferenceLibID = 0; ReferenceLibID < ReferenceLibCount; ReferenceLibID++)
+            for (int propertyIndex = 0; propertyIndex < userPropertyCount; propertyIndex++)
             {
 
                 uint keyID = ReadLength(tmpBytes, tmpIndex, 4);
@@ -43,39 +39,39 @@ namespace DranoTro
 
                 tmpIndex += 4;
                 string value = string.Empty;
-                string keylable = string.Empty;
-                project.PropertyDict.TryGetValue(keyID, out keylable);
+                string key = string.Empty;
+                project.PropertyDict.TryGetValue(keyID, out key);
                 project.PropertyDict.TryGetValue(valueID, out value);
-                newPart.UserPropertys.Add(keylable, value);
+                newPart.UserPropertys.Add(key, value);
 
             }
-            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, tmpSkipLength);
+            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, blockLength);
 
             tmpIndex += 4;
-            tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            blockLength = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            tmpIndex += tmpSkipLength;
-            uint refDes = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += blockLength;
+            uint partValueId = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
 
-            uint RefLib = ReadLength(tmpBytes, tmpIndex, 4);
+            uint partSourceId = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            string RefLibName2 = string.Empty;
-            project.PropertyDict.TryGetValue(RefLib, out RefLibName2);
-            UInt32 textLength2 = ReadLength(tmpBytes, tmpIndex, 2);
+            string partSource = string.Empty;
+            project.PropertyDict.TryGetValue(partSourceId, out partSource);
+            UInt32 textLength = ReadLength(tmpBytes, tmpIndex, 2);
 
             tmpIndex += 2;
 
-            string refDesStr = System.Text.Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)textLength2);
+            string refDesStr = Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)textLength);
 
-            tmpIndex += textLength2;
+            tmpIndex += textLength;
             Console.WriteLine("RefDes：" + refDesStr);
 
             tmpIndex += 1;
 
-            uint AddLibrarySubIndex = ReadLength(tmpBytes, tmpIndex, 4);
+            uint addLibrarySubIndex = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            Console.WriteLine("AddLibrarySubIndex:" + AddLibrarySubIndex);
+            Console.WriteLine("AddLibrarySubIndex:" + addLibrarySubIndex);
             int coord_x = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
             Console.WriteLine("Coord_X:" + coord_x);
@@ -88,42 +84,42 @@ namespace DranoTro
             int stroke_y = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
             Console.WriteLine("Stroke_Y:" + stroke_y);
-            int coord_rotate = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            int locationX = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            Console.WriteLine("Coord_Rotate:" + coord_rotate);
-            int coord_mirr = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            Console.WriteLine("Coord_Rotate:" + locationX);
+            int locationY = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            Console.WriteLine("Coord_Mirr:" + coord_mirr);
-            byte Coords_Attr = bytes[tmpIndex];//unknown use
+            Console.WriteLine("Coord_Mirr:" + locationY);
+            byte coordsAttr = bytes[tmpIndex];//unknown use
 
             tmpIndex += 1;
-            Console.WriteLine("Coords_Attr:" + Coords_Attr);
-            uint Unknown2 = bytes[tmpIndex]; tmpIndex += 1;
-            Console.WriteLine("Coords_Unknown2:" + Unknown2);
+            Console.WriteLine("Coords_Attr:" + coordsAttr);
+            uint orientation = bytes[tmpIndex]; tmpIndex += 1;
+            Console.WriteLine("Coords_Unknown2:" + orientation);
 
             tmpIndex += 2;
 
-            project.PropertyDict.TryGetValue(refDes, out newPart.Propertys.Value);
+            project.PropertyDict.TryGetValue(partValueId, out newPart.Propertys.Value);
 
             newPart.Propertys.PartIndex = 0;
 
-            newPart.Rotation = ((int)Unknown2 & 3) * 90;
-            newPart.Mirror = (Unknown2 & 4) == 4;
-            newPart.StartPoint = new float[2] { coord_rotate, coord_mirr };
+            newPart.Rotation = ((int)orientation & 3) * 90;
+            newPart.Mirror = (orientation & 4) == 4;
+            newPart.StartPoint = new float[2] { locationX, locationY };
             newPart.Propertys.Package = refDesStr;
-            newPart.Propertys.PartSource = RefLibName2;
+            newPart.Propertys.PartSource = partSource;
 
 
 
 
-            uint PartUserPropertyCount = ReadLength(tmpBytes, tmpIndex, 2);
+            uint parameterCount = ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            for (int DesignatorID = 0; DesignatorID < PartUserPropertyCount; DesignatorID++)
+            for (int parameterIndex = 0; parameterIndex < parameterCount; parameterIndex++)
             {
                 tmpIndex = FindParameters(tmpBytes, tmpIndex, project);
 
             }
-            if (PartUserPropertyCount > 1)
+            if (parameterCount > 1)
             {
                 newPart.Propertys.DispValue = true;
             }
@@ -131,10 +127,10 @@ namespace DranoTro
             {
                 newPart.Propertys.DispValue = false;
             }
-            byte Segment37SubID = tmpBytes[tmpIndex];
+            byte itemType = tmpBytes[tmpIndex];
 
             tmpIndex += 1;
-            switch (Segment37SubID)
+            switch (itemType)
             {
                 case 0x02:
                     tmpIndex = analysisTextColumn(tmpBytes, tmpIndex - 1, project);
@@ -158,28 +154,28 @@ namespace DranoTro
 
         }
 
-        static UInt32 ParsingSegmentText(byte[] bytes, uint index, DranoTro.Model.SchProject project)
+        static UInt32 ParsingSegmentText(byte[] bytes, uint index, SchProject project)
         {
             if (bytes[index] != 0x25) { return index; }
             index++;
 
             var tmpBytes = bytes;
             uint tmpIndex = index;
-            uint tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            uint blockLength = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            Console.WriteLine("Sym长度" + tmpSkipLength);
+            Console.WriteLine("Sym长度" + blockLength);
             tmpIndex += 4;
             tmpIndex += 10;
-            var pageSize = project.Pages.Last();
-            DranoTro.Model.SchPartData newPart = new DranoTro.Model.SchPartData();
-            pageSize.Parts.Add(newPart);
+            var page = project.Pages.Last();
+            SchPartData newPart = new SchPartData();
+            page.Parts.Add(newPart);
             newPart.PartType = "Sym";
 
 
-            uint ReferenceLibCount = ReadLength(tmpBytes, tmpIndex, 2);
+            uint userPropertyCount = ReadLength(tmpBytes, tmpIndex, 2);
 
             tmpIndex += 2;
-            for (int ReferenceLibID = 0; ReferenceLibID < ReferenceLibCount; ReferenceLibID++)
+            for (int propertyIndex = 0; propertyIndex < userPropertyCount; propertyIndex++)
             {
 
                 uint keyID = ReadLength(tmpBytes, tmpIndex, 4);
@@ -190,41 +186,41 @@ namespace DranoTro
 
                 tmpIndex += 4;
                 string value = string.Empty;
-                string keylable = string.Empty;
-                project.PropertyDict.TryGetValue(keyID, out keylable);
+                string key = string.Empty;
+                project.PropertyDict.TryGetValue(keyID, out key);
                 project.PropertyDict.TryGetValue(valueID, out value);
-                newPart.UserPropertys.Add(keylable, value);
+                newPart.UserPropertys.Add(key, value);
 
             }
-            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, tmpSkipLength);
+            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, blockLength);
 
             tmpIndex += 4;
-            tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            blockLength = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            tmpIndex += tmpSkipLength;
+            tmpIndex += blockLength;
 
-            uint refDes = ReadLength(tmpBytes, tmpIndex, 4);
+            uint partValueId = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
 
-            uint Ref = ReadLength(tmpBytes, tmpIndex, 4);
+            uint partSourceId = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            string RefLib = string.Empty;
-            project.PropertyDict.TryGetValue(Ref, out RefLib);
-            UInt32 textLength2 = ReadLength(tmpBytes, tmpIndex, 2);
+            string partSource = string.Empty;
+            project.PropertyDict.TryGetValue(partSourceId, out partSource);
+            UInt32 textLength = ReadLength(tmpBytes, tmpIndex, 2);
 
             tmpIndex += 2;
 
-            string refDesStr = System.Text.Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)textLength2);
+            string refDesStr = Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)textLength);
 
-            tmpIndex += textLength2;
+            tmpIndex += textLength;
             Console.WriteLine("RefDes：" + refDesStr);
 
             tmpIndex += 1;
 
 
-            uint AddLibrarySubIndex = ReadLength(tmpBytes, tmpIndex, 4);
+            uint addLibrarySubIndex = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            Console.WriteLine("AddLibrarySubIndex:" + AddLibrarySubIndex);
+            Console.WriteLine("AddLibrarySubIndex:" + addLibrarySubIndex);
             int coord_x = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
             Console.WriteLine("Coord_X:" + coord_x);
@@ -237,36 +233,36 @@ namespace DranoTro
             int stroke_y = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
             Console.WriteLine("Stroke_Y:" + stroke_y);
-            int coord_rotate = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            int locationX = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            Console.WriteLine("Coord_Rotate:" + coord_rotate);
-            int coord_mirr = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            Console.WriteLine("Coord_Rotate:" + locationX);
+            int locationY = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            Console.WriteLine("Coord_Mirr:" + coord_mirr);
-            byte Coords_Attr = bytes[tmpIndex];//unknown use
+            Console.WriteLine("Coord_Mirr:" + locationY);
+            byte coordsAttr = bytes[tmpIndex];//unknown use
 
             tmpIndex += 1;
-            Console.WriteLine("Coords_Attr:" + Coords_Attr);
-            uint Unknown2 = bytes[tmpIndex]; tmpIndex += 1;
-            Console.WriteLine("Coords_Unknown2:" + Unknown2);
+            Console.WriteLine("Coords_Attr:" + coordsAttr);
+            uint orientation = bytes[tmpIndex]; tmpIndex += 1;
+            Console.WriteLine("Coords_Unknown2:" + orientation);
 
             tmpIndex += 2;
-            Console.WriteLine("Coords_Attr:" + Coords_Attr);
+            Console.WriteLine("Coords_Attr:" + coordsAttr);
 
 
-            uint PartUserPropertyCount = ReadLength(tmpBytes, tmpIndex, 2);
+            uint parameterCount = ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            for (int DesignatorID = 0; DesignatorID < PartUserPropertyCount; DesignatorID++)
+            for (int parameterIndex = 0; parameterIndex < parameterCount; parameterIndex++)
             {
                 tmpIndex = FindParameters(tmpBytes, tmpIndex, project);
 
             }
 
 
-            byte Segment37SubID = tmpBytes[tmpIndex];
+            byte itemType = tmpBytes[tmpIndex];
 
             tmpIndex += 1;
-            switch (Segment37SubID)
+            switch (itemType)
             {
                 case 0x02:
                     tmpIndex = analysisTextColumn(tmpBytes, tmpIndex - 1, project);
@@ -284,39 +280,39 @@ namespace DranoTro
                     break;
             }
 
-            project.PropertyDict.TryGetValue(refDes, out newPart.Propertys.Value);
+            project.PropertyDict.TryGetValue(partValueId, out newPart.Propertys.Value);
 
-            newPart.StartPoint = new float[2] { coord_rotate, coord_mirr };
-            newPart.Rotation = ((int)Unknown2 & 3) * 90;
-            newPart.Mirror = (Unknown2 & 4) == 4;
+            newPart.StartPoint = new float[2] { locationX, locationY };
+            newPart.Rotation = ((int)orientation & 3) * 90;
+            newPart.Mirror = (orientation & 4) == 4;
             newPart.Propertys.Package = refDesStr;
             newPart.Propertys.PartIndex = 0;
-            newPart.Propertys.PartSource = RefLib;
+            newPart.Propertys.PartSource = partSource;
 
             return tmpIndex;
         }
 
-        static UInt32 ParsingSegmentSym(byte[] bytes, uint index, DranoTro.Model.SchProject project)
+        static UInt32 ParsingSegmentSym(byte[] bytes, uint index, SchProject project)
         {
             if (bytes[index] != 0x26) { return index; }
             index++;
 
             var tmpBytes = bytes;
             uint tmpIndex = index;
-            uint tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            uint blockLength = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            Console.WriteLine("Sym长度" + tmpSkipLength);
+            Console.WriteLine("Sym长度" + blockLength);
             tmpIndex += 4;
             tmpIndex += 10;
-            DranoTro.Model.SchPartData newPart = new DranoTro.Model.SchPartData();
-            var pageSize = project.Pages.Last().Parts;
-            pageSize.Add(newPart);
+            SchPartData newPart = new SchPartData();
+            var parts = project.Pages.Last().Parts;
+            parts.Add(newPart);
             newPart.PartType = "Sym";
 
-            uint ReferenceLibCount = ReadLength(tmpBytes, tmpIndex, 2);
+            uint userPropertyCount = ReadLength(tmpBytes, tmpIndex, 2);
 
             tmpIndex += 2;
-            for (int ReferenceLibID = 0; ReferenceLibID < ReferenceLibCount; ReferenceLibID++)
+            for (int propertyIndex = 0; propertyIndex < userPropertyCount; propertyIndex++)
             {
 
                 uint keyID = ReadLength(tmpBytes, tmpIndex, 4);
@@ -327,40 +323,40 @@ namespace DranoTro
 
                 tmpIndex += 4;
                 string value = string.Empty;
-                string keylable = string.Empty;
-                project.PropertyDict.TryGetValue(keyID, out keylable);
+                string key = string.Empty;
+                project.PropertyDict.TryGetValue(keyID, out key);
                 project.PropertyDict.TryGetValue(valueID, out value);
-                newPart.UserPropertys.Add(keylable, value);
+                newPart.UserPropertys.Add(key, value);
 
             }
-            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, tmpSkipLength);
+            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, blockLength);
 
             tmpIndex += 4;
-            tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            blockLength = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            tmpIndex += tmpSkipLength;
-            uint refDes = ReadLength(tmpBytes, tmpIndex, 4);
+            tmpIndex += blockLength;
+            uint partValueId = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
 
-            uint RefLib = ReadLength(tmpBytes, tmpIndex, 4);
+            uint partSourceId = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            string RefLibName2 = string.Empty;
-            project.PropertyDict.TryGetValue(RefLib, out RefLibName2);
-            UInt32 textLength2 = ReadLength(tmpBytes, tmpIndex, 2);
+            string partSource = string.Empty;
+            project.PropertyDict.TryGetValue(partSourceId, out partSource);
+            UInt32 textLength = ReadLength(tmpBytes, tmpIndex, 2);
 
             tmpIndex += 2;
 
-            string refDesStr = System.Text.Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)textLength2);
+            string refDesStr = Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)textLength);
 
-            tmpIndex += textLength2;
+            tmpIndex += textLength;
             Console.WriteLine("RefDes：" + refDesStr);
 
             tmpIndex += 1;
 
 
-            uint AddLibrarySubIndex = ReadLength(tmpBytes, tmpIndex, 4);
+            uint addLibrarySubIndex = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            Console.WriteLine("AddLibrarySubIndex:" + AddLibrarySubIndex);
+            Console.WriteLine("AddLibrarySubIndex:" + addLibrarySubIndex);
             int coord_x = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
             Console.WriteLine("Coord_X:" + coord_x);
@@ -373,30 +369,30 @@ namespace DranoTro
             int stroke_y = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
             Console.WriteLine("Stroke_Y:" + stroke_y);
-            int coord_rotate = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            int locationX = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            Console.WriteLine("Coord_Rotate:" + coord_rotate);
-            int coord_mirr = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            Console.WriteLine("Coord_Rotate:" + locationX);
+            int locationY = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            Console.WriteLine("Coord_Mirr:" + coord_mirr);
-            byte Coords_Attr = bytes[tmpIndex];//unknown use
+            Console.WriteLine("Coord_Mirr:" + locationY);
+            byte coordsAttr = bytes[tmpIndex];//unknown use
 
             tmpIndex += 1;
-            Console.WriteLine("Coords_Attr:" + Coords_Attr);
-            uint Unknown2 = bytes[tmpIndex]; tmpIndex += 1;
-            Console.WriteLine("Coords_Unknown2:" + Unknown2);
+            Console.WriteLine("Coords_Attr:" + coordsAttr);
+            uint orientation = bytes[tmpIndex]; tmpIndex += 1;
+            Console.WriteLine("Coords_Unknown2:" + orientation);
 
             tmpIndex += 2;
-            uint DayuCounts = ReadLength(tmpBytes, tmpIndex, 2);
+            uint parameterCount = ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            for (int DayuID = 0; DayuID< DayuCounts; DayuID++)
+            for (int parameterIndex = 0; parameterIndex< parameterCount; parameterIndex++)
             {
                 tmpIndex = FindParameters(tmpBytes, tmpIndex, project);
             }
-            byte Segment37SubID = tmpBytes[tmpIndex];
+            byte itemType = tmpBytes[tmpIndex];
 
             tmpIndex += 1;
-            switch (Segment37SubID)
+            switch (itemType)
             {
                 case 0x02:
                     tmpIndex = analysisTextColumn(tmpBytes, tmpIndex - 1, project);
@@ -415,45 +411,45 @@ namespace DranoTro
             }
 
 
-            project.PropertyDict.TryGetValue(refDes, out newPart.Propertys.Value);
+            project.PropertyDict.TryGetValue(partValueId, out newPart.Propertys.Value);
 
-            newPart.StartPoint = new float[2] { coord_rotate, coord_mirr };
-            newPart.Rotation = ((int)Unknown2 & 3) * 90;
-            newPart.Mirror = (Unknown2 & 4) == 4;
+            newPart.StartPoint = new float[2] { locationX, locationY };
+            newPart.Rotation = ((int)orientation & 3) * 90;
+            newPart.Mirror = (orientation & 4) == 4;
             newPart.Propertys.Package = refDesStr;
             newPart.Propertys.PartIndex = 0;
-            newPart.Propertys.PartSource = RefLibName2;
+            newPart.Propertys.PartSource = partSource;
 
             return tmpIndex;
         }
 
-        static UInt32 ParsingSegmentNetLabel(byte[] bytes, uint index, DranoTro.Model.SchProject project)
+        static UInt32 ParsingSegmentNetLabel(byte[] bytes, uint index, SchProject project)
         {
             if (bytes[index] != 0x4D) { return index; }
             index++;
             var tmpBytes = bytes;
             uint tmpIndex = index;
-            uint tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            uint blockLength = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            Console.WriteLine("继长度" + tmpSkipLength);
+            Console.WriteLine("继长度" + blockLength);
             tmpIndex += 4;
-            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, tmpSkipLength);
+            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, blockLength);
             tmpIndex += 4;
-            tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            blockLength = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
 
-            tmpIndex += tmpSkipLength;
+            tmpIndex += blockLength;
             tmpIndex += 8;
-            uint NetLabelNameLength = ReadLength(tmpBytes, tmpIndex, 2);
+            uint netLabelNameLength = ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            string NetLabelNameLength2 = System.Text.Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)NetLabelNameLength);
-            tmpIndex += NetLabelNameLength;
-            Console.WriteLine("NetLabEL：" + NetLabelNameLength2);
+            string netLabelName = Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)netLabelNameLength);
+            tmpIndex += netLabelNameLength;
+            Console.WriteLine("NetLabEL：" + netLabelName);
             tmpIndex += 1;
 
-            uint AddLibrarySubIndex = ReadLength(tmpBytes, tmpIndex, 4);
+            uint addLibrarySubIndex = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            Console.WriteLine("AddLibrarySubIndex:" + AddLibrarySubIndex);
+            Console.WriteLine("AddLibrarySubIndex:" + addLibrarySubIndex);
             int coord_x = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
             Console.WriteLine("Coord_X:" + coord_x);
@@ -466,24 +462,24 @@ namespace DranoTro
             int stroke_y = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
             Console.WriteLine("Stroke_Y:" + stroke_y);
-            int coord_rotate = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            int locationX = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            Console.WriteLine("Coord_Rotate:" + coord_rotate);
-            int coord_mirr = (int)ReadLength(tmpBytes, tmpIndex, 2);
+            Console.WriteLine("Coord_Rotate:" + locationX);
+            int locationY = (int)ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            Console.WriteLine("Coord_Mirr:" + coord_mirr);
-            byte Coords_Attr = bytes[tmpIndex];//unknown use
+            Console.WriteLine("Coord_Mirr:" + locationY);
+            byte coordsAttr = bytes[tmpIndex];//unknown use
 
             tmpIndex += 1;
-            Console.WriteLine("Coords_Attr:" + Coords_Attr);
+            Console.WriteLine("Coords_Attr:" + coordsAttr);
 
             tmpIndex += 3;
 
-            var pageSize = project.Pages.Last();
-            DranoTro.Model.SchPartData newPart = new DranoTro.Model.SchPartData();
+            var page = project.Pages.Last();
+            SchPartData newPart = new SchPartData();
             newPart.PartType = "NetLabel";
-            newPart.StartPoint = new float[] { coord_rotate, coord_mirr };
-            pageSize.Parts.Add(newPart);
+            newPart.StartPoint = new float[] { locationX, locationY };
+            page.Parts.Add(newPart);
 
             //Netlabel 约束
             uint countRestriction = ReadLength(tmpBytes, tmpIndex, 2);
@@ -494,11 +490,11 @@ namespace DranoTro
             {
                 tmpIndex = FindParameters(tmpBytes, tmpIndex, project);
             }
-            byte Segment4DSubID = tmpBytes[tmpIndex];
+            byte itemType = tmpBytes[tmpIndex];
             
 
             tmpIndex += 1;
-            switch (Segment4DSubID)
+            switch (itemType)
             {
                 case 0x02:
                     tmpIndex = analysisTextColumn(tmpBytes, tmpIndex - 1, project);
@@ -516,44 +512,44 @@ namespace DranoTro
                     break;
             }
 
-            uint layerLength = ReadLength(tmpBytes, tmpIndex, 2);
+            uint layerLength1 = ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            string layer0 = System.Text.Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)layerLength);
-            tmpIndex += layerLength;
+            string layer1 = Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)layerLength1);
+            tmpIndex += layerLength1;
             tmpIndex++;
-            Console.WriteLine("层：" + layer0);
+            Console.WriteLine("层：" + layer1);
             uint layerLength2 = ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            string layerString1 = System.Text.Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)layerLength2);
+            string layer2 = Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)layerLength2);
             tmpIndex += layerLength2;
             tmpIndex++;
-            Console.WriteLine("层2：" + layerString1);
+            Console.WriteLine("层2：" + layer2);
 
             uint layerLength3 = ReadLength(tmpBytes, tmpIndex, 2);
             tmpIndex += 2;
-            string layerString = System.Text.Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)layerLength3);
+            string layer3 = Encoding.Default.GetString(tmpBytes, (int)tmpIndex, (int)layerLength3);
             tmpIndex += layerLength3;
-            Console.WriteLine("层3：" + layerString);
+            Console.WriteLine("层3：" + layer3);
             tmpIndex += 1;
             return tmpIndex;
         }
 
-        static UInt32 ParsingSegmentLine(byte[] bytes, uint index, DranoTro.Model.SchProject project)
+        static UInt32 ParsingSegmentLine(byte[] bytes, uint index, SchProject project)
         {
             if (bytes[index] != 0x1D) { return index; }
             index++;
             var tmpBytes = bytes;
             uint tmpIndex = index;
-            uint tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            uint blockLength = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            Console.WriteLine("Line长度" + tmpSkipLength);
+            Console.WriteLine("Line长度" + blockLength);
             tmpIndex += 4;
             // Line 线段
-            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, tmpSkipLength);
+            tmpIndex = FindStartEndByte(tmpBytes, tmpIndex, blockLength);
             tmpIndex += 4;
-            tmpSkipLength = ReadLength(tmpBytes, tmpIndex, 4);
+            blockLength = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
-            tmpIndex += tmpSkipLength;
+            tmpIndex += blockLength;
             UInt32 lineAttr = ReadLength(tmpBytes, tmpIndex, 4);
             tmpIndex += 4;
             Console.WriteLine("Coords_Attr:" + lineAttr);
@@ -572,16 +568,16 @@ namespace DranoTro
 
 
 
-            var pageSize = project.Pages.Last();
-            var newPart = new DranoTro.Model.SchLineGraph();
-            newPart.PartType = "Line";
-            newPart.StartPoint = new float[] { start_x, start_y };
-            newPart.EndPoint = new float[] { end_x, end_y };
-            pageSize.Parts.Add(newPart);
+            var page = project.Pages.Last();
+            var line = new SchLineGraph();
+            line.PartType = "Line";
+            line.StartPoint = new float[] { start_x, start_y };
+            line.EndPoint = new float[] { end_x, end_y };
+            page.Parts.Add(line);
             tmpIndex += 8;
             return tmpIndex;
         }
-        static UInt32 ParsingSegmentPort(byte[] bytes, uint index, DranoTro.Model.SchProject project)
+        static UInt32 ParsingSegmentPort(byte[] bytes, uint index, SchProject project)
         {
             if (bytes[index] > 0x3e || bytes[index] < 0x37)
             {
@@ -592,29 +588,29 @@ namespace DranoTro
             }
             index++;
             UInt32 tmpIndex = index;
-            byte myType;
-            UInt32 tmpSkipLength = ReadLength(bytes, tmpIndex, 4);
+            byte itemType;
+            UInt32 blockLength = ReadLength(bytes, tmpIndex, 4);
             tmpIndex += 4;
-            Console.WriteLine("Port长度" + tmpSkipLength);
+            Console.WriteLine("Port长度" + blockLength);
             tmpIndex += 4;
-            tmpIndex = FindStartEndByte(bytes, tmpIndex, tmpSkipLength);
+            tmpIndex = FindStartEndByte(bytes, tmpIndex, blockLength);
 
             tmpIndex += 4;
-            tmpSkipLength = ReadLength(bytes, tmpIndex, 4);
+            blockLength = ReadLength(bytes, tmpIndex, 4);
             tmpIndex += 4;
-            tmpIndex += tmpSkipLength;
+            tmpIndex += blockLength;
             tmpIndex += 8;
 
-            UInt32 Port_Name = ReadLength(bytes, tmpIndex, 2);
+            UInt32 portNameLength = ReadLength(bytes, tmpIndex, 2);
             tmpIndex += 2;
-            string PortNameString = (System.Text.Encoding.Default.GetString(bytes, (int)tmpIndex, (int)Port_Name));
-            tmpIndex += Port_Name;
-            Console.WriteLine("网口名：" + PortNameString);
+            string portName = (Encoding.Default.GetString(bytes, (int)tmpIndex, (int)portNameLength));
+            tmpIndex += portNameLength;
+            Console.WriteLine("网口名：" + portName);
             tmpIndex++;
 
-            UInt32 AddLibrary = ReadLength(bytes, tmpIndex, 4);
+            UInt32 addLibrarySubIndex = ReadLength(bytes, tmpIndex, 4);
             tmpIndex += 4;
-            Console.WriteLine("AddLibrarySubIndex:" + AddLibrary);
+            Console.WriteLine("AddLibrarySubIndex:" + addLibrarySubIndex);
             int coord_x = (int)ReadLength(bytes, tmpIndex, 2);
             tmpIndex += 2;
             Console.WriteLine("Coord_X:" + coord_x);
@@ -627,31 +623,31 @@ namespace DranoTro
             int stroke_y = (int)ReadLength(bytes, tmpIndex, 2);
             tmpIndex += 2;
             Console.WriteLine("Stroke_Y:" + stroke_y);
-            int coord_rotate = (int)ReadLength(bytes, tmpIndex, 2);
+            int locationX = (int)ReadLength(bytes, tmpIndex, 2);
             tmpIndex += 2;
-            Console.WriteLine("Coord_Rotate:" + coord_rotate);
-            int coord_mirr = (int)ReadLength(bytes, tmpIndex, 2);
+            Console.WriteLine("Coord_Rotate:" + locationX);
+            int locationY = (int)ReadLength(bytes, tmpIndex, 2);
             tmpIndex += 2;
-            Console.WriteLine("Coord_Mirr:" + coord_mirr);
-            UInt32 Coords_Attr = bytes[tmpIndex]; tmpIndex += 1;
-            Console.WriteLine("Coords_Attr:" + Coords_Attr);
+            Console.WriteLine("Coord_Mirr:" + locationY);
+            UInt32 coordsAttr = bytes[tmpIndex]; tmpIndex += 1;
+            Console.WriteLine("Coords_Attr:" + coordsAttr);
             tmpIndex += 3;
             UInt32 subCounts = ReadLength(bytes, tmpIndex, 2);
             tmpIndex += 2;
-            var pageSize = project.Pages.Last();
-            DranoTro.Model.SchPartData newPart = new DranoTro.Model.SchPartData();
+            var page = project.Pages.Last();
+            SchPartData newPart = new SchPartData();
             newPart.PartType = "port";
-            pageSize.Parts.Add(newPart);
+            page.Parts.Add(newPart);
 
             for (int subID = 0; subID < subCounts; subID++)
             {
                 tmpIndex = FindParameters(bytes, tmpIndex, project);
             }
-            myType = bytes[tmpIndex];
+            itemType = bytes[tmpIndex];
 
             tmpIndex += 1;
 
-            switch (myType)
+            switch (itemType)
             {
                 case 0x02:
                     tmpIndex = analysisTextColumn(bytes, tmpIndex - 1, project);
@@ -671,49 +667,49 @@ namespace DranoTro
             Console.WriteLine("PortEnd:" + tmpIndex.ToString());
             return tmpIndex;
         }
-        static UInt32 ParsingSegmentLib(byte[] bytes, uint index, DranoTro.Model.SchProject project)
+        static UInt32 ParsingSegmentLib(byte[] bytes, uint index, SchProject project)
         {
             UInt32 textLength = ReadLength(bytes, index, 2);
             index += 2;
-            string LibName = System.Text.Encoding.Default.GetString(bytes, (int)index, (int)textLength);
+            string libName = Encoding.Default.GetString(bytes, (int)index, (int)textLength);
             index += textLength;
             index++;
-            Console.WriteLine("LibName:" + LibName);
+            Console.WriteLine("LibName:" + libName);
 
 
             //元件 Viewlogic logic;  
             textLength = ReadLength(bytes, index, 2);
             index += 2;
-            string Viewlogic = System.Text.Encoding.Default.GetString(bytes, (int)index, (int)textLength);
+            string Viewlogic = Encoding.Default.GetString(bytes, (int)index, (int)textLength);
             index += textLength;
             index++;
             Console.WriteLine("Viewlogic:" + Viewlogic);
 
             textLength = ReadLength(bytes, index, 2);
             index += 2;
-            String DeviceName = System.Text.Encoding.Default.GetString(bytes, (int)index, (int)textLength);
+            String deviceName = Encoding.Default.GetString(bytes, (int)index, (int)textLength);
             index += textLength;
             index++;
-            Console.WriteLine("DeviceName:" + DeviceName);
+            Console.WriteLine("DeviceName:" + deviceName);
 
             textLength = ReadLength(bytes, index, 2);
             index += 2;
-            string RefType = System.Text.Encoding.Default.GetString(bytes, (int)index, (int)textLength);
-            Console.WriteLine("RefType:" + RefType);
-            if (RefType.Length == 0)
+            string refType = Encoding.Default.GetString(bytes, (int)index, (int)textLength);
+            Console.WriteLine("RefType:" + refType);
+            if (refType.Length == 0)
             {
-                RefType = "Unknown";
+                refType = "Unknown";
             }
             index += textLength;
             index++;
-            uint LibFlag = bytes[index++] & 7u;
-            uint Label_Is_Visable = LibFlag & 1;
-            if (Label_Is_Visable == 1)
+            uint libFlags = bytes[index++] & 7u;
+            uint labelVisible = libFlags & 1;
+            if (labelVisible == 1)
             {
                 Console.WriteLine("器件标签可见");
             }
-            uint val = (LibFlag & 4) >> 2;
-            if (val == 0)
+            uint pinNumberVisible = (libFlags & 4) >> 2;
+            if (pinNumberVisible == 0)
             {
                 Console.WriteLine("器件引脚号不可见");
             }
@@ -721,15 +717,15 @@ namespace DranoTro
 
             index++;
 
-            var part = project.Libs.Last();
-            if(part==null)
+            var lib = project.Libs.Last();
+            if(lib==null)
             {
                 return index;
             }
-            part.PartPrefix = DeviceName;
-            part.Value = RefType;
-            part.PinNumberVisable = val == 1;
-            part.PinNameVisable = Label_Is_Visable == 1;
+            lib.PartPrefix = deviceName;
+            lib.Value = refType;
+            lib.PinNumberVisable = pinNumberVisible == 1;
+            lib.PinNameVisable = labelVisible == 1;
 
             return index;
 
@@ -737,38 +733,38 @@ namespace DranoTro
 
         }
 
-        static DranoTro.Model.SchProject ParsingSegmentPage(DranoTro.Model.SchProject project, byte[] bytes)
+        static SchProject ParsingSegmentPage(SchProject project, byte[] bytes)
         {
             UInt32 index = 0;
             if (bytes[0] != 0x0A) { return project; }
             index++;
             UInt32 tmpIndex = index;
-            UInt32 tmpSkipLength = ReadLength(bytes, tmpIndex, 4);
+            UInt32 blockLength = ReadLength(bytes, tmpIndex, 4);
             tmpIndex += 4;
 
-            Console.WriteLine("PageLength=" + tmpSkipLength+" ArraySize="+bytes.Length);
+            Console.WriteLine("PageLength=" + blockLength+" ArraySize="+bytes.Length);
             tmpIndex += 4;
 
 
-            tmpIndex = FindStartEndByte(bytes, tmpIndex, tmpSkipLength);
+            tmpIndex = FindStartEndByte(bytes, tmpIndex, blockLength);
             tmpIndex += 4;
 
-            tmpSkipLength = ReadLength(bytes, tmpIndex, 4);
+            blockLength = ReadLength(bytes, tmpIndex, 4);
 
 
             tmpIndex += 4;
-            tmpIndex += tmpSkipLength;
+            tmpIndex += blockLength;
             UInt32 textLength = ReadLength(bytes, tmpIndex, 2);
 
 
             tmpIndex += 2;
 
 
-            string pageName = System.Text.Encoding.Default.GetString(bytes, (int)tmpIndex, (int)textLength);
+            string pageName = Encoding.Default.GetString(bytes, (int)tmpIndex, (int)textLength);
 
 
             Console.WriteLine("页名" + pageName);
-            var newPage = new DranoTro.Model.SchPageData();
+            var newPage = new SchPageData();
             newPage.PageName = pageName;
             // Pages are numbered in the order their streams are read.
             newPage.PageIndex = project.Pages.Count;
@@ -780,7 +776,7 @@ namespace DranoTro
 
             tmpIndex += 2;
 
-            string strBorderName = System.Text.Encoding.Default.GetString(bytes, (int)tmpIndex, (int)textLength);
+            string strBorderName = Encoding.Default.GetString(bytes, (int)tmpIndex, (int)textLength);
 
             tmpIndex += textLength + 1;
 
@@ -905,23 +901,23 @@ namespace DranoTro
             {
                 textLength = ReadLength(bytes, tmpIndex, 2);
                 tmpIndex += 2;
-                string propertyType = System.Text.Encoding.Default.GetString(bytes, (int)tmpIndex, (int)textLength);
+                string propertyType = Encoding.Default.GetString(bytes, (int)tmpIndex, (int)textLength);
                 Console.WriteLine("PropertyType:" + propertyType);
                 tmpIndex += textLength;
                 tmpIndex++;
                 tmpIndex += 4;
             }
 
-            UInt32 keyValueCount = ReadLength(bytes, tmpIndex, 2);
+            UInt32 wireCount = ReadLength(bytes, tmpIndex, 2);
             tmpIndex += 2;
-            for (int KeyValueID = 0; KeyValueID < keyValueCount; KeyValueID++)
+            for (int wireIndex = 0; wireIndex < wireCount; wireIndex++)
             {
                 tmpIndex = ReadWire(bytes, tmpIndex, project);
             }
 
-            UInt32 stringCount = ReadLength(bytes, tmpIndex, 2);
+            UInt32 partCount = ReadLength(bytes, tmpIndex, 2);
             tmpIndex += 2;
-            for (int StringID = 0; StringID < stringCount; StringID++)
+            for (int partIndex = 0; partIndex < partCount; partIndex++)
             {
                 tmpIndex = ReadPart(bytes, tmpIndex, project);
             }

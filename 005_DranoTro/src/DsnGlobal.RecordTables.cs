@@ -15,7 +15,7 @@ namespace DranoTro
         /// Record layouts, oldest first: each later style carries more fields, so readers compare
         /// with CompareTo.
         /// </summary>
-        enum ah
+        enum RecordStyle
         {
             style0,
             style1,
@@ -71,7 +71,7 @@ namespace DranoTro
 
         /// <summary>
         /// Reads one item of a symbol vector (FindHelperGraph). The item's tag stands three bytes
-        /// before currentIndex; each tag is read as skipGraph reads it.
+        /// before currentIndex; each tag is read as ReadGraph reads it.
         /// </summary>
         private static uint FindHelperModel(byte[] bytes, uint currentIndex, SchProject project)
         {
@@ -99,7 +99,7 @@ namespace DranoTro
                     return ReadSvg(bytes, currentIndex, project);
                 default:
                     // Any other item is passed over by its length, as ParseSSvgImage does.
-                    return currentIndex + SizeOf4 + ReadLength(bytes, currentIndex, 4) + SizeOf4;
+                    return currentIndex + SizeOf4 + ReadLength(bytes, currentIndex, SizeOf4) + SizeOf4;
             }
         }
     }

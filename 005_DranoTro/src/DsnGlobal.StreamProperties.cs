@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using OpenMcdf;
-using System.Security;
 using DranoTro.Model;
-using DranoTro;
 
 namespace DranoTro
 {
@@ -26,27 +24,27 @@ namespace DranoTro
             Action<CFItem> visitor = (item) => storageNames.Add(item.Name);
 			schProject.ProjectName = Path.GetFileName(FilePath);
 
-			CFStream textToRead = file.RootStorage.GetStream("Document");
-			if (textToRead != null) {
-				byte[] content = textToRead.GetData();
+			CFStream documentStream = file.RootStorage.GetStream("Document");
+			if (documentStream != null) {
+				byte[] content = documentStream.GetData();
 				schProject = loadSchData(schProject, content);
-				System.Console.WriteLine (content);
+				Console.WriteLine (content);
 			}
 
 			CFStream fileHeader = file.RootStorage.GetStream("FileHeader");
 			if (fileHeader != null) {
 				byte[] content = fileHeader.GetData();
 				schProject = loadHeaderData(schProject, content);
-				System.Console.WriteLine (schProject);
+				Console.WriteLine (schProject);
 			}
 
-			CFStorage meiStorage = file.RootStorage.GetStorage ("Storage");
-			meiStorage.VisitEntries(visitor, false);
+			CFStorage libStorage = file.RootStorage.GetStorage ("Storage");
+			libStorage.VisitEntries(visitor, false);
 			foreach(string name in storageNames) {
 				// Entries whose names contain PART are skipped and not parsed as library storage.
 				if (!name.Contains ("PART")) {
 					CFStream stream;
-					meiStorage.TryGetStream(name, out stream);
+					libStorage.TryGetStream(name, out stream);
 					if (stream != null) {
 						byte[] contents = stream.GetData ();
 						schProject = loadData(schProject, contents);
@@ -64,17 +62,17 @@ namespace DranoTro
 				storage.VisitEntries(item => subNames.Add(item.Name), false);
 				foreach (string subname in subNames) { 
 					List<string> childNames = new List<string>();
-					CFStorage subschDocStorage;
-					schdoc.GetStorage(name).TryGetStorage (subname, out subschDocStorage);
-					if (subschDocStorage != null) {				
-						subschDocStorage.VisitEntries(item => childNames.Add(item.Name), false);
+					CFStorage subStorage;
+					schdoc.GetStorage(name).TryGetStorage (subname, out subStorage);
+					if (subStorage != null) {				
+						subStorage.VisitEntries(item => childNames.Add(item.Name), false);
 						foreach (string childname in childNames) {
 							CFStorage nodeStorage;
 							schdoc.GetStorage(name).GetStorage(subname).TryGetStorage(childname, out nodeStorage);
 							// Only stream leaves at the third level under SchDoc are parsed.
 							// Nested storages are skipped.
 							if (nodeStorage == null) {
-								System.Console.WriteLine(childname);
+								Console.WriteLine(childname);
 								CFStream nodeStream;
 								schdoc.GetStorage(name).GetStorage(subname).TryGetStream(childname, out nodeStream);
 								if (nodeStream != null) {
@@ -109,27 +107,27 @@ namespace DranoTro
 			schProject.ProjectName = Path.GetFileName(FilePath);
 
 			Console.WriteLine("1-----Document----- 1");
-			CFStream textToRead = file.RootStorage.GetStream("Document");
+			CFStream documentStream = file.RootStorage.GetStream("Document");
 
-			if (textToRead != null) {
-				byte[] content = textToRead.GetData();
+			if (documentStream != null) {
+				byte[] content = documentStream.GetData();
 				schProject = loadSchData(schProject, content);
-				System.Console.WriteLine (content);
+				Console.WriteLine (content);
 			}
 			Console.WriteLine("2-----FileHeader----- 2");
 			CFStream fileHeader = file.RootStorage.GetStream("FileHeader");
 			if (fileHeader != null) {
 				byte[] content = fileHeader.GetData();
 				schProject = loadHeaderData(schProject, content);
-				System.Console.WriteLine (schProject);
+				Console.WriteLine (schProject);
 			}
 			Console.WriteLine("3-----Storage-----3");
-			CFStorage meiStorage = file.RootStorage.GetStorage ("Storage");
-			meiStorage.VisitEntries(visitor, false);
+			CFStorage libStorage = file.RootStorage.GetStorage ("Storage");
+			libStorage.VisitEntries(visitor, false);
 			foreach(string name in storageNames) {
 				if (!name.Contains ("PART")) {
 					CFStream stream;
-					meiStorage.TryGetStream(name, out stream);
+					libStorage.TryGetStream(name, out stream);
 					if (stream != null) {
 						byte[] contents = stream.GetData ();
 						schProject = loadData(schProject, contents);
@@ -141,9 +139,9 @@ namespace DranoTro
 			storageNames.Clear();
 			schdoc.VisitEntries(visitor, false);
 			foreach(string name in storageNames) {
-				schdoc.GetStorage (name).GetStorage ("Data").TryGetStream (PageName, out	CFStream schDocStorage);
-				if (schDocStorage != null) {				
-					byte[] contents = schDocStorage.GetData ();
+				schdoc.GetStorage (name).GetStorage ("Data").TryGetStream (PageName, out	CFStream pageStream);
+				if (pageStream != null) {				
+					byte[] contents = pageStream.GetData ();
 					schProject = ParsingSegmentPage(schProject, contents);
 				}			
 			}
@@ -159,53 +157,53 @@ namespace DranoTro
 		/// </summary>
 		private static SchProject GetAfterStreamProperties(SchProject schProject)
 		{
-			foreach (SchPartLibData Libs in schProject.Libs) {
-				foreach (PartData model in Libs.Datas) {					
+			foreach (SchPartLibData lib in schProject.Libs) {
+				foreach (PartData model in lib.Datas) {					
 					 // pad
 					if (model.StartPoint != null) {
 						// Library coordinates are shifted so the symbol centre becomes the origin,
 						// and Y is flipped. Example: with BoundingBox[2]=40 and [3]=20, point
 						// (10,5) becomes (-10,5).
-						model.StartPoint = new float[] { model.StartPoint [0] - Libs.BoundingBox [2] / 2, Libs.BoundingBox [3] / 2 - model.StartPoint [1] };
+						model.StartPoint = new float[] { model.StartPoint [0] - lib.BoundingBox [2] / 2, lib.BoundingBox [3] / 2 - model.StartPoint [1] };
 					}
 					if (model.EndPoint != null) {
-						model.EndPoint = new float[] { model.EndPoint [0] - Libs.BoundingBox [2] / 2, Libs.BoundingBox [3] / 2 - model.EndPoint [1] };				
+						model.EndPoint = new float[] { model.EndPoint [0] - lib.BoundingBox [2] / 2, lib.BoundingBox [3] / 2 - model.EndPoint [1] };				
 					}
 					// poly arc
 					if (model is SchSvgGraph graph) {
 						string newGraph = string.Empty;
-						string[] graphArray = graph.Svg.Split(new char[]{'M',
+						string[] segments = graph.Svg.Split(new char[]{'M',
                 'A',
                 'L',
                 'C',
                 'Z'},StringSplitOptions.RemoveEmptyEntries );
-						foreach(string coordinates in graphArray) {
-							string[] graphs = coordinates.Split(new char[]{' ', ','}, StringSplitOptions.RemoveEmptyEntries);
+						foreach(string segment in segments) {
+							string[] values = segment.Split(new char[]{' ', ','}, StringSplitOptions.RemoveEmptyEntries);
 							// Splitting on the command letters leaves each segment as bare
 							// numbers, so the command is inferred from the count: 2 means a point,
 							// 6 a cubic curve, 7 an arc. Any other count is dropped. The first
 							// point is a move and every later point a line-to.
-							if (graphs.Length == 2) {
+							if (values.Length == 2) {
 								newGraph += newGraph == string.Empty ? "M" : "L";
-								newGraph += float.Parse (graphs [0]) - Libs.BoundingBox [2] / 2 + ","
-								+ (Libs.BoundingBox [3] / 2 - float.Parse (graphs [1]));
-							} else if (graphs.Length == 6) {
+								newGraph += float.Parse (values [0]) - lib.BoundingBox [2] / 2 + ","
+								+ (lib.BoundingBox [3] / 2 - float.Parse (values [1]));
+							} else if (values.Length == 6) {
 								newGraph += "C"
-								+ (float.Parse (graphs [0]) - Libs.BoundingBox [2] / 2) + ","
-								+ (Libs.BoundingBox [3] / 2 - float.Parse (graphs [1])) + ","
-								+ (float.Parse (graphs [2]) - Libs.BoundingBox [2] / 2) + ","
-								+ (Libs.BoundingBox [3] / 2 - float.Parse (graphs [3])) + ","
-								+ (float.Parse (graphs [4]) - Libs.BoundingBox [2] / 2) + ","
-								+ (Libs.BoundingBox [3] / 2 - float.Parse (graphs [5]));
-							} else if (graphs.Length == 7) {
+								+ (float.Parse (values [0]) - lib.BoundingBox [2] / 2) + ","
+								+ (lib.BoundingBox [3] / 2 - float.Parse (values [1])) + ","
+								+ (float.Parse (values [2]) - lib.BoundingBox [2] / 2) + ","
+								+ (lib.BoundingBox [3] / 2 - float.Parse (values [3])) + ","
+								+ (float.Parse (values [4]) - lib.BoundingBox [2] / 2) + ","
+								+ (lib.BoundingBox [3] / 2 - float.Parse (values [5]));
+							} else if (values.Length == 7) {
 								newGraph += "A"
-								+ graphs [0] + ","
-								+ graphs [1] + ","
-								+ graphs [2] + ","
-								+ graphs [3] + ","
-								+ Math.Abs (int.Parse (graphs [4]) - 1) + ","
-								+ (float.Parse (graphs [5]) - Libs.BoundingBox [2] / 2) + ","
-								+ (Libs.BoundingBox [3] / 2 - float.Parse (graphs [6]));
+								+ values [0] + ","
+								+ values [1] + ","
+								+ values [2] + ","
+								+ values [3] + ","
+								+ Math.Abs (int.Parse (values [4]) - 1) + ","
+								+ (float.Parse (values [5]) - lib.BoundingBox [2] / 2) + ","
+								+ (lib.BoundingBox [3] / 2 - float.Parse (values [6]));
 
 							}
 						}
@@ -233,20 +231,20 @@ namespace DranoTro
 					if (model is SchPartData partData) {						
 						// Parts whose LibReference matches no library keep their flipped
 						// StartPoint and get no centring or rotation change.
-						SchPartLibData Libs = schProject.Libs.Find (item => item.PartLibId == partData.Propertys.LibReference);
-						if (Libs == null) {
+						SchPartLibData lib = schProject.Libs.Find (item => item.PartLibId == partData.Propertys.LibReference);
+						if (lib == null) {
 							continue;
 						}
 						// The part's anchor moves by half the symbol size so it lines up with the
 						// library's centred coordinates. Width and height swap for 90/270
 						// rotations.
 						if (model.Rotation == 0 || model.Rotation == 180) {
-							model.StartPoint = new float[] { model.StartPoint [0] + Libs.BoundingBox [2] / 2,
-								model.StartPoint [1] - Libs.BoundingBox [3] / 2 };
+							model.StartPoint = new float[] { model.StartPoint [0] + lib.BoundingBox [2] / 2,
+								model.StartPoint [1] - lib.BoundingBox [3] / 2 };
 						}
 						if (model.Rotation == 90 || model.Rotation == 270) {
-							model.StartPoint = new float[] { model.StartPoint [0] + Libs.BoundingBox [3] / 2,
-								model.StartPoint [1] - Libs.BoundingBox [2] / 2 };
+							model.StartPoint = new float[] { model.StartPoint [0] + lib.BoundingBox [3] / 2,
+								model.StartPoint [1] - lib.BoundingBox [2] / 2 };
 							// Vertical rotations are stored as the opposite direction after the Y
 							// flip: 90 becomes -90, and 270 becomes 90.
 							model.Rotation = model.Rotation - 180;
@@ -254,34 +252,34 @@ namespace DranoTro
 					}
 					if (model is SchSvgGraph graph) {
 						string newGraph = string.Empty;
-						string[] graphArray = graph.Svg.Split (new char[]{'M',
+						string[] segments = graph.Svg.Split (new char[]{'M',
 							'A',
 							'L',
 							'C',
 							'Z'},StringSplitOptions.RemoveEmptyEntries );
-						foreach (string coordinates in graphArray) {
-							string[] graphs = coordinates.Split (new char[]{ ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
-							if (graphs.Length == 2) {
+						foreach (string segment in segments) {
+							string[] values = segment.Split (new char[]{ ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+							if (values.Length == 2) {
 								newGraph += newGraph == string.Empty ? "M" : "L";
-								newGraph += float.Parse (graphs [0]) + ","
-								+ (pageHeight - float.Parse (graphs [1]));
-							} else if (graphs.Length == 6) {
+								newGraph += float.Parse (values [0]) + ","
+								+ (pageHeight - float.Parse (values [1]));
+							} else if (values.Length == 6) {
 								newGraph += "C"
-								+ (float.Parse (graphs [0])) + ","
-								+ (pageHeight - float.Parse (graphs [1])) + ","
-								+ (float.Parse (graphs [2])) + ","
-								+ (pageHeight - float.Parse (graphs [3])) + ","
-								+ (float.Parse (graphs [4])) + ","
-								+ (pageHeight - float.Parse (graphs [5]));
-							} else if (graphs.Length == 7) {
+								+ (float.Parse (values [0])) + ","
+								+ (pageHeight - float.Parse (values [1])) + ","
+								+ (float.Parse (values [2])) + ","
+								+ (pageHeight - float.Parse (values [3])) + ","
+								+ (float.Parse (values [4])) + ","
+								+ (pageHeight - float.Parse (values [5]));
+							} else if (values.Length == 7) {
 								newGraph += "A"
-								+ graphs [0] + ","
-								+ graphs [1] + ","
-								+ graphs [2] + ","
-								+ graphs [3] + ","
-								+ Math.Abs (int.Parse (graphs [4]) - 1) + ","
-								+ (float.Parse (graphs [5])) + ","
-								+ (pageHeight - float.Parse (graphs [6]));
+								+ values [0] + ","
+								+ values [1] + ","
+								+ values [2] + ","
+								+ values [3] + ","
+								+ Math.Abs (int.Parse (values [4]) - 1) + ","
+								+ (float.Parse (values [5])) + ","
+								+ (pageHeight - float.Parse (values [6]));
 
 							}
 						}
@@ -304,26 +302,26 @@ namespace DranoTro
 			DsnGlobal.Paint.Typeface = SKTypeface.FromFamilyName ("宋体");
 			schProject.Pages = schProject.Pages.OrderBy (s => s.Name).ToList ();
 			//对模块数据进行处理
-			foreach (SchPartLibData item in schProject.Libs) {
+			foreach (SchPartLibData lib in schProject.Libs) {
 				//从不同类型的原件中获取原件基本信息
-				foreach (PartData item2 in item.Datas) {
-					CreateNetDatas (item2, schProject.Libs);
+				foreach (PartData libPart in lib.Datas) {
+					CreateNetDatas (libPart, schProject.Libs);
 				}
 			}
 
-			List<string> Lnumber= new List<string>() ;
-			foreach (SchPageData item in schProject.Pages) {
-				foreach (PartData items in item.Parts) {
-					CreateNetDatas (items, schProject.Libs);
-					if( items is SchPartData){
-						Lnumber.Add (((SchPartData)items).Propertys.Package);
+			List<string> usedPackages= new List<string>() ;
+			foreach (SchPageData page in schProject.Pages) {
+				foreach (PartData part in page.Parts) {
+					CreateNetDatas (part, schProject.Libs);
+					if( part is SchPartData){
+						usedPackages.Add (((SchPartData)part).Propertys.Package);
 					}				
 				}
 			}
 
 			// A library that no page part references by package is removed, including when there
 			// are no pages at all.
-			schProject.Libs.RemoveAll(item => Lnumber.Contains(item.Name)== false);
+			schProject.Libs.RemoveAll(lib => usedPackages.Contains(lib.Name)== false);
 			return schProject;
 
 		}

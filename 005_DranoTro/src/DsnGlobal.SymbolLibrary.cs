@@ -11,7 +11,7 @@ namespace DranoTro
         //解析椭圆
         static uint ParseSRoundRectInst(byte[] UsbData, uint StreamPos, SchProject cSchProject)
         {
-            uint uiDataBlockLength = ReadLength(UsbData, StreamPos, 4);
+            uint uiDataBlockLength = ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos = StreamPos + SizeOf4;
 
             uint uiNextDataBlockStartPos = StreamPos + uiDataBlockLength + SizeOf4;
@@ -20,37 +20,36 @@ namespace DranoTro
             //椭圆
             //椭圆中心X
             StreamPos = StreamPos + SizeOf4;
-            int center_x = (int)ReadLength(UsbData, StreamPos, 4);
+            int startX = (int)ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos = StreamPos + SizeOf4;
-            Console.WriteLine("椭圆中心X：" + center_x);
+            Console.WriteLine("椭圆中心X：" + startX);
 
             //椭圆中心Y
-            int center_y = (int)ReadLength(UsbData, StreamPos, 4);
+            int startY = (int)ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos = StreamPos + SizeOf4;
-            Console.WriteLine("椭圆中心Y：" + center_y);
+            Console.WriteLine("椭圆中心Y：" + startY);
             //椭圆半径X
-            int radius_x = (int)ReadLength(UsbData, StreamPos, 4);
+            int endX = (int)ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos = StreamPos + SizeOf4;
-            Console.WriteLine("椭圆半径X：" + radius_x);
+            Console.WriteLine("椭圆半径X：" + endX);
             //椭圆半径Y
-            int radius_y = (int)ReadLength(UsbData, StreamPos, 4);
+            int endY = (int)ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos = StreamPos + SizeOf4;
-            Console.WriteLine("椭圆半径Y：" + radius_y);
+            Console.WriteLine("椭圆半径Y：" + endY);
             //线型
-            uint uiLineStyleIndex;
-            uint uiLineStyle = ReadLength(UsbData, StreamPos, 4);
+            uint uiLineStyle = ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos = StreamPos + SizeOf4;
             Console.WriteLine("线型：" + uiLineStyle);
             //线宽
-            uiLineStyleIndex = ReadLength(UsbData, StreamPos, 4);
+            uint uiLineWidth = ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos = StreamPos + SizeOf4;
-            Console.WriteLine("线宽：" + uiLineStyleIndex);
+            Console.WriteLine("线宽：" + uiLineWidth);
             //填充样式ID
-            uint uiFillStyleID = ReadLength(UsbData, StreamPos, 4);
+            uint uiFillStyleID = ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos = StreamPos + SizeOf4;
             Console.WriteLine("填充样式ID：" + uiFillStyleID);
             //填充样式特性ID
-            uint uiFillStyleAttrID = ReadLength(UsbData, StreamPos, 4);
+            uint uiFillStyleAttrID = ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos = StreamPos + SizeOf4;
             Console.WriteLine("填充样式特性ID：" + uiFillStyleAttrID);
 
@@ -59,7 +58,7 @@ namespace DranoTro
             
             //参数化
             StreamPos = StreamPos + SizeOf4;
-            uiDataBlockLength = ReadLength(UsbData, StreamPos, 4);
+            uiDataBlockLength = ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos = StreamPos + SizeOf4;
             StreamPos = StreamPos + uiDataBlockLength;
 
@@ -70,19 +69,19 @@ namespace DranoTro
             }
 
             //SchEllipse椭圆
-            SchEllipseGraph SchEllipse = new SchEllipseGraph();
-            SchEllipse.PartType = "ellipse";
-            SchEllipse.StartPoint = new float[] { center_x, center_y };
-            SchEllipse.EndPoint = new float[] { radius_x, radius_y };
-            SchEllipse.LineStyle = uiLineStyle.ToString();
-            SchEllipse.LineWidth = (int)uiLineStyleIndex;
-            SchEllipse.RadiusX = (radius_x - center_x) / 2;
-            SchEllipse.RadiusY = (radius_y - center_y) / 2;
-            SchEllipse.FillStyle = uiFillStyleID.ToString();
-            SchEllipse.HatchStyle = uiFillStyleAttrID.ToString();
-            SchEllipse.Rotation = 0;
-            SchEllipse.Mirror = false;
-            cSchProject.Libs.Last().Datas.Add(SchEllipse);
+            SchEllipseGraph ellipse = new SchEllipseGraph();
+            ellipse.PartType = "ellipse";
+            ellipse.StartPoint = new float[] { startX, startY };
+            ellipse.EndPoint = new float[] { endX, endY };
+            ellipse.LineStyle = uiLineStyle.ToString();
+            ellipse.LineWidth = (int)uiLineWidth;
+            ellipse.RadiusX = (endX - startX) / 2;
+            ellipse.RadiusY = (endY - startY) / 2;
+            ellipse.FillStyle = uiFillStyleID.ToString();
+            ellipse.HatchStyle = uiFillStyleAttrID.ToString();
+            ellipse.Rotation = 0;
+            ellipse.Mirror = false;
+            cSchProject.Libs.Last().Datas.Add(ellipse);
 
             return StreamPos;
         }
@@ -106,9 +105,9 @@ namespace DranoTro
             StreamPos = StreamPos + SizeOf4;
             Console.WriteLine("线型：" + iLineStyleIndex);
             //线宽
-            int iLineStyleIndex2 = (int)ReadLength(UsbData, StreamPos, SizeOf4);
+            int iLineWidth = (int)ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos = StreamPos + SizeOf4;
-            Console.WriteLine("线宽：" + iLineStyleIndex2);
+            Console.WriteLine("线宽：" + iLineWidth);
 
             //填充样式ID
             uint iFillStyleID = ReadLength(UsbData, StreamPos, SizeOf4);
@@ -121,15 +120,15 @@ namespace DranoTro
             Console.WriteLine("填充样式特性ID：" + iFillStyleAttrID);
 
             //点个数
-            uint uiPointCont = ReadLength(UsbData, StreamPos, SizeOf2);
+            uint uiPointCount = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos += SizeOf2;
-            Console.WriteLine("组合形状的坐标点个数：" + uiPointCont);
+            Console.WriteLine("组合形状的坐标点个数：" + uiPointCount);
 
-            var item = cSchProject.Libs.Last();
-            SchSvgGraph SchSvg = new SchSvgGraph();
+            var lib = cSchProject.Libs.Last();
+            SchSvgGraph svg = new SchSvgGraph();
             x = 0;
             y = 0;
-            for (int i = 0; i < uiPointCont; i ++)
+            for (int i = 0; i < uiPointCount; i ++)
             {
                 y = (int)ReadLength(UsbData, StreamPos, SizeOf2);
                 StreamPos = StreamPos + SizeOf2;
@@ -161,15 +160,15 @@ namespace DranoTro
                 StreamPos = uiNextDataBlockStartPos;
             }
 
-            SchSvg.PartType = "Svg";
-            SchSvg.LineStyle = iLineStyleIndex.ToString();
-            SchSvg.LineWidth = (int)iLineStyleIndex2;
-            SchSvg.FillStyle = iFillStyleID.ToString();
-            SchSvg.HatchStyle = iFillStyleAttrID.ToString();
-            SchSvg.Rotation = 0;
-            SchSvg.Mirror = false;
-            SchSvg.Svg = "M" + strPointList + " Z";
-            item.Datas.Add(SchSvg);
+            svg.PartType = "Svg";
+            svg.LineStyle = iLineStyleIndex.ToString();
+            svg.LineWidth = iLineWidth;
+            svg.FillStyle = iFillStyleID.ToString();
+            svg.HatchStyle = iFillStyleAttrID.ToString();
+            svg.Rotation = 0;
+            svg.Mirror = false;
+            svg.Svg = "M" + strPointList + " Z";
+            lib.Datas.Add(svg);
 
             return StreamPos;
         }
@@ -187,41 +186,41 @@ namespace DranoTro
             Console.WriteLine("SPOLYLINE长度：" + uiDataBlockLength);
             StreamPos += SizeOf4;
 
-            int j, k;
+            int x, y;
             //线型
             uint iLineStyleIndex = ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos += SizeOf4;
             Console.WriteLine("线型：" + iLineStyleIndex);
 
             //线宽
-            int iLineStyleIndex2 = (int)ReadLength(UsbData, StreamPos, SizeOf4);
+            int iLineWidth = (int)ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos += SizeOf4;
-            Console.WriteLine("线宽：" + iLineStyleIndex2);
+            Console.WriteLine("线宽：" + iLineWidth);
 
             //点个数
-            uint uiPointCont = ReadLength(UsbData, StreamPos, SizeOf2);
+            uint uiPointCount = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos += SizeOf2;
-            Console.WriteLine("组合形状的坐标点个数：" + uiPointCont);
+            Console.WriteLine("组合形状的坐标点个数：" + uiPointCount);
 
-            k = 0;
-            j = 0;
-            SchSvgGraph SchSvg = new SchSvgGraph();
-            cSchProject.Libs.Last().Datas.Add(SchSvg);
+            y = 0;
+            x = 0;
+            SchSvgGraph svg = new SchSvgGraph();
+            cSchProject.Libs.Last().Datas.Add(svg);
           
-            for (int i = 0; i < uiPointCont; i++)
+            for (int i = 0; i < uiPointCount; i++)
             {  
-                k = (int)ReadLength(UsbData, StreamPos, SizeOf2);
+                y = (int)ReadLength(UsbData, StreamPos, SizeOf2);
                 StreamPos = StreamPos + SizeOf2;
-                Console.WriteLine("Y：" + k);
+                Console.WriteLine("Y：" + y);
 
-                j = (int)ReadLength(UsbData, StreamPos, SizeOf2);
+                x = (int)ReadLength(UsbData, StreamPos, SizeOf2);
                 StreamPos = StreamPos + SizeOf2;
-                Console.WriteLine("X：" + j);
+                Console.WriteLine("X：" + x);
                 if (i != 0)
                 {
                     strPointList += " L";
                 }
-                strPointList += j.ToString() + "," + k.ToString();
+                strPointList += x.ToString() + "," + y.ToString();
             }
 
             //颜色信息
@@ -240,12 +239,12 @@ namespace DranoTro
                 StreamPos = uiNextDataBlockStartPos;
             }
 
-            SchSvg.PartType = "Svg";
-            SchSvg.LineStyle = iLineStyleIndex.ToString();
-            SchSvg.LineWidth = (int)iLineStyleIndex2;
-            SchSvg.Rotation = 0;
-            SchSvg.Mirror = false;
-            SchSvg.Svg = "M" + strPointList;
+            svg.PartType = "Svg";
+            svg.LineStyle = iLineStyleIndex.ToString();
+            svg.LineWidth = iLineWidth;
+            svg.Rotation = 0;
+            svg.Mirror = false;
+            svg.Svg = "M" + strPointList;
 
             return StreamPos;
         }
@@ -417,8 +416,8 @@ namespace DranoTro
             Console.WriteLine("SSvgInstPE_LEN长度：" + uiDataBlockLength);
             StreamPos += SizeOf4;
 
-            SchPartLibData cSchDev = cSchProject.Libs.Last();
-            SchSvgGraph SchSvg = new SchSvgGraph();
+            SchPartLibData lib = cSchProject.Libs.Last();
+            SchSvgGraph svg = new SchSvgGraph();
 
             //线型
             uint iLineStyleIndex = ReadLength(UsbData, StreamPos, SizeOf4);
@@ -426,31 +425,31 @@ namespace DranoTro
             Console.WriteLine("线型：" + iLineStyleIndex);
 
             //线宽
-            uint iLineStyleIndex2 = ReadLength(UsbData, StreamPos, SizeOf4);
+            uint uiLineWidth = ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos += SizeOf4;
-            Console.WriteLine("线宽：" + iLineStyleIndex2);
+            Console.WriteLine("线宽：" + uiLineWidth);
 
             //点个数
-            uint uiPointCont = ReadLength(UsbData, StreamPos, SizeOf2);
+            uint uiPointCount = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos += SizeOf2;
-            Console.WriteLine("组合形状的坐标点个数：" + uiPointCont);
+            Console.WriteLine("组合形状的坐标点个数：" + uiPointCount);
 
-            int k = 0;
-            int j = 0;
-            for (int i = 0; i < uiPointCont; i++)
+            int y = 0;
+            int x = 0;
+            for (int i = 0; i < uiPointCount; i++)
             {
-                k = (int)ReadLength(UsbData, StreamPos, SizeOf2);
+                y = (int)ReadLength(UsbData, StreamPos, SizeOf2);
                 StreamPos = StreamPos + SizeOf2;
-                Console.WriteLine("Y：" + k);
+                Console.WriteLine("Y：" + y);
 
-                j = (int)ReadLength(UsbData, StreamPos, SizeOf2);
+                x = (int)ReadLength(UsbData, StreamPos, SizeOf2);
                 StreamPos = StreamPos + SizeOf2;
-                Console.WriteLine("X：" + j);
+                Console.WriteLine("X：" + x);
                 if (i != 0)
                 {
                     strPointList += " L";
                 }
-                strPointList += j.ToString() + "," + k.ToString();
+                strPointList += x.ToString() + "," + y.ToString();
             }
 
             //颜色信息
@@ -468,14 +467,14 @@ namespace DranoTro
                 StreamPos = uiNextDataBlockStartPos;
             }
 
-            SchSvg.PartType = "Svg";
-            SchSvg.LineStyle = iLineStyleIndex.ToString();
-            SchSvg.LineWidth = (int)iLineStyleIndex2;
-            SchSvg.StartPoint = new float[] { j, k };
-            SchSvg.Svg = "M" + strPointList;
-            if (uiPointCont > 0)
+            svg.PartType = "Svg";
+            svg.LineStyle = iLineStyleIndex.ToString();
+            svg.LineWidth = (int)uiLineWidth;
+            svg.StartPoint = new float[] { x, y };
+            svg.Svg = "M" + strPointList;
+            if (uiPointCount > 0)
             {
-                cSchDev.Datas.Add(SchSvg);
+                lib.Datas.Add(svg);
             }
             return StreamPos;
         }
@@ -612,20 +611,20 @@ namespace DranoTro
             uint uiNameLen = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos = StreamPos + SizeOf2;
             Console.WriteLine("引脚子名长度：" + uiNameLen);
-            string PinName = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)uiNameLen);
+            string pinName = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)uiNameLen);
 
             StreamPos = StreamPos + uiNameLen;
 
             StreamPos++;
-            Console.WriteLine("引脚子名是：" + PinName);
+            Console.WriteLine("引脚子名是：" + pinName);
             
-            int iOld_X = (int)ReadLength(UsbData, StreamPos, SizeOf4);
+            int iEnd_X = (int)ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos = StreamPos + SizeOf4;
-            Console.WriteLine("端点坐标X：" + iOld_X);
+            Console.WriteLine("端点坐标X：" + iEnd_X);
 
-            int iOld_Y = (int)ReadLength(UsbData, StreamPos, SizeOf4);
+            int iEnd_Y = (int)ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos = StreamPos + SizeOf4;
-            Console.WriteLine("端点坐标Y：" + iOld_Y);
+            Console.WriteLine("端点坐标Y：" + iEnd_Y);
 
             int iHot_X = (int)ReadLength(UsbData, StreamPos, SizeOf4);
             StreamPos = StreamPos + SizeOf4;
@@ -654,10 +653,10 @@ namespace DranoTro
             uint uiItemCount = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos = StreamPos + SizeOf2;
            
-            var cSchDev = cSchProject.Libs.Last();
+            var lib = cSchProject.Libs.Last();
             SchLibPinGraph pin = new SchLibPinGraph();
             pin.PartType = "Pin";
-            pin.PinName = PinName;
+            pin.PinName = pinName;
             pin.PinType = GetPinTypeString(eNetKind);
             if ((usNetMark & 0x0001) != 0)
             {
@@ -676,23 +675,23 @@ namespace DranoTro
                 pin.PinType += "low";
             }
             pin.StartPoint = new float[2] { iHot_X, iHot_Y };
-            pin.EndPoint = new float[2] { iOld_X, iOld_Y };
+            pin.EndPoint = new float[2] { iEnd_X, iEnd_Y };
             pin.Rotation = 0;
-            if (iOld_X > iHot_X && iOld_Y == iHot_Y)
+            if (iEnd_X > iHot_X && iEnd_Y == iHot_Y)
             {
                 pin.Rotation = 180;
             }
-            else if (iOld_X == iHot_X && iOld_Y > iHot_Y)
+            else if (iEnd_X == iHot_X && iEnd_Y > iHot_Y)
             {
                 pin.Rotation = 90;
             }
-            else if (iOld_X == iHot_X && iOld_Y < iHot_Y)
+            else if (iEnd_X == iHot_X && iEnd_Y < iHot_Y)
             {
                 pin.Rotation = 270;
             }
             pin.Mirror = false;
 
-            cSchDev.Datas.Add(pin);
+            lib.Datas.Add(pin);
 
             //子部件
             for (int index = 0; index < uiItemCount; index++)
@@ -728,41 +727,41 @@ namespace DranoTro
             StreamPos = StreamPos + uiDataBlockLength;
 
             //解析电气图包名
-            uint uiBarCodelength = ReadLength(UsbData, StreamPos, SizeOf2);
+            uint uiStringLength = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos = StreamPos + SizeOf2;
 
-            String strBarCode = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)uiBarCodelength);
+            String strPackageName = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)uiStringLength);
 
-            StreamPos = StreamPos + uiBarCodelength;
-            Console.WriteLine("电气图包名：" + strBarCode);
+            StreamPos = StreamPos + uiStringLength;
+            Console.WriteLine("电气图包名：" + strPackageName);
             StreamPos++;
 
             //取器件库属性
-            SchPartLibData cSchDev = null;
+            SchPartLibData lib = null;
 
-            if (cSchDev == null)
+            if (lib == null)
             {
                 //添加一个新的器件类
-                cSchDev = new SchPartLibData();
-                cSchDev.PackageName = strBarCode.Replace(".", string.Empty);
+                lib = new SchPartLibData();
+                lib.PackageName = strPackageName.Replace(".", string.Empty);
                 // The symbol's name as read is its id: a placed part names it as its LibReference.
-                cSchDev.PartLibId = strBarCode;
-                cSchDev.PartIndex = 0;
-                cSchDev.Type = "Ellipse";
-                cSchProject.Libs.Add(cSchDev);
+                lib.PartLibId = strPackageName;
+                lib.PartIndex = 0;
+                lib.Type = "Ellipse";
+                cSchProject.Libs.Add(lib);
 
             }
 
             //PartSource
-            uiBarCodelength = ReadLength(UsbData, StreamPos, SizeOf2);
+            uiStringLength = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos = StreamPos + SizeOf2;
 
-            string strPartSource = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)uiBarCodelength);
-            StreamPos += uiBarCodelength;
+            string strPartSource = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)uiStringLength);
+            StreamPos += uiStringLength;
 
             Console.WriteLine("ParSource：" + strPartSource);
 
-            cSchDev.PartSource = strPartSource;
+            lib.PartSource = strPartSource;
 
             StreamPos++;
 
@@ -793,7 +792,7 @@ namespace DranoTro
 
             //电气引脚个数
             ushort usPinCount = (ushort)ReadLength(UsbData, StreamPos, SizeOf2);
-            cSchDev.BoundingBox = new float[4] { 0, 0, usWidth, usHeight };
+            lib.BoundingBox = new float[4] { 0, 0, usWidth, usHeight };
 
             StreamPos += SizeOf2;
 
@@ -804,62 +803,62 @@ namespace DranoTro
             }
 
             //解析器件参数个数
-            uint uiPartCount = ReadLength(UsbData, StreamPos, SizeOf2);
+            uint uiParamCount = ReadLength(UsbData, StreamPos, SizeOf2);
 
             StreamPos += SizeOf2;
 
-            for (int i = 0; i < uiPartCount; i++)
+            for (int i = 0; i < uiParamCount; i++)
             {
                 StreamPos = ParseSSchBaseItemDataInst(UsbData, StreamPos, cSchProject);
             }
-            if (uiPartCount > 1)
+            if (uiParamCount > 1)
             {
-                cSchDev.ValueVisable = true;
+                lib.ValueVisable = true;
             }
             else
             {
-                cSchDev.ValueVisable = false;
+                lib.ValueVisable = false;
             }
             //解析EDA符号
-            ushort usEDA_Symbol_Len = (ushort)ReadLength(UsbData, StreamPos, SizeOf2);
+            ushort usStringLength = (ushort)ReadLength(UsbData, StreamPos, SizeOf2);
 
             StreamPos += SizeOf2;
-            String strEDA_Symbol = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)usEDA_Symbol_Len);
+            String strEDA_Symbol = Encoding.Default.GetString(UsbData, (int)StreamPos, usStringLength);
 
-            StreamPos += usEDA_Symbol_Len;
+            StreamPos += usStringLength;
             StreamPos++;
 
             Console.WriteLine("EDA符号：" + strEDA_Symbol);
 
             //EDA功能描述
-            usEDA_Symbol_Len = (ushort)ReadLength(UsbData, StreamPos, SizeOf2);
+            usStringLength = (ushort)ReadLength(UsbData, StreamPos, SizeOf2);
 
             StreamPos += SizeOf2;
-            String strEDA_Function = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)usEDA_Symbol_Len);
+            String strEDA_Function = Encoding.Default.GetString(UsbData, (int)StreamPos, usStringLength);
 
-            StreamPos += usEDA_Symbol_Len;
+            StreamPos += usStringLength;
             StreamPos++;
 
             Console.WriteLine("EDA功能描述：" + strEDA_Function);
 
             //PinNumber前缀
-            usEDA_Symbol_Len = (ushort)ReadLength(UsbData, StreamPos, SizeOf2);
+            usStringLength = (ushort)ReadLength(UsbData, StreamPos, SizeOf2);
 
             StreamPos += SizeOf2;
-            String strPinSymbol = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)usEDA_Symbol_Len);
+            String strPinSymbol = Encoding.Default.GetString(UsbData, (int)StreamPos, usStringLength);
 
-            StreamPos += usEDA_Symbol_Len;
+            StreamPos += usStringLength;
             StreamPos++;
 
             Console.WriteLine("PinNumber前缀：" + strPinSymbol);
 
             //Value值
-            usEDA_Symbol_Len = (ushort)ReadLength(UsbData, StreamPos, SizeOf2);
+            usStringLength = (ushort)ReadLength(UsbData, StreamPos, SizeOf2);
 
             StreamPos += SizeOf2;
-            String strEDA_value = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)usEDA_Symbol_Len);
+            String strEDA_value = Encoding.Default.GetString(UsbData, (int)StreamPos, usStringLength);
 
-            StreamPos += usEDA_Symbol_Len;
+            StreamPos += usStringLength;
             StreamPos++;
 
             Console.WriteLine("Value值：" + strEDA_value);
@@ -875,20 +874,20 @@ namespace DranoTro
             }
 
             //引脚号
-            uint uiSpecialOption = (ucSpecialOption & 0x00000004u) >> 2;
-            if (uiSpecialOption == 0)
+            uint uiPinNumberOption = (ucSpecialOption & 0x00000004u) >> 2;
+            if (uiPinNumberOption == 0)
             {
                 Console.WriteLine("引脚号不显示，引脚号设为不显示");
             }
 
             StreamPos++;
-            cSchDev.PartPrefix = strPinSymbol;
-            cSchDev.Value = strEDA_value;
-            cSchDev.PinNumberVisable = uiSpecialOption == 1;
-            cSchDev.PinNameVisable = uiPinNameOption == 1;
+            lib.PartPrefix = strPinSymbol;
+            lib.Value = strEDA_value;
+            lib.PinNumberVisable = uiPinNumberOption == 1;
+            lib.PinNameVisable = uiPinNameOption == 1;
             if (strEDA_value.Length == 0)
             {
-                cSchDev.Value = "U?";
+                lib.Value = "U?";
             }
 
             return StreamPos;
@@ -920,21 +919,21 @@ namespace DranoTro
             StreamPos = StreamPos + uiDataBlockLength;
 
             //电气图包名
-            uint iBarCodelength = ReadLength(UsbData, StreamPos, SizeOf2);
+            uint uiStringLength = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos = StreamPos + SizeOf2;
 
-            string strBarCode = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)iBarCodelength);
+            string strPackageName = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)uiStringLength);
 
-            StreamPos = StreamPos + iBarCodelength;
-            Console.WriteLine("电气图实例化包名：" + strBarCode);
+            StreamPos = StreamPos + uiStringLength;
+            Console.WriteLine("电气图实例化包名：" + strPackageName);
             StreamPos++;
 
             //PartSource
-            iBarCodelength = ReadLength(UsbData, StreamPos, SizeOf2);
+            uiStringLength = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos = StreamPos + SizeOf2;
 
-            string strPartSource = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)iBarCodelength);
-            StreamPos = StreamPos + iBarCodelength;
+            string strPartSource = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)uiStringLength);
+            StreamPos = StreamPos + uiStringLength;
             Console.WriteLine("PartSource：" + strPartSource);
             StreamPos++;
 
@@ -942,18 +941,18 @@ namespace DranoTro
             StreamPos = StreamPos + SizeOf4;
             Console.WriteLine("属性：" + uiAttr);
 
-            SchPartLibData cSchDev = null;
-            if (cSchDev == null)
+            SchPartLibData lib = null;
+            if (lib == null)
             {
                 //添加一个新的器件类
-                cSchDev = new SchPartLibData();
-                cSchDev.PackageName = strBarCode.Replace(".", string.Empty);
-                cSchDev.PartLibId = strBarCode;
-                cSchDev.Type = "SymLibInst";
-                cSchDev.PartIndex = 0;
-                cSchProject.Libs.Add(cSchDev);
+                lib = new SchPartLibData();
+                lib.PackageName = strPackageName.Replace(".", string.Empty);
+                lib.PartLibId = strPackageName;
+                lib.Type = "SymLibInst";
+                lib.PartIndex = 0;
+                cSchProject.Libs.Add(lib);
             }
-            cSchDev.PartSource = strPartSource;
+            lib.PartSource = strPartSource;
 
             //组图数据块数
             uint uiItemCount = ReadLength(UsbData, StreamPos, SizeOf2);
@@ -976,7 +975,7 @@ namespace DranoTro
 
             //电气引脚个数
             uint uiPinCount = ReadLength(UsbData, StreamPos, SizeOf2);
-            cSchDev.BoundingBox = new float[4] { 0, 0, usWidth, usHeight };
+            lib.BoundingBox = new float[4] { 0, 0, usWidth, usHeight };
             StreamPos = StreamPos + SizeOf2;
 
             //解析PIN资料
@@ -986,22 +985,22 @@ namespace DranoTro
             }
 
             // 解析自定义参数个数PartsLen
-            uint uiPartCount = ReadLength(UsbData, StreamPos, SizeOf2);
+            uint uiParamCount = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos = StreamPos + SizeOf2;
 
-            for (int i = 0; i < uiPartCount; i++)
+            for (int i = 0; i < uiParamCount; i++)
             { 
                 StreamPos = ParseSSchBaseItemDataInst(UsbData, StreamPos, cSchProject);
             }
-            if (uiPartCount > 1)
+            if (uiParamCount > 1)
             {
-                cSchDev.ValueVisable = true;
+                lib.ValueVisable = true;
             }
             else
             {
-                cSchDev.ValueVisable = false;
+                lib.ValueVisable = false;
             }
-            cSchDev.Value = strBarCode;
+            lib.Value = strPackageName;
             return StreamPos;
         }
 
@@ -1031,21 +1030,21 @@ namespace DranoTro
             StreamPos = StreamPos + uiDataBlockLength;
 
             //电气图包名
-            uint iBarCodelength = ReadLength(UsbData, StreamPos, SizeOf2);
+            uint uiStringLength = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos = StreamPos + SizeOf2;
 
-            String strBarCode = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)iBarCodelength);
+            String strPackageName = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)uiStringLength);
 
-            StreamPos = StreamPos + iBarCodelength;
-            Console.WriteLine("电气图从数据包名：" + strBarCode);
+            StreamPos = StreamPos + uiStringLength;
+            Console.WriteLine("电气图从数据包名：" + strPackageName);
             StreamPos++;
 
             //PartSource
-            iBarCodelength = ReadLength(UsbData, StreamPos, SizeOf2);
+            uiStringLength = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos = StreamPos + SizeOf2;
 
-            string strPartSource = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)iBarCodelength);
-            StreamPos = StreamPos + iBarCodelength;
+            string strPartSource = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)uiStringLength);
+            StreamPos = StreamPos + uiStringLength;
             Console.WriteLine("PartSource：" + strPartSource);
             StreamPos++;
 
@@ -1053,19 +1052,19 @@ namespace DranoTro
             StreamPos = StreamPos + SizeOf4;
             Console.WriteLine("属性：" + uiAttr);
 
-            SchPartLibData SchDev = null;
-            if (SchDev == null)
+            SchPartLibData lib = null;
+            if (lib == null)
             {
                 //添加一个新的器件类
-                SchDev = new SchPartLibData();
-                SchDev.PackageName = strBarCode.Replace(".", string.Empty);
-                SchDev.PartLibId = strBarCode;
-                SchDev.PartIndex = 0;
-                SchDev.Type = "SymLibInstEmbedded";
-                SchDev.PinNumberVisable = true;
-                cSchProject.Libs.Add(SchDev);
+                lib = new SchPartLibData();
+                lib.PackageName = strPackageName.Replace(".", string.Empty);
+                lib.PartLibId = strPackageName;
+                lib.PartIndex = 0;
+                lib.Type = "SymLibInstEmbedded";
+                lib.PinNumberVisable = true;
+                cSchProject.Libs.Add(lib);
             }
-            SchDev.PartSource = strPartSource;
+            lib.PartSource = strPartSource;
 
             //组图数据块数
             uint uiItemCount = ReadLength(UsbData, StreamPos, SizeOf2);
@@ -1088,7 +1087,7 @@ namespace DranoTro
 
             //电气引脚个数
             uint uiPinCount = ReadLength(UsbData, StreamPos, SizeOf2);
-            SchDev.BoundingBox = new float[4] { 0, 0, usWidth, usHeight };
+            lib.BoundingBox = new float[4] { 0, 0, usWidth, usHeight };
             StreamPos = StreamPos + SizeOf2;
 
             //解析PIN资料
@@ -1098,22 +1097,22 @@ namespace DranoTro
             }
 
             // 解析自定义参数个数PartsLen
-            uint uiPartsPos = ReadLength(UsbData, StreamPos, SizeOf2);
+            uint uiParamCount = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos = StreamPos + SizeOf2;
 
-            for (int i = 0; i < uiPartsPos; i++)
+            for (int i = 0; i < uiParamCount; i++)
             {
                 StreamPos = ParseSSchBaseItemDataInst(UsbData, StreamPos, cSchProject);
             }
-            if (uiPartsPos > 1)
+            if (uiParamCount > 1)
             {
-                SchDev.ValueVisable = true;
+                lib.ValueVisable = true;
             }
             else
             {
-                SchDev.ValueVisable = false;
+                lib.ValueVisable = false;
             }
-            SchDev.Value = strBarCode;
+            lib.Value = strPackageName;
             return StreamPos;
         }
 
@@ -1143,21 +1142,21 @@ namespace DranoTro
             StreamPos = StreamPos + uiDataBlockLength;
 
             //电气图包名
-            uint iBarCodelength = ReadLength(UsbData, StreamPos, SizeOf2);
+            uint uiStringLength = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos = StreamPos + SizeOf2;
 
-            string strBarCode = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)iBarCodelength);
+            string strPackageName = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)uiStringLength);
 
-            StreamPos = StreamPos + iBarCodelength;
-            Console.WriteLine("电气图参数包名：" + strBarCode);
+            StreamPos = StreamPos + uiStringLength;
+            Console.WriteLine("电气图参数包名：" + strPackageName);
             StreamPos++;
 
             //PartSource
-            iBarCodelength = ReadLength(UsbData, StreamPos, SizeOf2);
+            uiStringLength = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos = StreamPos + SizeOf2;
 
-            string strPartSource = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)iBarCodelength);
-            StreamPos = StreamPos + iBarCodelength;
+            string strPartSource = Encoding.Default.GetString(UsbData, (int)StreamPos, (int)uiStringLength);
+            StreamPos = StreamPos + uiStringLength;
             Console.WriteLine("PartSource：" + strPartSource);
             StreamPos++;
 
@@ -1165,19 +1164,19 @@ namespace DranoTro
             StreamPos = StreamPos + SizeOf4;
             Console.WriteLine("属性：" + uiAttr);
 
-            SchPartLibData cSchDev = null;
-            if (cSchDev == null)
+            SchPartLibData lib = null;
+            if (lib == null)
             {
                 //添加一个新的器件类
-                cSchDev = new SchPartLibData();
-                cSchDev.PackageName = strBarCode.Replace(".", string.Empty);
-                cSchDev.PartLibId = strBarCode;
-                cSchDev.PartIndex = 0;
-                cSchDev.Type = "SymLibPart";
-                cSchDev.PinNumberVisable = true;
-                cSchProject.Libs.Add(cSchDev);
+                lib = new SchPartLibData();
+                lib.PackageName = strPackageName.Replace(".", string.Empty);
+                lib.PartLibId = strPackageName;
+                lib.PartIndex = 0;
+                lib.Type = "SymLibPart";
+                lib.PinNumberVisable = true;
+                cSchProject.Libs.Add(lib);
             }
-            cSchDev.PartSource = strPartSource;
+            lib.PartSource = strPartSource;
 
             //组图数据块数
             uint uiItemCount = ReadLength(UsbData, StreamPos, SizeOf2);
@@ -1200,7 +1199,7 @@ namespace DranoTro
 
             //电气引脚个数
             uint uiPinCount = ReadLength(UsbData, StreamPos, SizeOf2);
-            cSchDev.BoundingBox = new float[4] { 0, 0, usWidth, usHeight };
+            lib.BoundingBox = new float[4] { 0, 0, usWidth, usHeight };
             StreamPos = StreamPos + SizeOf2;
 
             //解析PIN资料
@@ -1210,22 +1209,22 @@ namespace DranoTro
             }
 
             // 解析自定义参数个数PartsLen
-            uint uiPartCount = ReadLength(UsbData, StreamPos, SizeOf2);
+            uint uiParamCount = ReadLength(UsbData, StreamPos, SizeOf2);
             StreamPos = StreamPos + SizeOf2;
 
-            for (int i = 0; i < uiPartCount; i++)
+            for (int i = 0; i < uiParamCount; i++)
             {
                 StreamPos = ParseSSchBaseItemDataInst(UsbData, StreamPos, cSchProject);
             }
-            if (uiPartCount > 1)
+            if (uiParamCount > 1)
             {
-                cSchDev.ValueVisable = true;
+                lib.ValueVisable = true;
             }
             else
             {
-                cSchDev.ValueVisable = false;
+                lib.ValueVisable = false;
             }
-            cSchDev.Value = strBarCode;
+            lib.Value = strPackageName;
             return StreamPos;
         }
     }

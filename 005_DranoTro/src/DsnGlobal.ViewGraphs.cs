@@ -19,28 +19,28 @@ namespace DranoTro
         /// <summary>
         /// 创建网络元素的显示数据
         /// </summary>
-        private static void CreateNetDatas(PartData itemData, List<SchPartLibData> partDatas)
+        private static void CreateNetDatas(PartData itemData, List<SchPartLibData> libs)
         {
             switch (itemData.PartType)
             {
                 case "Label":
-                    SchTextGraph LabelNode = (SchTextGraph)itemData;
-                    LabelNode.Graph.Color = "#0000FF";
+                    SchTextGraph labelNode = (SchTextGraph)itemData;
+                    labelNode.Graph.Color = "#0000FF";
                     // The type default colour is kept unless the item's own colour parses as an
                     // SKColor. An empty, null or malformed colour falls back to the default.
-                    if (SKColor.TryParse(LabelNode.Color, out var color15))
+                    if (SKColor.TryParse(labelNode.Color, out var labelNodeColor))
                     {
-                        LabelNode.Graph.Color = LabelNode.Color;
+                        labelNode.Graph.Color = labelNode.Color;
                     }
-                    LabelNode.Graph.XY = LabelNode.StartPoint;
+                    labelNode.Graph.XY = labelNode.StartPoint;
                     // Data holds only an opening text fragment with no closing tags. The consumer
                     // is expected to complete or parse it as a fragment.
-                    LabelNode.Graph.Data = "<text><tspan>" + LabelNode.Text;
+                    labelNode.Graph.Data = "<text><tspan>" + labelNode.Text;
                     break;
                 case "Pin":
                     SchLibPinGraph libpinNode = (SchLibPinGraph)itemData;
                     libpinNode.Graph.Color = "#0000FF";
-                    if (SKColor.TryParse(libpinNode.Color, out var color16))
+                    if (SKColor.TryParse(libpinNode.Color, out var pinColor))
                     {
                         libpinNode.Graph.Color = libpinNode.Color;
                     }
@@ -51,7 +51,7 @@ namespace DranoTro
                 case "line":
                     SchLineGraph lineNode = (SchLineGraph)itemData;
                     lineNode.Graph.Color = "#FF0000";
-                    if (SKColor.TryParse(lineNode.Color, out var color))
+                    if (SKColor.TryParse(lineNode.Color, out var lineColor))
                     {
                         lineNode.Graph.Color = lineNode.Color;
                     }
@@ -62,7 +62,7 @@ namespace DranoTro
                 case "Box":
                     SchBoxGraph boxNode = (SchBoxGraph)itemData;
                     boxNode.Graph.Color = "#FF0000";
-                    if (SKColor.TryParse(boxNode.Color, out var color12))
+                    if (SKColor.TryParse(boxNode.Color, out var boxColor))
                     {
                         boxNode.Graph.Color = boxNode.Color;
                     }
@@ -82,7 +82,7 @@ namespace DranoTro
                 case "Svg":
                     SchSvgGraph svgNode = (SchSvgGraph)itemData;
                     svgNode.Graph.Color = "#FF0000";
-                    if (SKColor.TryParse(svgNode.Color, out var color19))
+                    if (SKColor.TryParse(svgNode.Color, out var svgColor))
                     {
                         svgNode.Graph.Color = svgNode.Color;
                     }
@@ -96,7 +96,7 @@ namespace DranoTro
                     SchEllipseGraph ellipseNode = (SchEllipseGraph)itemData;
                     
                     ellipseNode.Graph.Color = "#FF0000";
-                    if (SKColor.TryParse(ellipseNode.Color, out var color13))
+                    if (SKColor.TryParse(ellipseNode.Color, out var ellipseColor))
                     {
                         ellipseNode.Graph.Color = ellipseNode.Color;
                     }
@@ -114,7 +114,7 @@ namespace DranoTro
                 case "Pic":
                     SchPicGraph picNode = (SchPicGraph)itemData;
                     picNode.Graph.Color = "#444444";
-                    if (SKColor.TryParse(picNode.Color, out var color14))
+                    if (SKColor.TryParse(picNode.Color, out var picColor))
                     {
                         picNode.Graph.Color = picNode.Color;
                     }
@@ -130,7 +130,7 @@ namespace DranoTro
                 case "Wire":
                     SchLineGraph wireNode = (SchLineGraph)itemData;
                     wireNode.Graph.Color = "#AEC7E9";
-                    if (SKColor.TryParse(wireNode.Color, out var color17))
+                    if (SKColor.TryParse(wireNode.Color, out var wireColor))
                     {
                         wireNode.Graph.Color = wireNode.Color;
                     }
@@ -141,7 +141,7 @@ namespace DranoTro
                 case "Text":
                     SchTextGraph textNode = (SchTextGraph)itemData;
                     textNode.Graph.Color = "#FF0000";
-                    if (SKColor.TryParse(textNode.Color, out var color11))
+                    if (SKColor.TryParse(textNode.Color, out var textColor))
                     {
                         textNode.Graph.Color = textNode.Color;
                     }
@@ -153,7 +153,7 @@ namespace DranoTro
                 case "Junction":
                     SchJunctionGraph junctionNode = (SchJunctionGraph)itemData;
                     junctionNode.Graph.Color = "#0000FF";
-                    if (SKColor.TryParse(junctionNode.Color, out var color18))
+                    if (SKColor.TryParse(junctionNode.Color, out var junctionColor))
                     {
                         junctionNode.Graph.Color = junctionNode.Color;
                     }
@@ -165,23 +165,23 @@ namespace DranoTro
                     SchPartData groundNode = (SchPartData)itemData;
                     // The library is the first whose Name is the part's Package. With no match,
                     // nothing is drawn for this item.
-                    SchPartLibData groundLib = partDatas.Find((a) => a.Name == groundNode.Propertys.Package);
+                    SchPartLibData groundLib = libs.Find((lib) => lib.Name == groundNode.Propertys.Package);
                     if (groundLib != null)
                     {
-                        foreach (PartData itemDatalib in groundLib.Datas)
+                        foreach (PartData libItem in groundLib.Datas)
                         {
                             GraphPath groundPath = new GraphPath();
                             groundPath.Color = "#0000FF";
-                            if (SKColor.TryParse(itemDatalib.Color, out var color1))
+                            if (SKColor.TryParse(libItem.Color, out var pathColor))
                             {
-                                groundPath.Color = itemDatalib.Color;
+                                groundPath.Color = libItem.Color;
                             }
-                            groundPath.Path = new SKPath(itemDatalib.Graph.Path);
+                            groundPath.Path = new SKPath(libItem.Graph.Path);
                             // Rotation is negated so that a positive part angle turns the opposite
                             // way to SkiaSharp's positive rotation. It is applied before the
                             // offset, so the shape turns about its own library origin and is then
                             // moved to StartPoint.
-                            groundPath.Path.Transform(SKMatrix.CreateRotationDegrees((float)-groundNode.Rotation));
+                            groundPath.Path.Transform(SKMatrix.CreateRotationDegrees(-groundNode.Rotation));
                             groundPath.Path.Offset(groundNode.StartPoint[0], groundNode.StartPoint[1]);
                             groundNode.Graph.Add(groundPath);
                         }
@@ -199,36 +199,36 @@ namespace DranoTro
                 case "Port":
                 case "OffPage":
                     SchPartData portNode = (SchPartData)itemData;
-                    SchPartLibData portLib = partDatas.Find((a) => a.Name == portNode.Propertys.Package);
+                    SchPartLibData portLib = libs.Find((lib) => lib.Name == portNode.Propertys.Package);
                     if (portLib != null)
                     {
-                        float[] pointlabel = new float[2];
-                        foreach (PartData itemDatalib in portLib.Datas)
+                        float[] pinEnd = new float[2];
+                        foreach (PartData libItem in portLib.Datas)
                         {
                             GraphPath portPath = new GraphPath();
                             portPath.Color = "#0000FF";
-                            if (SKColor.TryParse(itemDatalib.Color, out var color1))
+                            if (SKColor.TryParse(libItem.Color, out var pathColor))
                             {
-                                portPath.Color = itemDatalib.Color;
+                                portPath.Color = libItem.Color;
                             }
                             // A filled shape always takes the item's own colour, even when that
                             // colour failed to parse above, overriding the default.
-                            if (itemDatalib.FillStyle == "Color")
+                            if (libItem.FillStyle == "Color")
                             {
                                 portPath.IsFill = true;
-                                portPath.Color = itemDatalib.Color;
+                                portPath.Color = libItem.Color;
                             }
-                            portPath.Path = new SKPath(itemDatalib.Graph.Path);
-                            portPath.Path.Transform(SKMatrix.CreateRotationDegrees((float)-portNode.Rotation));
+                            portPath.Path = new SKPath(libItem.Graph.Path);
+                            portPath.Path.Transform(SKMatrix.CreateRotationDegrees(-portNode.Rotation));
                             portPath.Path.Offset(portNode.StartPoint[0], portNode.StartPoint[1]);
                             portNode.Graph.Add(portPath);
 
                             // The last pin in the library wins. If the library has no pin,
-                            // pointlabel stays (0,0), and none of the label branches below match
+                            // pinEnd stays (0,0), and none of the label branches below match
                             // unless StartPoint is also at the origin.
-                            if (itemDatalib.PartType == "Pin")
+                            if (libItem.PartType == "Pin")
                             {
-                                pointlabel = new float[2]
+                                pinEnd = new float[2]
                                 {
                                     portPath.Path.LastPoint.X,
                                     portPath.Path.LastPoint.Y
@@ -240,7 +240,7 @@ namespace DranoTro
                         // equality after rotation. Tiny rounding from rotations that are not
                         // multiples of 90 degrees can leave every branch unmatched, so no label is
                         // drawn.
-                        if (pointlabel[0] == portNode.StartPoint[0] && pointlabel[1] > portNode.StartPoint[1])
+                        if (pinEnd[0] == portNode.StartPoint[0] && pinEnd[1] > portNode.StartPoint[1])
                         {
                             GraphPath portLabel = new GraphPath();
                             portLabel.Rot = 90;
@@ -249,11 +249,11 @@ namespace DranoTro
                             {
                                 portLabel.Color = portNode.Color;
                             }
-                            portLabel.XY = new float[2] { pointlabel[0] + 3, portNode.StartPoint[1] - 60 };
+                            portLabel.XY = new float[2] { pinEnd[0] + 3, portNode.StartPoint[1] - 60 };
                             portLabel.Data = "<text><tspan>" + portNode.Propertys.Value;
                             portNode.Graph.Add(portLabel);
                         }
-                        if (pointlabel[0] == portNode.StartPoint[0] && pointlabel[1] < portNode.StartPoint[1])
+                        if (pinEnd[0] == portNode.StartPoint[0] && pinEnd[1] < portNode.StartPoint[1])
                         {
                             GraphPath portLabel = new GraphPath();
                             portLabel.Rot = 90;
@@ -262,13 +262,13 @@ namespace DranoTro
                             {
                                 portLabel.Color = portNode.Color;
                             }
-                            portLabel.XY = new float[2] { pointlabel[0] + 3, portNode.StartPoint[1] + 60 };
+                            portLabel.XY = new float[2] { pinEnd[0] + 3, portNode.StartPoint[1] + 60 };
                             // This variant prefixes "(" to the value text, unlike the branch
                             // above.
                             portLabel.Data = "<text><tspan>(" + portNode.Propertys.Value;
                             portNode.Graph.Add(portLabel);
                         }
-                        if (pointlabel[0] > portNode.StartPoint[0] && pointlabel[1] == portNode.StartPoint[1])
+                        if (pinEnd[0] > portNode.StartPoint[0] && pinEnd[1] == portNode.StartPoint[1])
                         {
                             GraphPath portLabel = new GraphPath();
                             portLabel.Color = "#FF0000";
@@ -276,11 +276,11 @@ namespace DranoTro
                             {
                                 portLabel.Color = portNode.Color;
                             }
-                            portLabel.XY = new float[2] { portNode.StartPoint[0] - 60, pointlabel[1] - 3 };
+                            portLabel.XY = new float[2] { portNode.StartPoint[0] - 60, pinEnd[1] - 3 };
                             portLabel.Data = "<text><tspan>" + portNode.Propertys.Value;
                             portNode.Graph.Add(portLabel);
                         }
-                        if (pointlabel[0] < portNode.StartPoint[0] && pointlabel[1] == portNode.StartPoint[1])
+                        if (pinEnd[0] < portNode.StartPoint[0] && pinEnd[1] == portNode.StartPoint[1])
                         {
                             GraphPath portLabel = new GraphPath();
                             portLabel.Color = "#FF0000";
@@ -288,14 +288,14 @@ namespace DranoTro
                             {
                                 portLabel.Color = portNode.Color;
                             }
-                            portLabel.XY = new float[2] { portNode.StartPoint[0] + 60, pointlabel[1] - 3 };
+                            portLabel.XY = new float[2] { portNode.StartPoint[0] + 60, pinEnd[1] - 3 };
                             portLabel.Data = "<text><tspan>(" + portNode.Propertys.Value;
                             portNode.Graph.Add(portLabel);
                         }
                         // When the pin end sits exactly on the origin, the label side comes from
                         // Rotation alone. Any value other than 90, 180 or 270, including negatives
                         // and 360, takes the default placement.
-                        if (pointlabel[0] == portNode.StartPoint[0] && pointlabel[1] == portNode.StartPoint[1])
+                        if (pinEnd[0] == portNode.StartPoint[0] && pinEnd[1] == portNode.StartPoint[1])
                         {
                             GraphPath portLabel = new GraphPath();
                             portLabel.Color = "#FF0000";
@@ -306,21 +306,21 @@ namespace DranoTro
                             switch (portNode.Rotation)
                             {
                                 case 90:
-                                    portLabel.XY = new float[2] { portNode.StartPoint[0] + 3, pointlabel[1] - 25 };
+                                    portLabel.XY = new float[2] { portNode.StartPoint[0] + 3, pinEnd[1] - 25 };
                                     portLabel.Rot = 90;
                                     portLabel.Data = "<text><tspan>(" + portNode.Propertys.Value;
                                     break;
                                 case 180:
-                                    portLabel.XY = new float[2] { portNode.StartPoint[0] - 25, pointlabel[1] - 3 };
+                                    portLabel.XY = new float[2] { portNode.StartPoint[0] - 25, pinEnd[1] - 3 };
                                     portLabel.Data = "<text><tspan>(" + portNode.Propertys.Value;
                                     break;
                                 case 270:
-                                    portLabel.XY = new float[2] { portNode.StartPoint[0] - 3, pointlabel[1] + 25 };
+                                    portLabel.XY = new float[2] { portNode.StartPoint[0] - 3, pinEnd[1] + 25 };
                                     portLabel.Rot = 270;
                                     portLabel.Data = "<text><tspan>(" + portNode.Propertys.Value;
                                     break;
                                 default:
-                                    portLabel.XY = new float[2] { portNode.StartPoint[0] + 25, pointlabel[1] - 3 };
+                                    portLabel.XY = new float[2] { portNode.StartPoint[0] + 25, pinEnd[1] - 3 };
                                     portLabel.Data = "<text><tspan>" + portNode.Propertys.Value;
                                     break;
                             }
@@ -329,71 +329,71 @@ namespace DranoTro
                     }
                     break;
                 case "Part":
-                    SchPartData partDataNode = (SchPartData)itemData;
-                    SchPartLibData partDatalib = partDatas.Find((a) => a.Name == partDataNode.Propertys.Package);
+                    SchPartData partNode = (SchPartData)itemData;
+                    SchPartLibData partLib = libs.Find((lib) => lib.Name == partNode.Propertys.Package);
 
-                    if (partDatalib != null)
+                    if (partLib != null)
                     {
-                        foreach (PartData itemDatalib in partDatalib.Datas)
+                        foreach (PartData libItem in partLib.Datas)
                         {
 
-                            GraphPath gph = new GraphPath();
-                            gph.Color = "#0000FF";
-                            if (SKColor.TryParse(itemDatalib.Color, out var color1))
+                            GraphPath partPath = new GraphPath();
+                            partPath.Color = "#0000FF";
+                            if (SKColor.TryParse(libItem.Color, out var pathColor))
                             {
-                                gph.Color = itemDatalib.Color;
+                                partPath.Color = libItem.Color;
                             }
-                            if (itemDatalib.FillStyle == "Color")
+                            if (libItem.FillStyle == "Color")
                             {
-                                gph.IsFill = true;
-                                gph.Color = itemDatalib.Color;
+                                partPath.IsFill = true;
+                                partPath.Color = libItem.Color;
                             }
-                            gph.Path = new SKPath(itemDatalib.Graph.Path);
+                            partPath.Path = new SKPath(libItem.Graph.Path);
                             // Mirroring flips X before rotating, so the flip happens in library
                             // space. Swapping the order would mirror across a turned axis and give
                             // a different shape for 90 and 270 degrees.
-                            if (partDataNode.Mirror)
+                            if (partNode.Mirror)
                             {
-                                gph.Path.Transform(SKMatrix.CreateScale(-1, 1));
+                                partPath.Path.Transform(SKMatrix.CreateScale(-1, 1));
                             }
-                            gph.Path.Transform(SKMatrix.CreateRotationDegrees((float)-partDataNode.Rotation));
-                            gph.Path.Offset(partDataNode.StartPoint[0], partDataNode.StartPoint[1]);
+                            partPath.Path.Transform(SKMatrix.CreateRotationDegrees(-partNode.Rotation));
+                            partPath.Path.Offset(partNode.StartPoint[0], partNode.StartPoint[1]);
 
-                            partDataNode.Graph.Add(gph);
+                            partNode.Graph.Add(partPath);
 
-                            // This runs after gph is added to Graph, but it changes the same
+                            // This runs after partPath is added to Graph, but it changes the same
                             // object, so the recolour still shows. The pin path must already be
                             // transformed, because the label helpers read its final end points.
-                            if (itemDatalib.PartType == "Pin")
+                            if (libItem.PartType == "Pin")
                             {
-                                gph.Color = "#0000FF";
-                                if (SKColor.TryParse(itemDatalib.Color, out var color2))
+                                partPath.Color = "#0000FF";
+                                if (SKColor.TryParse(libItem.Color, out var pinPathColor))
                                 {
-                                    gph.Color = itemDatalib.Color;
+                                    partPath.Color = libItem.Color;
                                 }
-                                if (partDatalib.PinNameVisable)
+                                if (partLib.PinNameVisable)
                                 {
-                                    partDataNode.Graph.AddRange(createLabga(gph.Path, ((SchLibPinGraph)itemDatalib).PinName));
+                                    partNode.Graph.AddRange(CreatePinNameGraphs(partPath.Path, ((SchLibPinGraph)libItem).PinName));
                                 }
-                                if (partDatalib.PinNumberVisable)
+                                if (partLib.PinNumberVisable)
                                 {
-                                    partDataNode.Graph.AddRange(createbookga(gph.Path, ((SchLibPinGraph)itemDatalib).PinNum));
+                                    partNode.Graph.AddRange(CreatePinNumberGraphs(partPath.Path, ((SchLibPinGraph)libItem).PinNum));
                                 }
                             }
                         }
 
-                        GraphPath gathComponte = new GraphPath();
-                        gathComponte.Color = "#FF0000";
-                        gathComponte.XY = new float[2] { partDataNode.StartPoint[0], partDataNode.StartPoint[1] + 1 };
-                        gathComponte.Data = "<text><tspan>" + partDataNode.Propertys.Part_Reference;
-                        partDataNode.Graph.Add(gathComponte);
+                        GraphPath referenceText = new GraphPath();
+                        referenceText.Color = "#FF0000";
+                        referenceText.XY = new float[2] { partNode.StartPoint[0], partNode.StartPoint[1] + 1 };
+                        referenceText.Data = "<text><tspan>" + partNode.Propertys.Part_Reference;
+                        partNode.Graph.Add(referenceText);
 
 
-                        GraphPath gath = new GraphPath();
-                        gath.Color = "#FF0000";
-                        gath.XY = new float[2] { partDataNode.StartPoint[0], partDataNode.StartPoint[1] - 5 };
-                        gath.Data = "<text><tspan>" + partDataNode.Propertys.Value;
-                        partDataNode.Graph.Add(gath);
+                        GraphPath valueText = new GraphPath();
+                        valueText.Color = "#FF0000";
+                        valueText.XY = new float[2] { partNode.StartPoint[0], partNode.StartPoint[1] - 5 };
+                        valueText.Data = "<text><tspan>" + partNode.Propertys.Value;
+                        partNode.Graph.Add(valueText);
 
                     }
                     break;
@@ -436,103 +436,103 @@ namespace DranoTro
             }
         }
 
-        private static List<GraphPath> createLabga(SKPath gp,string text)
+        private static List<GraphPath> CreatePinNameGraphs(SKPath pinPath,string text)
         {
-            List<GraphPath> grapds = new List<GraphPath>();
+            List<GraphPath> graphs = new List<GraphPath>();
 
-            GraphPath gath = new GraphPath();
-            gath.Color = "rgb(255,255,0)";
+            GraphPath graph = new GraphPath();
+            graph.Color = "rgb(255,255,0)";
             // The pin's orientation comes from its transformed bounds. A path wider than it is
             // tall counts as horizontal, and anything else is treated as vertical and rotated 90
             // degrees. A zero-length pin falls into the vertical case.
-            if (gp.Bounds.Height < gp.Bounds.Width)
+            if (pinPath.Bounds.Height < pinPath.Bounds.Width)
             {
                 // Comparing the first point with the last point tells which way the pin runs, so
                 // the name can sit beyond its outer end on the correct side. Points[0] throws if
                 // the path is empty.
-                if (gp.Points[0].X > gp.LastPoint.X)
+                if (pinPath.Points[0].X > pinPath.LastPoint.X)
                 {
-                    gath.XY = new float[2] { gp.LastPoint.X - 2, gp.LastPoint.Y - 3 };
-                    gath.Data = "<g title=\"" + "PinName" + "\"><text transform=\"translate(-3,0)\"><tspan>" + text;
+                    graph.XY = new float[2] { pinPath.LastPoint.X - 2, pinPath.LastPoint.Y - 3 };
+                    graph.Data = "<g title=\"" + "PinName" + "\"><text transform=\"translate(-3,0)\"><tspan>" + text;
 
-                    grapds.Add(gath);
+                    graphs.Add(graph);
                 }
                 else
                 {
-                    gath.XY = new float[2] { gp.LastPoint.X + 2, gp.LastPoint.Y - 3 };
-                    gath.Data = "<g title=\"" + "PinName" + "\"><text><tspan>" + text;
+                    graph.XY = new float[2] { pinPath.LastPoint.X + 2, pinPath.LastPoint.Y - 3 };
+                    graph.Data = "<g title=\"" + "PinName" + "\"><text><tspan>" + text;
 
-                    grapds.Add(gath);
+                    graphs.Add(graph);
                 }
             }
             else
             {
-                gath.Rot = 90;
-                if (gp.Points[0].Y > gp.LastPoint.Y)
+                graph.Rot = 90;
+                if (pinPath.Points[0].Y > pinPath.LastPoint.Y)
                 {
-                    gath.XY = new float[2] { gp.LastPoint.X + 3, gp.LastPoint.Y - 2 };
-                    gath.Data = "<g title=\"" + "PinName" + "\"><text transform=\"translate(-3,0)\"><tspan>" + text;
+                    graph.XY = new float[2] { pinPath.LastPoint.X + 3, pinPath.LastPoint.Y - 2 };
+                    graph.Data = "<g title=\"" + "PinName" + "\"><text transform=\"translate(-3,0)\"><tspan>" + text;
 
-                    grapds.Add(gath);
+                    graphs.Add(graph);
                 }
                 else
                 {
-                    gath.XY = new float[2] { gp.LastPoint.X + 3, gp.LastPoint.Y + 2 };
-                    gath.Data = "<g title=\"" + "PinName" + "\"><text><tspan>" + text;
+                    graph.XY = new float[2] { pinPath.LastPoint.X + 3, pinPath.LastPoint.Y + 2 };
+                    graph.Data = "<g title=\"" + "PinName" + "\"><text><tspan>" + text;
 
-                    grapds.Add(gath);
+                    graphs.Add(graph);
                 }
 
             }
-            return grapds;
+            return graphs;
         }
       
        
-        private static List<GraphPath> createbookga(SKPath gp,string text)
+        private static List<GraphPath> CreatePinNumberGraphs(SKPath pinPath,string text)
         {
-            List<GraphPath> grapds = new List<GraphPath>();
+            List<GraphPath> graphs = new List<GraphPath>();
 
-            GraphPath gath = new GraphPath();
-            gath.Color = "#FF0000";
-            // The pin number is placed on the side opposite the pin name from createLabga, so the
+            GraphPath graph = new GraphPath();
+            graph.Color = "#FF0000";
+            // The pin number is placed on the side opposite the pin name from CreatePinNameGraphs, so the
             // two texts do not overlap at the same end.
-            if (gp.Bounds.Height < gp.Bounds.Width)
+            if (pinPath.Bounds.Height < pinPath.Bounds.Width)
             {
-                if (gp.Points[0].X > gp.LastPoint.X)
+                if (pinPath.Points[0].X > pinPath.LastPoint.X)
                 {
-                    gath.XY = new float[2] { gp.LastPoint.X + 2, gp.LastPoint.Y +1};
-                    gath.Data = "<g title=\"" + "Pinnum" + "\"><text>" + text;
+                    graph.XY = new float[2] { pinPath.LastPoint.X + 2, pinPath.LastPoint.Y +1};
+                    graph.Data = "<g title=\"" + "Pinnum" + "\"><text>" + text;
 
-                    grapds.Add(gath);
+                    graphs.Add(graph);
                 }
                 else
                 {
-                    gath.XY = new float[2] { gp.LastPoint.X - 2, gp.LastPoint.Y + 1 };
-                    gath.Data = "<g title=\"" + "Pinnum" + "\"><text transform=\"translate(-3,0)\">" + text;
+                    graph.XY = new float[2] { pinPath.LastPoint.X - 2, pinPath.LastPoint.Y + 1 };
+                    graph.Data = "<g title=\"" + "Pinnum" + "\"><text transform=\"translate(-3,0)\">" + text;
 
-                    grapds.Add(gath);
+                    graphs.Add(graph);
                 }
             }
             else
             {
-                gath.Rot = 90;
-                if (gp.Points[0].Y > gp.LastPoint.Y)
+                graph.Rot = 90;
+                if (pinPath.Points[0].Y > pinPath.LastPoint.Y)
                 {
-                    gath.XY = new float[2] { gp.LastPoint.X - 1, gp.LastPoint.Y + 2 };
-                    gath.Data = "<g title=\"" + "Pinnum" + "\"><text>" + text;
+                    graph.XY = new float[2] { pinPath.LastPoint.X - 1, pinPath.LastPoint.Y + 2 };
+                    graph.Data = "<g title=\"" + "Pinnum" + "\"><text>" + text;
 
-                    grapds.Add(gath);
+                    graphs.Add(graph);
                 }
                 else
                 {
-                    gath.XY = new float[2] { gp.LastPoint.X - 1, gp.LastPoint.Y - 2 };
-                    gath.Data = "<g title=\"" + "Pinnum" + "\"><text transform=\"translate(-3,0)\">" + text;
+                    graph.XY = new float[2] { pinPath.LastPoint.X - 1, pinPath.LastPoint.Y - 2 };
+                    graph.Data = "<g title=\"" + "Pinnum" + "\"><text transform=\"translate(-3,0)\">" + text;
                     
-                    grapds.Add(gath);
+                    graphs.Add(graph);
                 }
 
             }
-            return grapds;
+            return graphs;
         }
 
 
@@ -545,9 +545,9 @@ namespace DranoTro
         /// empty numeric field becomes 0. Fields past the end of a record are skipped, so a later
         /// lookup of a missing key returns null.
         /// </summary>
-        private static RectangleF GetBBox(LCEDAPartParentData NodeData)
+        private static RectangleF GetBBox(LCEDAPartParentData nodeData)
         {
-            JObject joson = JObject.Parse(DsnGlobal.data);
+            JObject table = JObject.Parse(DsnGlobal.data);
             float[] point = new float[2];
             float maxX = -99999;
             float maxY = -99999;
@@ -557,66 +557,66 @@ namespace DranoTro
             float minX = 99999;
             float minY = 99999;
 
-            string[] str = NodeData.shape;
-            foreach (string item in str)
+            string[] shapes = nodeData.shape;
+            foreach (string shape in shapes)
             {
                 point[0] = 0;
                 point[1] = 0;
-                string[] item1 = item.Split('~');
+                string[] fields = shape.Split('~');
 
-                JObject dataN = new JObject();
-                for (int i = 0; i < joson[item1[0]]["mappingNet"].Count(); i++)
+                JObject shapeData = new JObject();
+                for (int i = 0; i < table[fields[0]]["mappingNet"].Count(); i++)
                 {
-                    if (item1.Length > i)
+                    if (fields.Length > i)
                     {
-                        if ((int)joson[item1[0]]["type"][i] == 1)
+                        if ((int)table[fields[0]]["type"][i] == 1)
                         {
-                            if (item1[i].Length == 0)
+                            if (fields[i].Length == 0)
                             {
-                                dataN[(string)((JArray)(joson[item1[0]]["mappingNet"]))[i]] = 0;
+                                shapeData[(string)((JArray)(table[fields[0]]["mappingNet"]))[i]] = 0;
                             }
                             else
                             {
-                                dataN[(string)((JArray)(joson[item1[0]]["mappingNet"]))[i]] = float.Parse(item1[i]);
+                                shapeData[(string)((JArray)(table[fields[0]]["mappingNet"]))[i]] = float.Parse(fields[i]);
                             }
 
                         }
                         else
                         {
-                            dataN[(string)((JArray)(joson[item1[0]]["mappingNet"]))[i]] = item1[i];
+                            shapeData[(string)((JArray)(table[fields[0]]["mappingNet"]))[i]] = fields[i];
                         }
                     }
 
                 }
-                dataN["net"] = joson[item1[0]]["net"] ?? dataN["net"];
-                if (dataN["net"].ToString() == "Pin")
+                shapeData["net"] = table[fields[0]]["net"] ?? shapeData["net"];
+                if (shapeData["net"].ToString() == "Pin")
                 {
-                    string[] strpoint = dataN["pointList"].ToString().Split(' ');
-                    for (int i = 0; i < strpoint.Length / 2; i++)
+                    string[] coords = shapeData["pointList"].ToString().Split(' ');
+                    for (int i = 0; i < coords.Length / 2; i++)
                     {
-                        point[0] = (float)Convert.ToDouble(strpoint[2 * i]);
-                        point[1] = (float)Convert.ToDouble(strpoint[2 * i + 1]);
+                        point[0] = (float)Convert.ToDouble(coords[2 * i]);
+                        point[1] = (float)Convert.ToDouble(coords[2 * i + 1]);
                         maxX = maxX > point[0] ? maxX : point[0];
                         maxY = maxY > point[1] ? maxY : point[1];
                         minX = minX < point[0] ? minX : point[0];
                         minY = minY < point[1] ? minY : point[1];
                     }
                 }
-                else if (dataN["net"].ToString() == "Text")
+                else if (shapeData["net"].ToString() == "Text")
                 {
                     // The split is zero-width after each '>', so every piece keeps its closing
                     // '>'. Only pieces ending in '>' are kept. Fields 1 and 2 of each space-split
                     // piece are taken as the point.
-                    foreach (var item65 in Regex.Split(dataN["text"].ToString(), @"(?<=>)").Where(s => s.EndsWith(">")))
+                    foreach (var piece in Regex.Split(shapeData["text"].ToString(), @"(?<=>)").Where(s => s.EndsWith(">")))
                     {
-                        // This reuses str, the array being enumerated by the outer foreach.
+                        // This reuses shapes, the array being enumerated by the outer foreach.
                         // Because the foreach already holds the original array, the outer loop
                         // itself goes on unchanged.
-                        str = item65.Split(' ');
-                        if (str.Length >= 3)
+                        shapes = piece.Split(' ');
+                        if (shapes.Length >= 3)
                         {
-                            point[0] = (float)Convert.ToDouble(str[1]);
-                            point[1] = (float)Convert.ToDouble(str[2]);
+                            point[0] = (float)Convert.ToDouble(shapes[1]);
+                            point[1] = (float)Convert.ToDouble(shapes[2]);
                             maxX = maxX > point[0] ? maxX : point[0];
                             maxY = maxY > point[1] ? maxY : point[1];
                             minX = minX < point[0] ? minX : point[0];
@@ -624,55 +624,55 @@ namespace DranoTro
                         }
                     }
                 }
-                else if (dataN["net"].ToString() == "Pth")
+                else if (shapeData["net"].ToString() == "Pth")
                 {
-                    foreach (var item65 in SKPath.ParseSvgPathData(dataN["text"].ToString()).Points)
+                    foreach (var pathPoint in SKPath.ParseSvgPathData(shapeData["text"].ToString()).Points)
                     {
-                        point[0] = (float)item65.X;
-                        point[1] = (float)item65.Y;
+                        point[0] = pathPoint.X;
+                        point[1] = pathPoint.Y;
                         maxX = maxX > point[0] ? maxX : point[0];
                         maxY = maxY > point[1] ? maxY : point[1];
                         minX = minX < point[0] ? minX : point[0];
                         minY = minY < point[1] ? minY : point[1];
                     }
                 }
-                else if (dataN["net"].ToString() == "Polygon")
+                else if (shapeData["net"].ToString() == "Polygon")
                 {
-                    string[] strpoint = dataN["pointList"].ToString().Split(' ');
-                    for (int i = 0; i < strpoint.Length / 2; i++)
+                    string[] coords = shapeData["pointList"].ToString().Split(' ');
+                    for (int i = 0; i < coords.Length / 2; i++)
                     {
-                        point[0] = (float)Convert.ToDouble(strpoint[2 * i]);
-                        point[1] = (float)Convert.ToDouble(strpoint[2 * i + 1]);
+                        point[0] = (float)Convert.ToDouble(coords[2 * i]);
+                        point[1] = (float)Convert.ToDouble(coords[2 * i + 1]);
                         maxX = maxX > point[0] ? maxX : point[0];
                         maxY = maxY > point[1] ? maxY : point[1];
                         minX = minX < point[0] ? minX : point[0];
                         minY = minY < point[1] ? minY : point[1];
                     }
                 }
-                else if (dataN["net"].ToString() == "Line")
+                else if (shapeData["net"].ToString() == "Line")
                 {
 
-                    point[0] = (float)Convert.ToDouble(dataN["startX"].ToString());
-                    point[1] = (float)Convert.ToDouble(dataN["startY"].ToString());
+                    point[0] = (float)Convert.ToDouble(shapeData["startX"].ToString());
+                    point[1] = (float)Convert.ToDouble(shapeData["startY"].ToString());
                     maxX = maxX > point[0] ? maxX : point[0];
                     maxY = maxY > point[1] ? maxY : point[1];
                     minX = minX < point[0] ? minX : point[0];
                     minY = minY < point[1] ? minY : point[1];
-                    point[0] = (float)Convert.ToDouble(dataN["endX"].ToString());
-                    point[1] = (float)Convert.ToDouble(dataN["endY"].ToString());
+                    point[0] = (float)Convert.ToDouble(shapeData["endX"].ToString());
+                    point[1] = (float)Convert.ToDouble(shapeData["endY"].ToString());
                     maxX = maxX > point[0] ? maxX : point[0];
                     maxY = maxY > point[1] ? maxY : point[1];
                     minX = minX < point[0] ? minX : point[0];
                     minY = minY < point[1] ? minY : point[1];
 
                 }
-                else if (dataN["net"].ToString() == "Rectangle")
+                else if (shapeData["net"].ToString() == "Rectangle")
                 {
 
-                    float x = (float)Convert.ToDouble(dataN["x"].ToString());
-                    float y = (float)Convert.ToDouble(dataN["y"].ToString());
-                    float w = (float)Convert.ToDouble(dataN["width"].ToString());
-                    float h = (float)Convert.ToDouble(dataN["height"].ToString());
+                    float x = (float)Convert.ToDouble(shapeData["x"].ToString());
+                    float y = (float)Convert.ToDouble(shapeData["y"].ToString());
+                    float w = (float)Convert.ToDouble(shapeData["width"].ToString());
+                    float h = (float)Convert.ToDouble(shapeData["height"].ToString());
                     // A rectangle widens the box by its far corner (x+w, y+h). A negative width or
                     // height pulls that corner back toward the origin instead.
                     float maxX1 = x + w;
@@ -682,12 +682,12 @@ namespace DranoTro
                     minX = minX < x ? minX : x;
                     minY = minY < y ? minY : y;
                 }
-                else if (dataN["net"].ToString() == "Solid")
+                else if (shapeData["net"].ToString() == "Solid")
                 {
-                    double cx = Convert.ToDouble(dataN["cx"].ToString());
-                    double cy = Convert.ToDouble(dataN["cy"].ToString());
-                    double rx = Convert.ToDouble(dataN["rx"].ToString());
-                    double ry = Convert.ToDouble(dataN["ry"].ToString());
+                    double cx = Convert.ToDouble(shapeData["cx"].ToString());
+                    double cy = Convert.ToDouble(shapeData["cy"].ToString());
+                    double rx = Convert.ToDouble(shapeData["rx"].ToString());
+                    double ry = Convert.ToDouble(shapeData["ry"].ToString());
                     // An ellipse widens the box by its centre plus or minus the radii. For
                     // example, cx 10 and rx 4 span X 6 to 14.
                     float minX1 = (float)(cx - rx);
@@ -704,10 +704,10 @@ namespace DranoTro
             // The start values double as "nothing found" markers. 99999 means no shape set a
             // minimum, and -99999 means no shape set a maximum; then the stored BBox gives its
             // left or top, or its right (x plus width) or bottom (y plus height).
-            minX = (minX == 99999) ? (float)NodeData.BBox.x : minX;
-            minY = (minY == 99999) ? (float)NodeData.BBox.y : minY;
-            maxX = (maxX == -99999) ? (float)(NodeData.BBox.x + NodeData.BBox.width) : maxX;
-            maxY = (maxY == -99999) ? (float)(NodeData.BBox.y + NodeData.BBox.height) : maxY;
+            minX = (minX == 99999) ? nodeData.BBox.x : minX;
+            minY = (minY == 99999) ? nodeData.BBox.y : minY;
+            maxX = (maxX == -99999) ? (float)(nodeData.BBox.x + nodeData.BBox.width) : maxX;
+            maxY = (maxY == -99999) ? (float)(nodeData.BBox.y + nodeData.BBox.height) : maxY;
             // The third and fourth arguments are the largest X and Y, not a width and height, so
             // Right and Bottom come out as min plus max. For example, min (10,20) and max (50,60)
             // give Right 60 and Bottom 80. Callers that read Width and Height get 50 and 60.

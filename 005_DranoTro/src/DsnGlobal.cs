@@ -1,15 +1,8 @@
 using System;
 using System.Linq;
 using System.Text;
-using Newtonsoft.Json;
 using DranoTro.Model;
-using Newtonsoft.Json.Linq;
 using SkiaSharp;
-using System.Drawing.Drawing2D;
-using System.Drawing;
-using OpenMcdf;
-using System.Windows.Forms;
-using static DranoTro.DsnGlobal;
 
 namespace DranoTro
 {
@@ -73,7 +66,7 @@ namespace DranoTro
         /// <returns></returns>
         private static uint FindParameters(byte[] bytes, uint currentIndex, SchProject project)
         {
-            SchPartData schpart;
+            SchPartData part;
             //--part spec------------------
             if (bytes[currentIndex] != 0x27)
                 return currentIndex;
@@ -88,16 +81,16 @@ namespace DranoTro
             currentIndex += 4;
             currentIndex += idlen;
             //--参数ID-------
-            uint currentPartId = ReadLength(bytes, currentIndex, 4);
+            uint propertyId = ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
-            Console.WriteLine($"\t{"当前参数变量ID:"}{currentPartId}");
+            Console.WriteLine($"\t{"当前参数变量ID:"}{propertyId}");
             //当前参数的位置偏移
             int x1 = (short)ReadLength(bytes, currentIndex, 2);
             currentIndex += 2;
             Console.WriteLine($"\t{"X1:"}{(short)x1}");
-            int offsetmmy = (short)ReadLength(bytes, currentIndex, 2);
+            int y1 = (short)ReadLength(bytes, currentIndex, 2);
             currentIndex += 2;
-            Console.WriteLine($"\t{"Y1:"}{(short)offsetmmy}");
+            Console.WriteLine($"\t{"Y1:"}{(short)y1}");
             //unknow-----------------
             uint unknow = bytes[currentIndex++];
             Console.WriteLine($"\t{"unknow:"}{unknow}");
@@ -107,20 +100,20 @@ namespace DranoTro
             Console.WriteLine($"\t{"unknow3:"}{unknow}");
             currentIndex += 2;
             currentIndex++;
-            schpart = project?.Pages.Last().Parts.Last() as SchPartData;
-            if (schpart == null)
+            part = project?.Pages.Last().Parts.Last() as SchPartData;
+            if (part == null)
                 return currentIndex;
 
-            string designator;
-            project.PropertyDict.TryGetValue(currentPartId, out designator);
+            string propertyName;
+            project.PropertyDict.TryGetValue(propertyId, out propertyName);
 
             //当参数为设计者标识时
-            if (designator == nameof(schpart.Propertys.Reference))
-                schpart.Propertys.Reference = x1 + "," + offsetmmy;
+            if (propertyName == nameof(part.Propertys.Reference))
+                part.Propertys.Reference = x1 + "," + y1;
 
             //当参数为零件型号等信息时
-            if (designator == nameof(schpart.Propertys.Value))
-                schpart.Propertys.Value = x1 + "," + offsetmmy;
+            if (propertyName == nameof(part.Propertys.Value))
+                part.Propertys.Value = x1 + "," + y1;
 
             return currentIndex;
         }
@@ -163,7 +156,7 @@ namespace DranoTro
             Console.WriteLine($"\t{"unknow3:"}{unknow3}");
             length = ReadLength(bytes, currentIndex, 2);
             currentIndex += 2;
-            string text = System.Text.Encoding.Default.GetString(bytes, (int)currentIndex, (int)length);
+            string text = Encoding.Default.GetString(bytes, (int)currentIndex, (int)length);
             currentIndex += length;
             Console.WriteLine($"\t{"文本："}{text}");
             currentIndex++;
@@ -217,7 +210,7 @@ namespace DranoTro
             currentIndex += 2;
             uint length = ReadLength(bytes, currentIndex, 2);
             currentIndex += 2;
-            string text = System.Text.Encoding.Default.GetString(bytes, (int)currentIndex, (int)length);
+            string text = Encoding.Default.GetString(bytes, (int)currentIndex, (int)length);
             currentIndex += length;
             currentIndex++;
             Console.WriteLine($"\t{"text:"}{text}");
@@ -254,18 +247,18 @@ namespace DranoTro
             SchLineGraph graph;
             uint startlen;
             //--begin------------------
-            ah SchStyle = ah.styleMax;
+            RecordStyle style = RecordStyle.styleMax;
             startlen = ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
             Console.WriteLine($"\t{"线段:"}{startlen}");
             currentIndex += 4;
             if (startlen == 24)
             {
-                SchStyle = ah.style0;
+                style = RecordStyle.style0;
             }
             else if (startlen == 32)
             {
-                SchStyle = ah.style1;
+                style = RecordStyle.style1;
             }
             int x = (int)ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
@@ -279,7 +272,7 @@ namespace DranoTro
             int y1 = (int)ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
             Console.WriteLine($"\t{"y1:"}{y1}");
-            if (SchStyle.CompareTo(ah.style1) > 0)
+            if (style.CompareTo(RecordStyle.style1) > 0)
             {
                 uint unknow = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
@@ -320,7 +313,7 @@ namespace DranoTro
             SchBoxGraph graph;
             uint startlen;
             //--beign------------------
-            ah SchStyle = ah.styleMax;
+            RecordStyle style = RecordStyle.styleMax;
             startlen = ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
             uint endIndex = startlen + currentIndex + 4 + 8;
@@ -328,11 +321,11 @@ namespace DranoTro
             currentIndex += 4;
             if (startlen == 24)
             {
-                SchStyle = ah.style0;
+                style = RecordStyle.style0;
             }
             else if (startlen == 32)
             {
-                SchStyle = ah.style1;
+                style = RecordStyle.style1;
             }
             int x = (int)ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
@@ -346,27 +339,27 @@ namespace DranoTro
             int y1 = (int)ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
             Console.WriteLine($"\t{"y1:"}{y1}");
-            uint LineStyle = 0;
-            uint LineWidth = 0;
-            uint FillStyle = 1;
-            uint HatchStyle = 0;
-            if (SchStyle.CompareTo(ah.style1) >= 0)
+            uint lineStyle = 0;
+            uint lineWidth = 0;
+            uint fillStyle = 1;
+            uint hatchStyle = 0;
+            if (style.CompareTo(RecordStyle.style1) >= 0)
             {
-                LineStyle = ReadLength(bytes, currentIndex, 4);
+                lineStyle = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"LineStyle:"}{LineStyle}");
-                LineWidth = ReadLength(bytes, currentIndex, 4);
+                Console.WriteLine($"\t{"LineStyle:"}{lineStyle}");
+                lineWidth = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"LineWidth:"}{LineWidth}");
+                Console.WriteLine($"\t{"LineWidth:"}{lineWidth}");
             }
-            if (SchStyle.CompareTo(ah.style2) >= 0)
+            if (style.CompareTo(RecordStyle.style2) >= 0)
             {
-                FillStyle = ReadLength(bytes, currentIndex, 4);
+                fillStyle = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"FillStyle:"}{FillStyle}");
-                HatchStyle = ReadLength(bytes, currentIndex, 4);
+                Console.WriteLine($"\t{"FillStyle:"}{fillStyle}");
+                hatchStyle = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"HatchStyle:"}{HatchStyle}");
+                Console.WriteLine($"\t{"HatchStyle:"}{hatchStyle}");
             }
             currentIndex = FindStartEndByte(bytes, currentIndex, startlen);
             currentIndex += 4;
@@ -383,10 +376,10 @@ namespace DranoTro
             graph.PartType = nameof(SchBoxGraph);
             graph.StartPoint = new float[2] { x, y };
             graph.EndPoint = new float[2] { x1, y1 };
-            graph.LineStyle = LineStyle.ToString();
-            graph.LineWidth = (int)LineWidth;
-            graph.FillStyle = FillStyle.ToString();
-            graph.HatchStyle = HatchStyle.ToString();
+            graph.LineStyle = lineStyle.ToString();
+            graph.LineWidth = (int)lineWidth;
+            graph.FillStyle = fillStyle.ToString();
+            graph.HatchStyle = hatchStyle.ToString();
             graph.Rotation = 0;
             graph.Mirror = false;
             return currentIndex;
@@ -404,18 +397,18 @@ namespace DranoTro
             SchSvgGraph graph;
             uint startlen;
             //--beign------------------
-            ah SchStyle = ah.styleMax;
+            RecordStyle style = RecordStyle.styleMax;
             startlen = ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
             Console.WriteLine($"\t{"椭圆:"}{startlen}");
             currentIndex += 4;
             if (startlen == 40)
             {
-                SchStyle = ah.style0;
+                style = RecordStyle.style0;
             }
             else if (startlen == 48)
             {
-                SchStyle = ah.style1;
+                style = RecordStyle.style1;
             }
             int x = (int)ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
@@ -429,36 +422,36 @@ namespace DranoTro
             int y1 = (int)ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
             Console.WriteLine($"\t{"R-y:"}{y1}");
-            int cor_x = (int)ReadLength(bytes, currentIndex, 4);
+            int startX = (int)ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
-            Console.WriteLine($"\t{"C-x:"}{cor_x}");
-            int cor_y = (int)ReadLength(bytes, currentIndex, 4);
+            Console.WriteLine($"\t{"C-x:"}{startX}");
+            int startY = (int)ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
-            Console.WriteLine($"\t{"C-y:"}{cor_y}");
-            int cor_x1 = (int)ReadLength(bytes, currentIndex, 4);
+            Console.WriteLine($"\t{"C-y:"}{startY}");
+            int endX = (int)ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
-            Console.WriteLine($"\t{"C-x1:"}{cor_x1}");
-            int cor_y1 = (int)ReadLength(bytes, currentIndex, 4);
+            Console.WriteLine($"\t{"C-x1:"}{endX}");
+            int endY = (int)ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
-            Console.WriteLine($"\t{"C-y1:"}{cor_y1}");
-            int cor_centerx = (x + x1) / 2;
-            int cor_centery = (y + y1) / 2;
-            int cor_hr = x > x1 ? (x - x1) / 2 : (x1 - x) / 2;
-            int cor_vr = y > y1 ? (y - y1) / 2 : (y1 - y) / 2;
-            int cw = 0;
+            Console.WriteLine($"\t{"C-y1:"}{endY}");
+            int centerX = (x + x1) / 2;
+            int centerY = (y + y1) / 2;
+            int radiusX = x > x1 ? (x - x1) / 2 : (x1 - x) / 2;
+            int radiusY = y > y1 ? (y - y1) / 2 : (y1 - y) / 2;
+            int largeArc = 0;
             //两端点相对圆心的角度差大于180度时取大弧
-            if (Math.Abs((float)((Math.Atan2(cor_y1 - cor_centery, cor_x1 - cor_centerx) - Math.Atan2(cor_y - cor_centery, cor_x - cor_centerx)) * 180 / Math.PI)) > 180)
-                cw = 1;
-            uint LineStyle = 0;
-            uint LineWidth = 0;
-            if (SchStyle.CompareTo(ah.style1) >= 0)
+            if (Math.Abs((float)((Math.Atan2(endY - centerY, endX - centerX) - Math.Atan2(startY - centerY, startX - centerX)) * 180 / Math.PI)) > 180)
+                largeArc = 1;
+            uint lineStyle = 0;
+            uint lineWidth = 0;
+            if (style.CompareTo(RecordStyle.style1) >= 0)
             {
-                LineStyle = ReadLength(bytes, currentIndex, 4);
+                lineStyle = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"LineStyle:"}{LineStyle}");
-                LineWidth = ReadLength(bytes, currentIndex, 4);
+                Console.WriteLine($"\t{"LineStyle:"}{lineStyle}");
+                lineWidth = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"LineWidth:"}{LineWidth}");
+                Console.WriteLine($"\t{"LineWidth:"}{lineWidth}");
             }
             currentIndex = FindStartEndByte(bytes, currentIndex, startlen);
             currentIndex += 4;
@@ -470,13 +463,13 @@ namespace DranoTro
             graph = new SchSvgGraph();
             project.Pages.Last().Parts.Add(graph);
             graph.PartType = nameof(SchSvgGraph);
-            graph.LineStyle = LineStyle.ToString();
-            graph.LineWidth = (int)LineWidth;
+            graph.LineStyle = lineStyle.ToString();
+            graph.LineWidth = (int)lineWidth;
             graph.StartPoint = new float[2] { x, y };
             graph.EndPoint = new float[2] { x1, y1 };
             graph.Rotation = 0;
             graph.Mirror = false;
-            graph.Svg = "M " + cor_x + "," + cor_y + " A " + cor_hr + "," + cor_vr + " 0 " + cw + " 0 " + cor_x1 + "," + cor_y1;
+            graph.Svg = "M " + startX + "," + startY + " A " + radiusX + "," + radiusY + " 0 " + largeArc + " 0 " + endX + "," + endY;
             return currentIndex;
         }
 
@@ -492,22 +485,22 @@ namespace DranoTro
             SchEllipseGraph graph;
             uint startlen;
             //--beign------------------
-            ah SchStyle = ah.styleMax;
+            RecordStyle style = RecordStyle.styleMax;
             startlen = ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
             Console.WriteLine($"\t{"椭圆:"}{startlen}");
             currentIndex += 4;
             if (startlen == 24)
             {
-                SchStyle = ah.style0;
+                style = RecordStyle.style0;
             }
             else if (startlen == 32)
             {
-                SchStyle = ah.style1;
+                style = RecordStyle.style1;
             }
             else if (startlen == 40)
             {
-                SchStyle = ah.style2;
+                style = RecordStyle.style2;
             }
             uint x = ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
@@ -521,27 +514,27 @@ namespace DranoTro
             uint y1 = ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
             Console.WriteLine($"\t{"y1:"}{y1}");
-            uint LineStyle = 0;
-            uint LineWidth = 0;
-            uint FillStyle = 1;
-            uint HatchStyle = 0;
-            if (SchStyle.CompareTo(ah.style1) >= 0)
+            uint lineStyle = 0;
+            uint lineWidth = 0;
+            uint fillStyle = 1;
+            uint hatchStyle = 0;
+            if (style.CompareTo(RecordStyle.style1) >= 0)
             {
-                LineStyle = ReadLength(bytes, currentIndex, 4);
+                lineStyle = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"LineStyle:"}{LineStyle}");
-                LineWidth = ReadLength(bytes, currentIndex, 4);
+                Console.WriteLine($"\t{"LineStyle:"}{lineStyle}");
+                lineWidth = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"LineWidth:"}{LineWidth}");
+                Console.WriteLine($"\t{"LineWidth:"}{lineWidth}");
             }
-            if (SchStyle.CompareTo(ah.style2) >= 0)
+            if (style.CompareTo(RecordStyle.style2) >= 0)
             {
-                FillStyle = ReadLength(bytes, currentIndex, 4);
+                fillStyle = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"FillStyle:"}{FillStyle}");
-                HatchStyle = ReadLength(bytes, currentIndex, 4);
+                Console.WriteLine($"\t{"FillStyle:"}{fillStyle}");
+                hatchStyle = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"HatchStyle:"}{HatchStyle}");
+                Console.WriteLine($"\t{"HatchStyle:"}{hatchStyle}");
             }
             currentIndex = FindStartEndByte(bytes, currentIndex, startlen);
             currentIndex += 4;
@@ -553,12 +546,12 @@ namespace DranoTro
             graph = new SchEllipseGraph();
             project.Pages.Last().Parts.Add(graph);
             graph.PartType = nameof(SchEllipseGraph);
-            graph.StartPoint = new float[2] { (float)x, (float)y };
-            graph.EndPoint = new float[2] { (float)x1, (float)y1 };
-            graph.LineStyle = LineStyle.ToString();
-            graph.LineWidth = (int)LineWidth;
-            graph.FillStyle = FillStyle.ToString();
-            graph.HatchStyle = HatchStyle.ToString();
+            graph.StartPoint = new float[2] { x, y };
+            graph.EndPoint = new float[2] { x1, y1 };
+            graph.LineStyle = lineStyle.ToString();
+            graph.LineWidth = (int)lineWidth;
+            graph.FillStyle = fillStyle.ToString();
+            graph.HatchStyle = hatchStyle.ToString();
             graph.Rotation = 0;
             graph.Mirror = false;
             return currentIndex;
@@ -579,36 +572,36 @@ namespace DranoTro
             currentIndex += 4;
             Console.WriteLine($"\t{"多边形:"}{startlen}");
             currentIndex += 4;
-            ah SchStyle = ah.styleMax;
+            RecordStyle style = RecordStyle.styleMax;
             if (startlen == 24)
             {
-                SchStyle = ah.style0;
+                style = RecordStyle.style0;
             }
             else if (startlen == 32)
             {
-                SchStyle = ah.style1;
+                style = RecordStyle.style1;
             }
-            uint LineStyle = 0;
-            uint LineWidth = 0;
-            uint FillStyle = 1;
-            uint HatchStyle = 0;
-            if (SchStyle.CompareTo(ah.style1) >= 0)
+            uint lineStyle = 0;
+            uint lineWidth = 0;
+            uint fillStyle = 1;
+            uint hatchStyle = 0;
+            if (style.CompareTo(RecordStyle.style1) >= 0)
             {
-                LineStyle = ReadLength(bytes, currentIndex, 4);
+                lineStyle = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"LineStyle:"}{LineStyle}");
-                LineWidth = ReadLength(bytes, currentIndex, 4);
+                Console.WriteLine($"\t{"LineStyle:"}{lineStyle}");
+                lineWidth = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"LineWidth:"}{LineWidth}");
+                Console.WriteLine($"\t{"LineWidth:"}{lineWidth}");
             }
-            if (SchStyle.CompareTo(ah.style2) >= 0)
+            if (style.CompareTo(RecordStyle.style2) >= 0)
             {
-                FillStyle = ReadLength(bytes, currentIndex, 4);
+                fillStyle = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"FillStyle:"}{FillStyle}");
-                HatchStyle = ReadLength(bytes, currentIndex, 4);
+                Console.WriteLine($"\t{"FillStyle:"}{fillStyle}");
+                hatchStyle = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"HatchStyle:"}{HatchStyle}");
+                Console.WriteLine($"\t{"HatchStyle:"}{hatchStyle}");
             }
             uint count = ReadLength(bytes, currentIndex, 2);
             currentIndex += 2;
@@ -640,10 +633,10 @@ namespace DranoTro
             currentIndex += startlen;
             currentIndex += 8;
 
-            graph.LineStyle = LineStyle.ToString();
-            graph.LineWidth = (int)LineWidth;
-            graph.FillStyle = FillStyle.ToString();
-            graph.HatchStyle = HatchStyle.ToString();
+            graph.LineStyle = lineStyle.ToString();
+            graph.LineWidth = (int)lineWidth;
+            graph.FillStyle = fillStyle.ToString();
+            graph.HatchStyle = hatchStyle.ToString();
             graph.Rotation = 0;
             graph.Mirror = false;
             graph.Svg = "M " + svg + " Z";
@@ -666,25 +659,25 @@ namespace DranoTro
             currentIndex += 4;
             Console.WriteLine($"\t{"栅格多边形:"}{startlen}");
             currentIndex += 4;
-            ah SchStyle = ah.styleMax;
+            RecordStyle style = RecordStyle.styleMax;
             if (startlen == 24)
             {
-                SchStyle = ah.style0;
+                style = RecordStyle.style0;
             }
             else if (startlen == 32)
             {
-                SchStyle = ah.style1;
+                style = RecordStyle.style1;
             }
-            uint LineStyle = 0;
-            uint LineWidth = 0;
-            if (SchStyle.CompareTo(ah.style1) >= 0)
+            uint lineStyle = 0;
+            uint lineWidth = 0;
+            if (style.CompareTo(RecordStyle.style1) >= 0)
             {
-                LineStyle = ReadLength(bytes, currentIndex, 4);
+                lineStyle = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"LineStyle:"}{LineStyle}");
-                LineWidth = ReadLength(bytes, currentIndex, 4);
+                Console.WriteLine($"\t{"LineStyle:"}{lineStyle}");
+                lineWidth = ReadLength(bytes, currentIndex, 4);
                 currentIndex += 4;
-                Console.WriteLine($"\t{"LineWidth:"}{LineWidth}");
+                Console.WriteLine($"\t{"LineWidth:"}{lineWidth}");
             }
             uint count = ReadLength(bytes, currentIndex, 2);
             currentIndex += 2;
@@ -708,8 +701,8 @@ namespace DranoTro
                 svg += $",{x},{y}";
             }
             graph.PartType = nameof(SchSvgGraph);
-            graph.LineStyle = LineStyle.ToString();
-            graph.LineWidth = (int)LineWidth;
+            graph.LineStyle = lineStyle.ToString();
+            graph.LineWidth = (int)lineWidth;
             graph.Rotation = 0;
             graph.Mirror = false;
             graph.Svg = "M " + svg;
@@ -766,35 +759,35 @@ namespace DranoTro
             uint cy1 = ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
             Console.WriteLine($"\t{"cy1:"}{cy1}");
-            uint l = ReadLength(bytes, currentIndex, 4);
+            uint length = ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
-            Console.WriteLine($"\t{"length:"}{l}");
-            if (l > bytes.Length - currentIndex)
+            Console.WriteLine($"\t{"length:"}{length}");
+            if (length > bytes.Length - currentIndex)
                 throw new IndexOutOfRangeException();
             //--start-------------------
-            byte[] picBytes = new byte[l + 14];
+            byte[] picBytes = new byte[length + 14];
             Array.Copy(bytes, currentIndex + 170, picBytes, 0, 8);
-            string pictype = System.Text.Encoding.UTF8.GetString(picBytes).TrimEnd('\0');
+            string picType = Encoding.UTF8.GetString(picBytes).TrimEnd('\0');
             graph = new SchPicGraph();
-            if (pictype != "PENDATA")
+            if (picType != "PENDATA")
             {
                 graph.PicType = "bmp";
-                picBytes[0] = (byte)0X42; //BM
-                picBytes[1] = (byte)0X4D; //BM
-                picBytes[2] = (byte)((l + 14) % 256);
-                picBytes[3] = (byte)((l + 14) / 256 % 256);
-                picBytes[4] = (byte)((l + 14) / 256 / 256 % 256);
-                picBytes[5] = (byte)((l + 14) / 256 / 256 / 256);
-                picBytes[6] = (byte)0X00;
-                picBytes[7] = (byte)0X00;
-                picBytes[8] = (byte)0X00;
-                picBytes[9] = (byte)0X00;
-                picBytes[10] = (byte)0X36;
-                picBytes[11] = (byte)0X00;
-                picBytes[12] = (byte)0X00;
-                picBytes[13] = (byte)0X00;
-                Array.Copy(bytes, currentIndex, picBytes, 14, l);
-                currentIndex += l;
+                picBytes[0] = 0X42; //BM
+                picBytes[1] = 0X4D; //BM
+                picBytes[2] = (byte)((length + 14) % 256);
+                picBytes[3] = (byte)((length + 14) / 256 % 256);
+                picBytes[4] = (byte)((length + 14) / 256 / 256 % 256);
+                picBytes[5] = (byte)((length + 14) / 256 / 256 / 256);
+                picBytes[6] = 0X00;
+                picBytes[7] = 0X00;
+                picBytes[8] = 0X00;
+                picBytes[9] = 0X00;
+                picBytes[10] = 0X36;
+                picBytes[11] = 0X00;
+                picBytes[12] = 0X00;
+                picBytes[13] = 0X00;
+                Array.Copy(bytes, currentIndex, picBytes, 14, length);
+                currentIndex += length;
             }
             else
             {
@@ -804,38 +797,38 @@ namespace DranoTro
                 {
                     graph.PicType = "jpg";
                     Array.Clear(picBytes, 0, picBytes.Length);
-                    Array.Copy(bytes, currentIndex + 187, picBytes, 0, l - 187);
+                    Array.Copy(bytes, currentIndex + 187, picBytes, 0, length - 187);
                 }
                 else if (picBytes[1] == 0X89 && picBytes[2] == 0X50 && picBytes[3] == 0X4E && picBytes[4] == 0X47)
                 {
                     graph.PicType = "png";
                     Array.Clear(picBytes, 0, picBytes.Length);
-                    Array.Copy(bytes, currentIndex + 187 + 1, picBytes, 0, l - 187 - 1);
+                    Array.Copy(bytes, currentIndex + 187 + 1, picBytes, 0, length - 187 - 1);
                 }
                 else if (picBytes[0] == 0X89 && picBytes[1] == 0X50 && picBytes[2] == 0X4E && picBytes[3] == 0X47)
                 {
                     graph.PicType = "png";
                     Array.Clear(picBytes, 0, picBytes.Length);
-                    Array.Copy(bytes, currentIndex + 187, picBytes, 0, l - 187);
+                    Array.Copy(bytes, currentIndex + 187, picBytes, 0, length - 187);
                 }
                 else if (picBytes[0] == 0X50 && picBytes[1] == 0X4E && picBytes[2] == 0X47)
                 {
                     graph.PicType = "png";
                     Array.Clear(picBytes, 0, picBytes.Length);
-                    Array.Copy(bytes, currentIndex + 187 - 1, picBytes, 0, l - 187 + 1);
+                    Array.Copy(bytes, currentIndex + 187 - 1, picBytes, 0, length - 187 + 1);
                 }
-                currentIndex += l;
+                currentIndex += length;
             }
-            currentIndex = FindStartEndByte(bytes, currentIndex, l);
+            currentIndex = FindStartEndByte(bytes, currentIndex, length);
             currentIndex += 4;
-            l = ReadLength(bytes, currentIndex, 4);
+            length = ReadLength(bytes, currentIndex, 4);
             currentIndex += 4;
-            currentIndex += l;
+            currentIndex += length;
             currentIndex += 8;
             graph.PartType = nameof(SchPicGraph);
             graph.StartPoint = new float[2] { x, y };
             graph.EndPoint = new float[2] { x1, y1 };
-            graph.Pic = System.BitConverter.ToString(picBytes).Replace("-", string.Empty);
+            graph.Pic = BitConverter.ToString(picBytes).Replace("-", string.Empty);
             project.Pages.Last().Parts.Add(graph);
 
             return currentIndex;
@@ -865,17 +858,17 @@ namespace DranoTro
             uint y1 = ReadLength(bytes, currentIndex, 2);
             currentIndex += 2;
             Console.WriteLine($"\t{"y1:"}{y1}");
-            var type = ReadLength(bytes, currentIndex, 2);
+            var itemCount = ReadLength(bytes, currentIndex, 2);
             currentIndex += 2;
-            Console.WriteLine($"\t{"type:"}{type}");
-            for (int i = 0; i < type; i += 1)
+            Console.WriteLine($"\t{"type:"}{itemCount}");
+            for (int i = 0; i < itemCount; i += 1)
             {
                 currentIndex += 3;
                 currentIndex = FindHelperModel(bytes, currentIndex, project);
             }
             length = ReadLength(bytes, currentIndex, 2);
             currentIndex += 2;
-            string value = System.Text.Encoding.Default.GetString(bytes, (int)currentIndex, (int)length);
+            string value = Encoding.Default.GetString(bytes, (int)currentIndex, (int)length);
             currentIndex += length;
             Console.WriteLine($"\t{"Helper value:"}{value}");
             currentIndex += 1;

@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace DranoTro.Model
 {
@@ -71,8 +70,8 @@ namespace DranoTro.Model
         /// 绘制图片
         /// </summary>
         /// <param name="canvas"></param>
-        /// <param name="LayerColor"></param>
-        public void DrawPic(SKCanvas canvas, SchPicGraph picGraph, string LayerColor = null, byte Alpha = 255)
+        /// <param name="layerColor"></param>
+        public void DrawPic(SKCanvas canvas, SchPicGraph picGraph, string layerColor = null, byte alpha = 255)
         {
             // Culling is skipped for an empty path, since it gives no bounds to test.
             if (Path.Bounds.Width + Path.Bounds.Height > 0)
@@ -83,20 +82,20 @@ namespace DranoTro.Model
             DsnGlobal.Paint.StrokeWidth = this.Width;
             DsnGlobal.Paint.IsStroke = !this.IsFill;
 
-            if (LayerColor != null) DsnGlobal.Paint.Color = SKColor.Parse(LayerColor).WithAlpha(Alpha);
+            if (layerColor != null) DsnGlobal.Paint.Color = SKColor.Parse(layerColor).WithAlpha(alpha);
             // The shape's own colour overrides the layer colour. With neither set, the shared
             // paint keeps its last colour.
-            if (this.Color != null) DsnGlobal.Paint.Color = SKColor.Parse(this.Color).WithAlpha(Alpha);
+            if (this.Color != null) DsnGlobal.Paint.Color = SKColor.Parse(this.Color).WithAlpha(alpha);
 
             // Pic holds two hex characters per byte. Example: "FF00" gives two bytes, 255 and 0.
-            var data = new byte[picGraph.Pic.Length / 2];
+            var bytes = new byte[picGraph.Pic.Length / 2];
 
             for (int i = 0; i < picGraph.Pic.Length; i += 2)
             {
-                data[i / 2] = Convert.ToByte(picGraph.Pic.Substring(i, 2), 16);
+                bytes[i / 2] = Convert.ToByte(picGraph.Pic.Substring(i, 2), 16);
             }
             // The decoded bitmap is released once drawn.
-            using (_bitmap = SKBitmap.Decode(data))
+            using (_bitmap = SKBitmap.Decode(bytes))
             {
                 canvas.DrawBitmap(_bitmap, new SKRect(picGraph.StartPoint[0], picGraph.StartPoint[1], picGraph.EndPoint[0], picGraph.EndPoint[1]));
             }
@@ -106,8 +105,8 @@ namespace DranoTro.Model
         /// 绘制图形
         /// </summary>
         /// <param name="canvas"></param>
-        /// <param name="LayerColor"></param>
-        public void DrawGraph(SKCanvas canvas, string LayerColor = null, byte Alpha = 255)
+        /// <param name="layerColor"></param>
+        public void DrawGraph(SKCanvas canvas, string layerColor = null, byte alpha = 255)
         {
             // Culling is skipped when either side is zero, such as a flat line, so those are
             // always drawn.
@@ -121,8 +120,8 @@ namespace DranoTro.Model
             DsnGlobal.Paint.StrokeWidth = this.Width;
             DsnGlobal.Paint.IsStroke = !this.IsFill;
 
-            if (LayerColor != null) DsnGlobal.Paint.Color = SKColor.Parse(LayerColor).WithAlpha(Alpha);
-            if (this.Color != null) DsnGlobal.Paint.Color = SKColor.Parse(this.Color).WithAlpha(Alpha);
+            if (layerColor != null) DsnGlobal.Paint.Color = SKColor.Parse(layerColor).WithAlpha(alpha);
+            if (this.Color != null) DsnGlobal.Paint.Color = SKColor.Parse(this.Color).WithAlpha(alpha);
 
             canvas.DrawPath(this.Path, DsnGlobal.Paint);
         }
@@ -176,9 +175,7 @@ namespace DranoTro.Model
         protected override PartData Create(Type objectType, JObject jsonObject)
         {
             // A missing "Type" key throws a NullReferenceException here.
-            string type = jsonObject["Type"].ToString();
-
-            switch (type)
+            switch (jsonObject["Type"].ToString())
             {
                 case "Line":
                 case "Wire":

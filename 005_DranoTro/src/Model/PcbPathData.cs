@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using SkiaSharp;
+using System;
 
 namespace DranoTro.Model
 {
@@ -54,7 +55,7 @@ namespace DranoTro.Model
             {
                 return;
             }
-            using (SKPaint paint = new SKPaint { IsStroke = true, StrokeWidth = 2 * System.Math.Abs(grow), StrokeJoin = SKStrokeJoin.Round, StrokeCap = SKStrokeCap.Round })
+            using (SKPaint paint = new SKPaint { IsStroke = true, StrokeWidth = 2 * Math.Abs(grow), StrokeJoin = SKStrokeJoin.Round, StrokeCap = SKStrokeCap.Round })
             using (SKPath border = new SKPath())
             {
                 paint.GetFillPath(source.Path, border);

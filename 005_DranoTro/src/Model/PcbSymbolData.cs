@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using SkiaSharp;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace DranoTro.Model
 {

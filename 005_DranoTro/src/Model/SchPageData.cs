@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using SkiaSharp;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace DranoTro.Model
 {
@@ -57,10 +56,10 @@ namespace DranoTro.Model
 					}
                     // For a schematic part, both the base Graph and every path in its own list
                     // count.
-                    SchPartData partCopy = part as SchPartData;
-                    if (partCopy != null)
+                    SchPartData schPart = part as SchPartData;
+                    if (schPart != null)
                     {
-                        foreach (GraphPath path in partCopy.Graph)
+                        foreach (GraphPath path in schPart.Graph)
                         {
                             rect = path.Path.Bounds;
                             if (!rect.IsEmpty)

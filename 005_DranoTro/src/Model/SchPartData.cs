@@ -17,9 +17,9 @@ namespace DranoTro.Model
         /// <summary>
         /// 是否与选择窗框有交集
         /// </summary>
-        /// <param name="Box"></param>
+        /// <param name="box"></param>
         /// <returns></returns>
-        public bool IsInbox(SKRect Box)
+        public bool IsInbox(SKRect box)
         {
             foreach (var path in Graph)
             {
@@ -27,7 +27,7 @@ namespace DranoTro.Model
                 // Empty bounds are skipped; the inclusive test counts touching edges as a hit.
                 if (!rect.IsEmpty)
                 {
-                    if (Box.IntersectsWithInclusive(path.Path.Bounds))
+                    if (box.IntersectsWithInclusive(path.Path.Bounds))
                     {
                         return true;
                     }

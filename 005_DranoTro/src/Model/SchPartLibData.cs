@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using SkiaSharp;
-using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace DranoTro.Model
 {
@@ -79,8 +77,7 @@ namespace DranoTro.Model
 		/// </summary>
 		public SchPartLibData ShallowCopy()
 		{
-			string json = JsonConvert.SerializeObject(this);
-			SchPartLibData copy = JsonConvert.DeserializeObject<SchPartLibData>(json, new JsonPartDataConverter());
+			SchPartLibData copy = JsonConvert.DeserializeObject<SchPartLibData>(JsonConvert.SerializeObject(this), new JsonPartDataConverter());
 			// The copy and the source share this same BoundingBox array.
 			copy.BoundingBox = this.BoundingBox;
 			return copy;

@@ -1,6 +1,4 @@
 using Newtonsoft.Json;
-using SkiaSharp;
-using System;
 using System.Collections.Generic;
 
 namespace DranoTro.Model
