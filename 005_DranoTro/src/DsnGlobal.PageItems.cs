@@ -727,7 +727,7 @@ namespace DranoTro
             return Index;
         }
 
-        private static UInt32 ReadModelInfo(byte[] content, UInt32 Index, SchProject sch)
+        private static UInt32 ReadTextFrameInfo(byte[] content, UInt32 Index, SchProject sch)
         {
             uint strLen = ReadLength(content, Index, 4);
             Index += 4;
@@ -798,7 +798,7 @@ namespace DranoTro
             return Index;
         }
 
-        private static UInt32 ReadTextInfo(byte[] content, UInt32 Index, SchProject sch)
+        private static UInt32 ReadLineInfo(byte[] content, UInt32 Index, SchProject sch)
         {
             uint strLen = ReadLength(content, Index, 4);
             Index += 4;

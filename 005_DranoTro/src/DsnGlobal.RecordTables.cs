@@ -53,7 +53,7 @@ namespace DranoTro
         /// 0 is the tag, stored as "net"; where the entry names a "net", that shape kind replaces
         /// it. The fields sit where ShowLCSchSymbol's own table puts them.
         /// </summary>
-        const string data = @"{
+        const string ShapeFieldTable = @"{
 'R': { 'net': 'Rectangle', 'mappingNet': ['net', 'x', 'y', 'width', 'height'], 'type': [0, 1, 1, 1, 1] },
 'E': { 'net': 'Solid', 'mappingNet': ['net', 'cx', 'cy', 'rx', 'ry'], 'type': [0, 1, 1, 1, 1] },
 'L': { 'net': 'Line', 'mappingNet': ['net', 'startX', 'startY', 'endX', 'endY'], 'type': [0, 1, 1, 1, 1] },

@@ -359,7 +359,7 @@ namespace DranoTro
                         StreamPos = ReadRectInfo(UsbData, StreamPos, cSchProject);
                         break;
                     case 0x29:
-                        StreamPos = ReadTextInfo(UsbData, StreamPos, cSchProject);
+                        StreamPos = ReadLineInfo(UsbData, StreamPos, cSchProject);
                         break;
                     case 0x2a:
                         StreamPos = ReadArcInfo(UsbData, StreamPos, cSchProject);
@@ -374,7 +374,7 @@ namespace DranoTro
                         StreamPos = ParseSPolyline(UsbData, StreamPos, cSchProject);
                         break;
                     case 0x2e:
-                        StreamPos = ReadModelInfo(UsbData, StreamPos, cSchProject);
+                        StreamPos = ReadTextFrameInfo(UsbData, StreamPos, cSchProject);
                         break;
                     case 0x2f:
                         StreamPos = ParseSText(UsbData, StreamPos, cSchProject);
@@ -499,7 +499,7 @@ namespace DranoTro
                     StreamPos = ReadRectInfo(UsbData, StreamPos, cSchProject);
                     break;
                 case 0x29:
-                    StreamPos = ReadTextInfo(UsbData, StreamPos, cSchProject);
+                    StreamPos = ReadLineInfo(UsbData, StreamPos, cSchProject);
                     break;
                 case 0x2a:
                     StreamPos = ReadArcInfo(UsbData, StreamPos, cSchProject);
@@ -514,7 +514,7 @@ namespace DranoTro
                     StreamPos = ParseSPolyline(UsbData, StreamPos, cSchProject);
                     break;
                 case 0x2e:
-                    StreamPos = ReadModelInfo(UsbData, StreamPos, cSchProject);
+                    StreamPos = ReadTextFrameInfo(UsbData, StreamPos, cSchProject);
                     break;
                 case 0x2f:
                     StreamPos = ParseSText(UsbData, StreamPos, cSchProject);

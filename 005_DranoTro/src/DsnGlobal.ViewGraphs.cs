@@ -541,13 +541,13 @@ namespace DranoTro
         /// <summary>
         /// Builds the bounding box of a library part by splitting each shape record on '~' and
         /// naming its fields from the "mappingNet" list that the record's first field selects in
-        /// the parsed DsnGlobal.data. Fields whose "type" entry is 1 are read as floats, and an
+        /// the parsed DsnGlobal.ShapeFieldTable. Fields whose "type" entry is 1 are read as floats, and an
         /// empty numeric field becomes 0. Fields past the end of a record are skipped, so a later
         /// lookup of a missing key returns null.
         /// </summary>
         private static RectangleF GetBBox(LCEDAPartParentData nodeData)
         {
-            JObject table = JObject.Parse(DsnGlobal.data);
+            JObject table = JObject.Parse(DsnGlobal.ShapeFieldTable);
             float[] point = new float[2];
             float maxX = -99999;
             float maxY = -99999;
